@@ -1,0 +1,6 @@
+namespace SyveTix.Classes
+{
+    public enum CryptProvider {
+        Rijndael, RC2, DES, TripleDES
+    }
+}

@@ -1,0 +1,214 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Net;
+using System.Net.Sockets;
+
+namespace MPC_GP
+{
+  //  Classe para chamadas dos clientes
+  public class cMPC_GP
+  {
+    private cSocket Socket = new cSocket();
+
+    public Int32 Open (string _IP, string _Port)   // Connect
+    {
+      return Socket.Connect(_IP, Int32.Parse(_Port));  
+    }
+
+    public Int32 Open (string _Port)               // Listen
+    {
+      return Socket.Listen(Int32.Parse(_Port));  
+    }
+
+    public Int32 Write (StringBuilder _Comando)
+    {
+      return Socket.Write(_Comando);
+    }
+
+    public Int32 Read (out StringBuilder _Comando)
+    {
+      return Socket.Read(out _Comando);  
+    }
+
+    public Int32 Close()
+    {
+      return Socket.Close(); 
+    } 
+  }
+
+  //  Classe de implementação 
+  public class cSocket
+  {
+    private System.Net.Sockets.Socket h;
+    private StreamWriter LOG;
+    private const string CTE_VERSION = "Versao 2.00";
+
+    // Construtor
+    public cSocket() {}
+
+    private void LogOpen (string _FName)
+    {
+      LOG = new StreamWriter(_FName);
+      LogWrite(CTE_VERSION, true);
+    }
+
+    public void LogWrite (string _Buffer, bool _Console = true)
+    {
+      if (LOG == null)
+        return;
+      LOG.WriteLine(String.Format(DateTime.Now.ToString() + " " + _Buffer));
+      LOG.Flush();
+    }
+
+    public Int32 Connect(string _IP, Int32 _Port)
+    {
+      try
+      { 
+        IPHostEntry lIPHostEntry = Dns.GetHostEntry(_IP);
+        IPAddress lIPAddress = lIPHostEntry.AddressList[1];
+        IPEndPoint ep = new IPEndPoint(lIPAddress, _Port);
+        h = new Socket(lIPAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+        LogOpen("LOG_MPC_CLIENT.txt");
+        LogWrite("Conectando...");
+        h.Connect(ep);
+        LogWrite("Conectado.");
+        return(0);
+      }
+      catch (Exception ex)
+      {
+        LogWrite("***** OPEN ERROR -> " + ex.ToString(), false);
+        if (LOG != null)
+          LOG.Close();
+        return(-2);
+      }
+    }
+
+    public Int32 Listen (Int32 _Port)
+    {
+      try
+      {
+        IPHostEntry lIPHostEntry = Dns.GetHostEntry("localhost");
+        IPAddress lIPAddress = lIPHostEntry.AddressList[1];
+        IPEndPoint localEndPoint = new IPEndPoint(lIPAddress, _Port);
+        Socket lSocket = new Socket(lIPAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+        lSocket.Bind(localEndPoint);
+        lSocket.Listen(10);
+
+        LogOpen("LOG_MPC_SERVER.txt");
+        LogWrite("Aguardando conexão...");
+        h = lSocket.Accept();
+        LogWrite("Conectado.");
+        return(0);
+      }
+      catch (Exception ex)
+      {
+        LogWrite("***** OPEN ERROR -> " + ex.ToString(), false);
+        if (LOG != null)
+          LOG.Close();
+        return(-2);
+      }
+    }
+
+    public Int32 Read(out StringBuilder _Comando)
+    {
+
+      // Extrai o tamanho da mensagem 
+      _Comando = null;
+
+      try
+      {
+
+        byte[] b = new byte[2];
+
+        if(h.Connected == false)
+        {
+          LogWrite("***** READ ERROR connection down", false);
+          return(-1);
+        }
+      
+        if(h.Available <= 2)
+        {
+          _Comando = new StringBuilder("");
+          return(0);
+        }
+      
+        h.Receive(b, 2, SocketFlags.None);
+      
+        Int32 len = BitConverter.ToUInt16(b, 0);
+
+        byte[] data = new byte[len];
+        Int32 total = 0;
+        while (total < len)
+        {
+          Int32 n = h.Receive(data, total, len - total, SocketFlags.None);
+          if (n <= 0)
+          {
+            LogWrite("***** READ ERROR connection down", false);
+            return(-1);
+          }
+          total += n;
+        }
+        string buffer = Encoding.UTF8.GetString(data, 0, len);
+        _Comando = new StringBuilder(buffer);
+
+        LogWrite("Recebido '" + _Comando.ToString() + "'");
+
+        return(len);
+      }
+      catch (Exception ex)
+      {
+        LogWrite("***** READ ERROR -> " + ex.ToString(), false);
+        LOG.Close();
+        return(-2);
+      }
+    }
+
+    public Int32 Write(StringBuilder _Comando)
+    {
+
+      // Insere o tamanho dos dados no inicio do pacote 
+      try
+      {
+        if(h.Connected == false)
+        {
+          LogWrite("***** WRITE ERROR connection down", false);
+          return(-1);
+        }
+
+        byte[] len = BitConverter.GetBytes((Int16)_Comando.Length);
+        h.Send(len);
+        h.Send(Encoding.ASCII.GetBytes(_Comando.ToString()));
+
+        LogWrite("Enviado  '" + _Comando.ToString() + "'");
+
+        return(_Comando.Length);
+      }
+      catch (Exception ex)
+      {
+        LogWrite("***** WRITE ERROR -> " + ex.ToString(), true);
+        LOG.Close();
+        return(-2);
+      }
+    }
+
+    public Int32 Close()
+    {
+      try
+      {
+        h.Shutdown(SocketShutdown.Both);
+        h.Close();
+        LogWrite("Close.");
+
+        LOG.Close();
+        return(0);
+      }
+      catch (Exception ex)
+      {
+        LogWrite("*** CLOSE ERROR -> " + ex.ToString(), false);
+        LOG.Close();
+        return(-2);
+      }
+    }
+  }
+}
