@@ -14,6 +14,7 @@ namespace SyveTix
     using System.IO;
     using System.Linq;
     using System.Text;
+    using SyveTix.Classes;
 
     public static partial class TEFd
     {

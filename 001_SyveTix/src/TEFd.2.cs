@@ -14,6 +14,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using System.Dynamic;
+using SyveTix.Classes;
 
 namespace SyveTix
 {

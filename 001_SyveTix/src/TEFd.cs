@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using SyveTix.Classes;
 
 namespace SyveTix
 {
@@ -9,18 +10,16 @@ namespace SyveTix
     {
 
 
-        public delegate int _ApagaTabelasPinPad();
         public static _ApagaTabelasPinPad dllApagaTabelasPinpad;
 
         public delegate int _VersaoDPOS([Out] StringBuilder dpos);
         public static _VersaoDPOS dllVersaoDPOS;
 
 
-        public delegate void _TransacaoCartaoFrota(int transacao, StringBuilder data, int udf);
+        public delegate int _TransacaoCartaoFrota(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoCartaoFrota dllTransacaoCartaoFrota;
 
 
-        public delegate void _ConfirmaCartaoFrota();
         public static _ConfirmaCartaoFrota dllConfirmaCartaoFrota;
 
 
@@ -28,155 +27,140 @@ namespace SyveTix
         public static _TransacaoCartaoFrotaCompleta dllTransacaoCartaoFrotaCompleta;
 
 
-        public delegate void _TransacaoCartaoCredito(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCartaoCredito(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoCartaoCredito dllTransacaoCartaoCredito;
 
 
-        public delegate void _TransacaoCartaoDebito(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCartaoDebito(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoCartaoDebito dllTransacaoCartaoDebito;
 
 
-        public delegate void _TransacaoCartaoParceleMais(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCartaoParceleMais(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle, StringBuilder tabela);
         public static _TransacaoCartaoParceleMais dllTransacaoCartaoParceleMais;
 
 
-        public delegate void _TransacaoCartaoParceleMaisCompleta(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCartaoParceleMaisCompleta(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle, StringBuilder tabela, StringBuilder numeroParcelas, StringBuilder valorParcela, StringBuilder vencimentoPrimeiraParcela, StringBuilder permiteAlteracao);
         public static _TransacaoCartaoParceleMaisCompleta dllTransacaoCartaoParceleMaisCompleta;
 
 
-        public delegate void _TransacaoCartaoVoucher(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCartaoVoucher(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoCartaoVoucher dllTransacaoCartaoVoucher;
 
 
-        public delegate void _TransacaoCheque(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCheque(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle, StringBuilder qtdeCheques, StringBuilder periodicidade, StringBuilder dataPrimeiroCheque, StringBuilder carenciaPrimeiro);
         public static _TransacaoCheque dllTransacaoCheque;
 
 
-        public delegate void _TransacaoCelular(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCelular(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoCelular dllTransacaoCelular;
 
 
-        public delegate void _TransacaoCancelamentoCelular(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCancelamentoCelular(StringBuilder numeroControle);
         public static _TransacaoCancelamentoCelular dllTransacaoCancelamentoCelular;
 
 
-        public delegate void _TransacaoCancelamentoGarantiaCheque(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCancelamentoGarantiaCheque(StringBuilder valorTransacao, StringBuilder numeroControle);
         public static _TransacaoCancelamentoGarantiaCheque dllTransacaoCancelamentoGarantiaCheque;
 
 
-        public delegate void _TransacaoCancelamentoPagamento(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCancelamentoPagamento(StringBuilder numeroControle);
         public static _TransacaoCancelamentoPagamento dllTransacaoCancelamentoPagamento;
 
 
-        public delegate void _EstornoPreAutorizacaoRedecard(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _EstornoPreAutorizacaoRedecard dllEstornoPreAutorizacaoRedecard;
 
 
-        public delegate void _TransacaoConfirmacaoPreAutorizacao(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoConfirmacaoPreAutorizacao(StringBuilder numeroControle);
         public static _TransacaoConfirmacaoPreAutorizacao dllTransacaoConfirmacaoPreAutorizacao;
 
 
-        public delegate void _TransacaoCancelamentoPagamentoCompleta(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCancelamentoPagamentoCompleta(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle, StringBuilder permiteAlteracao, byte[] reservado);
         public static _TransacaoCancelamentoPagamentoCompleta dllTransacaoCancelamentoPagamentoCompleta;
 
 
-        public delegate void _ConfirmaCartaoCredito();
         public static _ConfirmaCartaoCredito dllConfirmaCartaoCredito;
 
 
-        public delegate void _ConfirmaCartaoDebito();
         public static _ConfirmaCartaoDebito dllConfirmaCartaoDebito;
 
 
-        public delegate void _ConfirmaCartaoVoucher();
         public static _ConfirmaCartaoVoucher dllConfirmaCartaoVoucher;
 
 
-        public delegate void _ConfirmaDebitoBeneficiario(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _ConfirmaDebitoBeneficiario dllConfirmaDebitoBeneficiario;
 
 
-        public delegate void _ConfirmaCartao();
         public static _ConfirmaCartao dllConfirmaCartao;
 
 
-        public delegate void _DesfazCartao();
         public static _DesfazCartao dllDesfazCartao;
 
 
-        public delegate void _FinalizaTransacao(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _FinalizaTransacao dllFinalizaTransacao;
 
 
-        public delegate void _TransacaoConsultaParcelas(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoConsultaParcelas(StringBuilder numeroControle);
         public static _TransacaoConsultaParcelas dllTransacaoConsultaParcelas;
 
 
-        public delegate void _TransacaoConsultaParcelasCredito(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoConsultaParcelasCredito(StringBuilder numeroControle);
         public static _TransacaoConsultaParcelasCredito dllTransacaoConsultaParcelasCredito;
 
 
-        public delegate void _TransacaoConsultaParcelasCelular(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoConsultaParcelasCelular(StringBuilder numeroControle);
         public static _TransacaoConsultaParcelasCelular dllTransacaoConsultaParcelasCelular;
 
 
-        public delegate void _TransacaoPreAutorizacao(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoPreAutorizacao(StringBuilder numeroControle);
         public static _TransacaoPreAutorizacao dllTransacaoPreAutorizacao;
 
 
-        public delegate void _TransacaoPreAutorizacaoCartaoCredito(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoPreAutorizacaoCartaoCredito(StringBuilder numeroControle);
         public static _TransacaoPreAutorizacaoCartaoCredito dllTransacaoPreAutorizacaoCartaoCredito;
 
 
-        public delegate void _TransacaoPreAutorizacaoCartaoFrota(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoPreAutorizacaoCartaoFrota(StringBuilder numeroControle);
         public static _TransacaoPreAutorizacaoCartaoFrota dllTransacaoPreAutorizacaoCartaoFrota;
 
 
-        public delegate void _TransacaoFuncaoEspecial(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoFuncaoEspecial();
         public static _TransacaoFuncaoEspecial dllTransacaoFuncaoEspecial;
 
 
-        public delegate void _TransacaoResumoVendas();
+        public delegate int _TransacaoResumoVendas(StringBuilder numeroControle);
         public static _TransacaoResumoVendas dllTransacaoResumoVendas;
 
 
-        public delegate int _ObtemCodigoRetorno();
         public static _ObtemCodigoRetorno dllObtemCodigoRetorno;
 
 
-        public delegate int _ObtemLogUltimaTransacao(bool salvaLog);
         public static _ObtemLogUltimaTransacao dllObtemLogUltimaTransacao;
 
 
-        public delegate void _ObtemLogUltimaTransacaoTeleMarketing();
         public static _ObtemLogUltimaTransacaoTeleMarketing dllObtemLogUltimaTransacaoTeleMarketing;
 
 
-        public delegate void _ObtemLogUltimaTransacaoTeleMarketingMultiLoja(int loja);
         public static _ObtemLogUltimaTransacaoTeleMarketingMultiLoja dllObtemLogUltimaTransacaoTeleMarketingMultiLoja;
 
 
-        public delegate int _ObtemComprovanteTransacao(int parOpcao, int via, bool imprimir);
         public static _ObtemComprovanteTransacao dllObtemComprovanteTransacao;
 
 
-        public delegate int _DadosUltimaTransacaoDiscada(StringBuilder rede, StringBuilder nsu, int hora, int minuto, int segundo, int dia, int mes, int ano);
         public static _DadosUltimaTransacaoDiscada dllDadosUltimaTransacaoDiscada;
 
 
-        public delegate int _DadosUltimaTransacaoCB(StringBuilder instituicao, StringBuilder nsu, int hora, int minuto, int segundo, int dia, int mes, int ano);
         public static _DadosUltimaTransacaoCB dllDadosUltimaTransacaoCB;
 
 
-        public delegate void _TransacaoCartaoCreditoCompleta(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCartaoCreditoCompleta(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle, StringBuilder tipoOperacao, StringBuilder numeroParcelas, StringBuilder valorParcela, StringBuilder valorTaxaServico, StringBuilder permiteAlteracao, byte[] reservado);
         public static _TransacaoCartaoCreditoCompleta dllTransacaoCartaoCreditoCompleta;
 
 
-        public delegate void _TransacaoCartaoDebitoCompleta(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCartaoDebitoCompleta(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle, StringBuilder tipoOperacao, StringBuilder numeroParcelas, StringBuilder sequenciaParcela, StringBuilder dataDebito, StringBuilder valorParcela, StringBuilder valorTaxaServico, StringBuilder permiteAlteracao, byte[] reservado);
         public static _TransacaoCartaoDebitoCompleta dllTransacaoCartaoDebitoCompleta;
 
 
-        public delegate void _TransacaoCartaoVoucherCompleta(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCartaoVoucherCompleta(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle, byte[] reservado);
         public static _TransacaoCartaoVoucherCompleta dllTransacaoCartaoVoucherCompleta;
 
 
@@ -188,15 +172,15 @@ namespace SyveTix
         public static _TransacaoCartaoPrivateLabelCompleta dllTransacaoCartaoPrivateLabelCompleta;
 
 
-        public delegate void _TransacaoSimulacaoPrivateLabel(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoSimulacaoPrivateLabel(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoSimulacaoPrivateLabel dllTransacaoSimulacaoPrivateLabel;
 
 
-        public delegate void _TransacaoConsultaPrivateLabel(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoConsultaPrivateLabel(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoConsultaPrivateLabel dllTransacaoConsultaPrivateLabel;
 
 
-        public delegate void _TransacaoPagamentoPrivateLabel(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoPagamentoPrivateLabel(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoPagamentoPrivateLabel dllTransacaoPagamentoPrivateLabel;
 
 
@@ -204,15 +188,12 @@ namespace SyveTix
         public static _TransacaoDebitoBeneficiario dllTransacaoDebitoBeneficiario;
 
 
-        public delegate void _ObtemInfTransacaoDebitoParcelado(StringBuilder rede, StringBuilder nsuTef, StringBuilder nsuOriginal, StringBuilder nsuHost);
         public static _ObtemInfTransacaoDebitoParcelado dllObtemInfTransacaoDebitoParcelado;
 
 
-        public delegate void _ConsultaParametrosCB();
         public static _ConsultaParametrosCB dllConsultaParametrosCB;
 
 
-        public delegate void _ConsultaPagamentoCB(StringBuilder valor, StringBuilder data, int udf);
         public static _ConsultaPagamentoCB dllConsultaPagamentoCB;
 
 
@@ -224,11 +205,9 @@ namespace SyveTix
         public static _TransacaoCancelamentoCB dllTransacaoCancelamentoCB;
 
 
-        public delegate void _InicializaSessaoCB();
         public static _InicializaSessaoCB dllInicializaSessaoCB;
 
 
-        public delegate void _FinalizaSessaoCB();
         public static _FinalizaSessaoCB dllFinalizaSessaoCB;
 
 
@@ -236,23 +215,20 @@ namespace SyveTix
         public static _TransacaoResumoRecebimentosCB dllTransacaoResumoRecebimentosCB;
 
 
-        public delegate int _UltimaMensagemTEF();
+        public delegate int _UltimaMensagemTEF(byte[] mensagem);
         public static _UltimaMensagemTEF dllUltimaMensagemTEF;
 
 
-        public delegate void _TransacaoReimpressaoCupom();
+        public delegate int _TransacaoReimpressaoCupom();
         public static _TransacaoReimpressaoCupom dllTransacaoReimpressaoCupom;
 
 
-        public delegate void _ConfiguraDPOS(bool pLimpaDados);
         public static _ConfiguraDPOS dllConfiguraDPOS;
 
 
-        public delegate void _InicializaDPOS();
         public static _InicializaDPOS dllInicializaDPOS;
 
 
-        public delegate void _FinalizaDPOS();
         public static _FinalizaDPOS dllFinalizaDPOS;
 
 
@@ -260,11 +236,9 @@ namespace SyveTix
         public static _TransacaoFechamento dllTransacaoFechamento;
 
 
-        public delegate int _ObtemUltimoErro();
         public static _ObtemUltimoErro dllObtemUltimoErro;
 
 
-        public delegate int _DadosUltimaTransacaoNaoAprovada(StringBuilder redeOrigem, StringBuilder nsuOrigem);
         public static _DadosUltimaTransacaoNaoAprovada dllDadosUltimaTransacaoNaoAprovada;
 
 
@@ -284,7 +258,6 @@ namespace SyveTix
         public static _TransacaoColetaSenhaCartao dllTransacaoColetaSenhaCartao;
 
 
-        public delegate void _ColetaPlanoPagamento();
         public static _ColetaPlanoPagamento dllColetaPlanoPagamento;
 
 
@@ -292,11 +265,9 @@ namespace SyveTix
         public static _TransacaoAdministrativaTEFDiscado dllTransacaoAdministrativaTEFDiscado;
 
 
-        public delegate void _ExportaPlanos();
         public static _ExportaPlanos dllExportaPlanos;
 
 
-        public delegate void _ColetaChequesPre();
         public static _ColetaChequesPre dllColetaChequesPre;
 
 
@@ -319,11 +290,9 @@ namespace SyveTix
         public static _TransacaoCancelamentoConfirmada dllTransacaoCancelamentoConfirmada;
 
 
-        public delegate void _PreAutorizacaoCreditoConfirmada(int transacao, StringBuilder valor, StringBuilder data, int udf, int trn);
         public static _PreAutorizacaoCreditoConfirmada dllPreAutorizacaoCreditoConfirmada;
 
 
-        public delegate void _ConfPreAutorizacaoCreditoConfirmada();
         public static _ConfPreAutorizacaoCreditoConfirmada dllConfPreAutorizacaoCreditoConfirmada;
 
 
@@ -339,23 +308,18 @@ namespace SyveTix
         public static _TransacaoDebitoFidelidade dllTransacaoDebitoFidelidade;
 
 
-        public delegate void _ExtratoCartaoAutorizadorDirecao(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _ExtratoCartaoAutorizadorDirecao dllExtratoCartaoAutorizadorDirecao;
 
 
-        public delegate void _ConfirmaCartaoFidelidade(int transacao, StringBuilder valor, StringBuilder data, int udf, int trn);
         public static _ConfirmaCartaoFidelidade dllConfirmaCartaoFidelidade;
 
 
-        public delegate void _RecebimentoAutorizadorDirecao(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _RecebimentoAutorizadorDirecao dllRecebimentoAutorizadorDirecao;
 
 
-        public delegate void _EstornoRecebimentoAutorizadorDirecao(int transacao, StringBuilder valor, StringBuilder data, int udf, int trn);
         public static _EstornoRecebimentoAutorizadorDirecao dllEstornoRecebimentoAutorizadorDirecao;
 
 
-         public delegate void _RecebimentoCarneAutorizadorDirecao(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _RecebimentoCarneAutorizadorDirecao dllRecebimentoCarneAutorizadorDirecao;
 
 
@@ -363,15 +327,14 @@ namespace SyveTix
         public static _TransacaoPagamentoConvenio dllTransacaoPagamentoConvenio;
 
 
-        public delegate void _ConfirmaConvenio();
         public static _ConfirmaConvenio dllConfirmaConvenio;
 
 
-        public delegate void _TransacaoSaqueRedecard(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoSaqueRedecard(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoSaqueRedecard dllTransacaoSaqueRedecard;
 
 
-        public delegate void _TransacaoSaque(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoSaque(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoSaque dllTransacaoSaque;
 
 
@@ -391,39 +354,34 @@ namespace SyveTix
         public static _TransacaoCartaoCreditoIATAConfirmada dllTransacaoCartaoCreditoIATAConfirmada;
 
 
-        public delegate void _TransacaoCartaoPrivateLabel(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCartaoPrivateLabel(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoCartaoPrivateLabel dllTransacaoCartaoPrivateLabel;
 
 
-        public delegate void _TransacaoConsultaSaldo(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoConsultaSaldo(StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoConsultaSaldo dllTransacaoConsultaSaldo;
 
 
-        public delegate void _TransacaoConsultaSaldoCelular(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoConsultaSaldoCelular(StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoConsultaSaldoCelular dllTransacaoConsultaSaldoCelular;
 
 
-        public delegate void _TransacaoConsultaSaldoCompleta(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoConsultaSaldoCompleta(StringBuilder numeroCupom, StringBuilder numeroControle, StringBuilder tipoCartao, StringBuilder permiteAlteracao, byte[] reservado);
         public static _TransacaoConsultaSaldoCompleta dllTransacaoConsultaSaldoCompleta;
 
 
-        public delegate int _ColetaCartaoDebito(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _ColetaCartaoDebito dllColetaCartaoDebito;
 
 
-        public delegate int _ConsisteDadosCartaoDebito(StringBuilder valor, StringBuilder data, int udf);
         public static _ConsisteDadosCartaoDebito dllConsisteDadosCartaoDebito;
 
 
-        public delegate void _ColetaSenhaCartaoDebito();
         public static _ColetaSenhaCartaoDebito dllColetaSenhaCartaoDebito;
 
 
-        public delegate void _ConsultaParametrosPBM(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _ConsultaParametrosPBM dllConsultaParametrosPBM;
 
 
-        public delegate void _ConsultaProdutosPBM(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _ConsultaProdutosPBM dllConsultaProdutosPBM;
 
 
@@ -431,7 +389,6 @@ namespace SyveTix
         public static _TransacaoVendaPBM dllTransacaoVendaPBM;
 
 
-        public delegate void _ConfirmaVendaPBM();
         public static _ConfirmaVendaPBM dllConfirmaVendaPBM;
 
 
@@ -443,7 +400,7 @@ namespace SyveTix
         public static _TransacaoCancelamentoVendaPBM dllTransacaoCancelamentoVendaPBM;
 
 
-        public delegate void _TransacaoCancelamentoPreAutorizacaoPBM(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCancelamentoPreAutorizacaoPBM(StringBuilder numeroControle);
         public static _TransacaoCancelamentoPreAutorizacaoPBM dllTransacaoCancelamentoPreAutorizacaoPBM;
 
 
@@ -467,11 +424,9 @@ namespace SyveTix
         public static _TransacaoPreAutorizacaoPBM_TeleMarketing dllTransacaoPreAutorizacaoPBM_TeleMarketing;
 
 
-        public delegate void _ConsultaParametrosPBM_TeleMarketing(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _ConsultaParametrosPBM_TeleMarketing dllConsultaParametrosPBM_TeleMarketing;
 
 
-        public delegate void _ConsultaProdutosPBM_TeleMarketing(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _ConsultaProdutosPBM_TeleMarketing dllConsultaProdutosPBM_TeleMarketing;
 
 
@@ -495,19 +450,18 @@ namespace SyveTix
         public static _TransacaoFechamentoVendaPBM_TeleMarketing dllTransacaoFechamentoVendaPBM_TeleMarketing;
 
 
-        public delegate void _InformaDadosMedicamentos();
         public static _InformaDadosMedicamentos dllInformaDadosMedicamentos;
 
 
-        public delegate void _TransacaoSaqueSaldo(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoSaqueSaldo(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoSaqueSaldo dllTransacaoSaqueSaldo;
 
 
-        public delegate void _TransacaoSaqueExtrato(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoSaqueExtrato(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoSaqueExtrato dllTransacaoSaqueExtrato;
 
 
-        public delegate void _TransacaoConsultaAVS(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoConsultaAVS(StringBuilder numeroControle);
         public static _TransacaoConsultaAVS dllTransacaoConsultaAVS;
 
 
@@ -519,23 +473,20 @@ namespace SyveTix
         public static _TransacaoPagamentoContasVisanet dllTransacaoPagamentoContasVisanet;
 
 
-        public delegate void _TransacaoEspecial(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoEspecial(int codigoTransacao, byte[] dados);
         public static _TransacaoEspecial dllTransacaoEspecial;
 
 
-        public delegate void _ConsultaValoresPrePago();
         public static _ConsultaValoresPrePago dllConsultaValoresPrePago;
 
 
-        public delegate void _TransacaoRecargaCelular(int transacao, StringBuilder valor, StringBuilder data, int udf, int trn);
+        public delegate int _TransacaoRecargaCelular(StringBuilder codigoArea, StringBuilder numeroTelefone, StringBuilder numeroControle);
         public static _TransacaoRecargaCelular dllTransacaoRecargaCelular;
 
 
-        public delegate void _ConsultaParametrosTeledata();
         public static _ConsultaParametrosTeledata dllConsultaParametrosTeledata;
 
 
-        public delegate void _ConsultaChequesGarantidos(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _ConsultaChequesGarantidos dllConsultaChequesGarantidos;
 
 
@@ -559,43 +510,38 @@ namespace SyveTix
         public static _TransacaoCadastraSenha dllTransacaoCadastraSenha;
 
 
-        public delegate void _ConfiguraFluxoExternoDTEF5(StringBuilder valor);
         public static _ConfiguraFluxoExternoDTEF5 dllConfiguraFluxoExternoDTEF5;
 
 
-        public delegate void _TrataDesfazimento();
+        public delegate int _TrataDesfazimento(int tratar);
         public static _TrataDesfazimento dllTrataDesfazimento;
 
 
-        public delegate void _ConsultaTransacao(uint referencia, uint nsu, uint hora, uint min, uint seg, uint dia, uint mes, uint ano, StringBuilder valor);
         public static _ConsultaTransacao dllConsultaTransacao;
 
 
-        public delegate void _TransacaoeValeGas(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoeValeGas(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle, StringBuilder numeroValeGas);
         public static _TransacaoeValeGas dllTransacaoeValeGas;
 
 
-        public delegate void _TransacaoConsultaeValeGas(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoConsultaeValeGas(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle, StringBuilder numeroValeGas, byte[] dadosRetorno);
         public static _TransacaoConsultaeValeGas dllTransacaoConsultaeValeGas;
 
 
-        public delegate void _TransacaoCancelamentoPadrao(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCancelamentoPadrao(StringBuilder numeroControle);
         public static _TransacaoCancelamentoPadrao dllTransacaoCancelamentoPadrao;
 
 
-        public delegate void _ConfiguraModoTeleMarketing();
         public static _ConfiguraModoTeleMarketing dllConfiguraModoTeleMarketing;
 
 
-        public delegate void _ConfirmaCartaoTeleMarketing();
         public static _ConfirmaCartaoTeleMarketing dllConfirmaCartaoTeleMarketing;
 
 
-        public delegate void _DesfazCartaoTeleMarketing();
         public static _DesfazCartaoTeleMarketing dllDesfazCartaoTeleMarketing;
 
 
-        public delegate void _TransacaoEstatistica(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoEstatistica(StringBuilder numeroControle);
         public static _TransacaoEstatistica dllTransacaoEstatistica;
 
 
@@ -607,19 +553,15 @@ namespace SyveTix
         public static _TransacaoTrocoSurpresa dllTransacaoTrocoSurpresa;
 
 
-        public delegate void _IdentificacaoAutomacaoComercial(uint numPdv, uint loja, StringBuilder pNomeAplicativo, StringBuilder pVersaoAplicativo, StringBuilder numSerieTerminal, StringBuilder dPos);
         public static _IdentificacaoAutomacaoComercial dllIdentificacaoAutomacaoComercial;
 
 
-        public delegate void _ConsultaTabelasValeGas();
         public static _ConsultaTabelasValeGas dllConsultaTabelasValeGas;
 
 
-        public delegate void _DefineBandeiraTransacao(int codBandeira);
         public static _DefineBandeiraTransacao dllDefineBandeiraTransacao;
 
 
-        public delegate void _DefineRedeTransacao(int codigoRede);
         public static _DefineRedeTransacao dllDefineRedeTransacao;
 
 
@@ -631,23 +573,21 @@ namespace SyveTix
         public static _TransacaoFechaLote dllTransacaoFechaLote;
 
 
-        public delegate void _ConfiguraEmpresaLojaPDV(StringBuilder empresa, StringBuilder loja, StringBuilder pdv);
         public static _ConfiguraEmpresaLojaPDV dllConfiguraEmpresaLojaPDV;
 
 
-        public delegate void _TransacaoResgatePremio(int transacao, StringBuilder valor, StringBuilder data, int udf, int trn);
+        public delegate int _TransacaoResgatePremio(StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoResgatePremio dllTransacaoResgatePremio;
 
 
-        public delegate void _TransacaoVendaPOS(int transacao, StringBuilder valor, StringBuilder data, int udf, int trn);
+        public delegate int _TransacaoVendaPOS(StringBuilder cnpj, StringBuilder numeroSerie, StringBuilder codigoFrentista, StringBuilder cpfcnpj, StringBuilder pagamentoTEF, StringBuilder cartaoProprio, StringBuilder dValor, StringBuilder telefoneCliente, StringBuilder codigoOrigem, StringBuilder dSaldoPontos, StringBuilder codigoPesquisa, StringBuilder reservado, StringBuilder numeroControle);
         public static _TransacaoVendaPOS dllTransacaoVendaPOS;
 
 
-        public delegate void _TransacaoEstornoVendaPOS(int transacao, StringBuilder valor, StringBuilder data, int udf, int trn);
+        public delegate int _TransacaoEstornoVendaPOS(StringBuilder cnpj, StringBuilder numeroSerie, StringBuilder codigoFrentista, StringBuilder cpfcnpj, StringBuilder dtEstorno, StringBuilder nsuEstorno, StringBuilder autorizacaoEstorno, StringBuilder saldoPontos, StringBuilder numeroControle);
         public static _TransacaoEstornoVendaPOS dllTransacaoEstornoVendaPOS;
 
 
-        public delegate void _BuscaTabelaDTEF();
         public static _BuscaTabelaDTEF dllBuscaTabelaDTEF;
 
 
@@ -663,15 +603,14 @@ namespace SyveTix
         public static _TransacaoCadastro dllTransacaoCadastro;
 
 
-        public delegate void _ProcuraPinPad();
         public static _ProcuraPinPad dllProcuraPinPad;
 
 #region Versão 106
-        public delegate void _TransacaoFuncoesAdministrativas(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoFuncoesAdministrativas(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle, StringBuilder reservadoParam);
         public static _TransacaoFuncoesAdministrativas dllTransacaoFuncoesAdministrativas;
 #endregion
 
-        public delegate void _TransacaoQuitacaoCartaFrete(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoQuitacaoCartaFrete(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoQuitacaoCartaFrete dllTransacaoQuitacaoCartaFrete;
 
 
@@ -679,11 +618,11 @@ namespace SyveTix
         public static _TransacaoQuitacaoCartaFreteCompleta dllTransacaoQuitacaoCartaFreteCompleta;
 
 
-        public delegate void _TransacaoCartaoCrediario(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCartaoCrediario(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoCartaoCrediario dllTransacaoCartaoCrediario;
 
 
-        public delegate void _TransacaoSimulacaoCrediario(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoSimulacaoCrediario(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoSimulacaoCrediario dllTransacaoSimulacaoCrediario;
 
 
@@ -691,22 +630,20 @@ namespace SyveTix
         public static _TransacaoPagamentoPrivateLabelCompleta dllTransacaoPagamentoPrivateLabelCompleta;
 
 #region Versão 101
-        public delegate void _TransacaoCargaCartao(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoCargaCartao(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoCargaCartao dllTransacaoCargaCartao;
 #endregion
 
 #region Versão 102
-        public delegate void _TransacaoRecargaCartao(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoRecargaCartao(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoRecargaCartao dllTransacaoRecargaCartao;
 #endregion
 
 #region Versão 103
-        public delegate void _CadastraPDV(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _CadastraPDV dllCadastraPDV;
 #endregion
 
 #region Versão 104
-        public delegate void _CadastraPDVTelemarketing(int transacao, StringBuilder valor, StringBuilder data, int udf);
         public static _CadastraPDVTelemarketing dllCadastraPDVTelemarketing;
 #endregion
 
@@ -716,32 +653,30 @@ namespace SyveTix
 #endregion
 
 #region Versão 106
-        public delegate void _TransacaoConsultaPlanos();
+        public delegate int _TransacaoConsultaPlanos(StringBuilder valorTransacao, StringBuilder numeroControle, StringBuilder reservado, StringBuilder planos);
         public static _TransacaoConsultaPlanos dllTransacaoConsultaPlanos;
 #endregion
 
 #region Versão 123
-        public delegate void _ConsultaCadastroPDV();
         public static _ConsultaCadastroPDV dllConsultaCadastroPDV;
 #endregion
 
 #region Versão 125
-        public delegate void _ConsultaCadastroPDVTelemarketing();
         public static _ConsultaCadastroPDVTelemarketing dllConsultaCadastroPDVTelemarketing;
 
 #endregion
 
 #region Versão 126
-        public delegate void _TransacaoSimulacaoSaque(int transacao, StringBuilder valor, StringBuilder data, int udf);
+        public delegate int _TransacaoSimulacaoSaque(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoSimulacaoSaque dllTransacaoSimulacaoSaque;
 #endregion
 
 #region Versão 127
-        public delegate void _TransacaoBloqueioCartao(int transacao, StringBuilder valor, StringBuilder data, int udf, int trn);
+        public delegate int _TransacaoBloqueioCartao(StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoBloqueioCartao dllTransacaoBloqueioCartao;
 
 
-        public delegate void _TransacaoDesbloqueioCartao(int transacao, StringBuilder valor, StringBuilder data, int udf, int trn);
+        public delegate int _TransacaoDesbloqueioCartao(StringBuilder numeroCupom, StringBuilder numeroControle);
         public static _TransacaoDesbloqueioCartao dllTransacaoDesbloqueioCartao;
         
 #endregion
@@ -767,123 +702,112 @@ namespace SyveTix
 #endregion
 
 #region Versão 170
-        public delegate void _DefineParametroTransacao(int codigo, StringBuilder valor);
         public static _DefineParametroTransacao dllDefineParametroTransacao;
 #endregion
 
 #region Versão 189
-        public delegate void _TransacaoQRCode(int transacao, StringBuilder valor, StringBuilder data, int udf, int trn);
+        public delegate int _TransacaoQRCode(StringBuilder valorTransacao, StringBuilder numeroCupom, StringBuilder numeroControle, byte[] reservado);
         public static _TransacaoQRCode dllTransacaoQRCode;
 #endregion
 
 #region Versão 293
-        public delegate void _LeIdentificacaoPinPad(StringBuilder dadosPinPad);
         public static _LeIdentificacaoPinPad dllLeIdentificacaoPinPad;
 
         public static _TransacaoCartaoCredito dllTransacaoPagamentoCartaoPresente;
 #endregion
 
 #region Versão 308
-        public delegate void _ForcaAtualizacaoTabelasPinpad();
         public static _ForcaAtualizacaoTabelasPinpad dllForcaAtualizacaoTabelasPinpad;
 #endregion
 
 #region Regs Call Back Funcoes
-        public delegate void _RegPDVDisplayTerminal(StringBuilder mensagem);
         public static _RegPDVDisplayTerminal dllRegPDVDisplayTerminal;
         public static GCHandle gcHandleDisplayTerminal;
 
 
-        public delegate void _RegPDVDisplayErro(StringBuilder mensagem);
         public static _RegPDVDisplayErro dllRegPDVDisplayErro;
         public static GCHandle gcHandleDisplayErro;
 
 
-        public delegate void _RegPDVMensagem(StringBuilder mensagem);
+        public delegate void _RegPDVMensagem(_CallBackPDVMensagem cbMensagem);
         public static _RegPDVMensagem dllRegPDVMensagem;
         public static GCHandle gcHandleMensagem;
 
 
-        public delegate void _RegPDVBeep();
         public static _RegPDVBeep dllRegPDVBeep;
         public static GCHandle gcHandleBeep;
 
 
-        public delegate int _RegPDVSolicitaConfirmacao(StringBuilder mensagem);
+        public delegate void _RegPDVSolicitaConfirmacao(_CallBackPDVSolicitaConfirmacao cbSolicitaConfirmacao);
         public static _RegPDVSolicitaConfirmacao dllRegPDVSolicitaConfirmacao;
         public static GCHandle gcHandleSolicitaConfirmacao;
 
 
-        public delegate int _RegPDVEntraCartao([Optional(), In] StringBuilder label, [Optional(), Out] IntPtr cartao);
         public static _RegPDVEntraCartao dllRegPDVEntraCartao;
         public static GCHandle gcHandleEntraCartao;
 
 
-        public delegate int _RegPDVEntraDataValidade(StringBuilder data, [Out] IntPtr dataValidade);
+        public delegate void _RegPDVEntraDataValidade(_CallBackPDVEntraDataValidade cbEntraDataValidade);
         public static _RegPDVEntraDataValidade dllRegPDVEntraDataValidade;
         public static GCHandle gcHandleEntraDataValidade;
 
 
-        public delegate int _RegPDVEntraData(string label, IntPtr data);
         public static _RegPDVEntraData dllRegPDVEntraData;
         public static GCHandle gcHandleEntraData;
 
-        public delegate int _RegPDVEntraCodigoSeguranca([Optional(), In] StringBuilder label, [Out] IntPtr entraCodigoSeguranca, int tamanhoMax);
         public static _RegPDVEntraCodigoSeguranca dllRegPDVEntraCodigoSeguranca;
         public static GCHandle gcHandleEntraCodigoSeguranca;
 
 
-        public delegate int _RegPDVSelecionaOpcao(StringBuilder label, StringBuilder opcoes, [Optional(), In, Out] ref int opcaoSelecionada);
+        public delegate void _RegPDVSelecionaOpcao(_CallBackPDVSelecionaOpcao cbSelecionaOpcao);
         public static _RegPDVSelecionaOpcao dllRegPDVSelecionaOpcao;
         public static GCHandle gcHandleSelecionaOpcao;
 
 
-        public delegate int _RegPDVEntraValor(StringBuilder label, [Optional(), In, Out] ref int valor, int numeroDig);
+        public delegate void _RegPDVEntraValor(_CallBackPDVEntraValor cbEntraValor);
         public static _RegPDVEntraValor dllRegPDVEntraValor;
         public static GCHandle gcHandleEntraValor;
 
 
-        public delegate int _RegPDVEntraValorEspecial(StringBuilder label, StringBuilder valor, bool bUsaVirgula);
+        public delegate void _RegPDVEntraValorEspecial(_CallBackPDVEntraValorEspecial cbEntraValorEspecial);
         public static _RegPDVEntraValorEspecial dllRegPDVEntraValorEspecial;
         public static GCHandle gcHandleEntraValorEspecial;
 
 
-        public delegate void _RegPDVComandos([Optional(), In] ref int comandos);
         public static _RegPDVComandos dllRegPDVComandos;
         public static GCHandle gcHandleComandos;
 
 
-        public delegate int _RegPDVEntraNumero(StringBuilder label, ref int numero, int numeroDig);
+        public delegate void _RegPDVEntraNumero(_CallBackPDVEntraNumero cbEntraNumero);
         public static _RegPDVEntraNumero dllRegPDVEntraNumero;
         public static GCHandle gcHandleEntraNumero;
 
 
-        public delegate void _RegPDVOperacaoCancelada(StringBuilder operacao);
+        public delegate void _RegPDVOperacaoCancelada(_CallBackOperacaoCancelada cbOperacaoCancelada);
         public static _RegPDVOperacaoCancelada dllRegPDVOperacaoCancelada;
         public static GCHandle gcHandleOperacaoCancelada;
 
 
-        public delegate void _RegPDVSetaOperacaoCancelada();
+        public delegate void _RegPDVSetaOperacaoCancelada(_CallBackPDVSetaOperacaoCancelada cbSetaOperacaoCancelada);
         public static _RegPDVSetaOperacaoCancelada dllRegPDVSetaOperacaoCancelada;
         public static GCHandle gcHandleSetaOperacaoCancelada;
 
 
-        public delegate void _RegPDVProcessaMensagens();
+        public delegate void _RegPDVProcessaMensagens(_CallBackPDVProcessaMensagem cbProcessaMensagem);
         public static _RegPDVProcessaMensagens dllRegPDVProcessaMensagens;
         public static GCHandle gcHandleProcessaMensagem;
 
 
-        public delegate int _RegPDVEntraString(StringBuilder mensagem, StringBuilder texto, int tamMax);
+        public delegate void _RegPDVEntraString(_CallBackPDVEntraString cbEntraString);
         public static _RegPDVEntraString dllRegPDVEntraString;
         public static GCHandle gcHandleEntraString;
 
 
-        public delegate int _RegPDVConsultaAVS(StringBuilder dados);
         public static _RegPDVConsultaAVS dllRegPDVConsultaAVS;
         public static GCHandle gcHandleConsultaAVS;
 
 
-        public delegate void _RegPDVMensagemAdicional(StringBuilder mensagem);
+        public delegate void _RegPDVMensagemAdicional(_CallBackPDVMensagemAdicional cbMensagemAdicional);
         public static _RegPDVMensagemAdicional dllRegPDVMensagemAdicional;
         public static GCHandle gcHandleMensagemAdicional;
 
@@ -893,17 +817,15 @@ namespace SyveTix
         public static GCHandle gcHandleImagemAdicional;
 
 
-        public delegate int _RegPDVEntraCodigoBarras(StringBuilder label, StringBuilder codigoBarras, int tamanhoMaximo);
         public static _RegPDVEntraCodigoBarras dllRegPDVEntraCodigoBarras;
         public static GCHandle gcHandleEntraCodigoBarras;
 
 
-        public delegate int _RegPDVEntraCodigoBarrasLido(StringBuilder label, StringBuilder codigoBarrasLido, int tamanhoMaximo);
         public static _RegPDVEntraCodigoBarrasLido dllRegPDVEntraCodigoBarrasLido;
         public static GCHandle gcHandleEntraCodigoBarrasLido;
 
 
-        public delegate void _RegPDVMensagemAlerta(StringBuilder pMensagem, uint comandos);
+        public delegate void _RegPDVMensagemAlerta(_CallBackPDVMensagemAlerta cbMensagemAlerta);
         public static _RegPDVMensagemAlerta dllRegPDVMensagemAlerta;
         public static GCHandle gcHandleMensagemAlerta;
 
@@ -923,7 +845,6 @@ namespace SyveTix
         public static GCHandle gcHandleSelecionaPlanosEx;
 
 
-        public delegate void _RegPDVDadosHistorico(int processMessageId, int trn, StringBuilder dadosHistorico);
         public static _RegPDVDadosHistorico dllRegPDVDadosHistorico;
         public static GCHandle gcHandleDadosHistorico;
 #endregion

@@ -10,6 +10,7 @@
  */
 using System;
 using System.Text;
+using SyveTix.Classes;
 
 namespace SyveTix
 {

@@ -1,6 +1,4 @@
 using SyveTix.Classes;
-using SyveTix.Classes.ServidorHTTP;
-using SyveTix.Transacoes;
 using Newtonsoft.Json;
 using QRCoder;
 using System;

@@ -12,10 +12,6 @@ using Newtonsoft.Json;
 using System.Threading;
 using System.Net.NetworkInformation;
 using System.Diagnostics;
-using TEFExpress.SDK.Objetos.Enums;
-using TEFExpress.SDK.Resultados;
-using TEFExpress.SDK;
-using TEFExpress.SDK.Objetos.Transacoes;
 using System.Globalization;
 
 namespace SyveTix.Telas

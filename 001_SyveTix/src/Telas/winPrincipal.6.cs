@@ -1,5 +1,4 @@
 using SyveTix.Classes;
-using SyveTix.NFCE;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using QRCoder;
@@ -15,7 +14,6 @@ using System.Xml.Serialization;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Diagnostics;
-using gnreWS;
 
 namespace SyveTix.Telas
 {

@@ -9,13 +9,8 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using SyveTix.Animacoes;
 using SyveTix.Classes;
 using Newtonsoft.Json;
-using Pos.ApplicationServices;
-using Util;
-using static SyveTix.Telas.frmAviso;
-using SyveTix.Controles;
 using Microsoft.Win32;
 using System.Security;
 using System.Threading.Tasks;
@@ -67,7 +62,7 @@ namespace SyveTix.Telas
             }
             catch (Exception ex)
             {
-                Util.Util.AdicionaLog(ex.Message);
+                Util.AdicionaLog(ex.Message);
                 sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, "ERRO AO VERIFICAR STATUS DO PINPAD", "", "", 0, 0, 0, 0, 0);
                 RetornaComunicacaoAplicacao(sRetornoAplicacao);
                 AbortarComunicacaoAplicacao(11);
@@ -90,18 +85,18 @@ namespace SyveTix.Telas
                         if (numPorta > 0)
                         {
                             numPorta--;
-                            Util.Util.SubstituirLinha(pathArquivo, "Porta=", $"Porta={numPorta}");
+                            Util.SubstituirLinha(pathArquivo, "Porta=", $"Porta={numPorta}");
                         }
                     }
                 }
                 else
                 {
-                    Util.Util.AdicionaLog($"Não foi encontrado o arquivo: {pathArquivo}");
+                    Util.AdicionaLog($"Não foi encontrado o arquivo: {pathArquivo}");
                 }
             }
             catch (Exception ex)
             {
-                Util.Util.AdicionaLog("AtualizaPortaDposlocal() - Erro: " + ex.Message, ex.StackTrace);
+                Util.AdicionaLog("AtualizaPortaDposlocal() - Erro: " + ex.Message, ex.StackTrace);
             }
 
         }
@@ -124,17 +119,17 @@ namespace SyveTix.Telas
         #region EMAIL
         private bool VerificarEmail()
         {
-            Util.Util.AdicionaLog("Verificando se existe o email.exe");
+            Util.AdicionaLog("Verificando se existe o email.exe");
             var localEmail = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "email.exe");
             var localEmailZip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "email.zip");
             try
             {
                 if (!File.Exists(localEmail))
                 {
-                    Util.Util.AdicionaLog("Será realizado o Download do email.exe");
+                    Util.AdicionaLog("Será realizado o Download do email.exe");
                     if (File.Exists(localEmailZip))
                     {
-                        Util.Util.AdicionaLog("Removendo email.zip");
+                        Util.AdicionaLog("Removendo email.zip");
                         File.Delete(localEmailZip);
                     }
 
@@ -148,13 +143,13 @@ namespace SyveTix.Telas
                     {
                         Thread.Sleep(1000);
                         i++;
-                        Util.Util.AdicionaLog("Aguardando o download do email.exe");
+                        Util.AdicionaLog("Aguardando o download do email.exe");
                     }
 
-                    Util.Util.AdicionaLog("Extraindo arquivo");
+                    Util.AdicionaLog("Extraindo arquivo");
                     System.IO.Compression.ZipFile.ExtractToDirectory(localEmailZip, AppDomain.CurrentDomain.BaseDirectory);
 
-                    Util.Util.AdicionaLog("Removendo email.zip");
+                    Util.AdicionaLog("Removendo email.zip");
                     File.Delete(localEmailZip);
                     VerificaPresencaPinPad(false);
                     #endregion
@@ -162,18 +157,18 @@ namespace SyveTix.Telas
                     #region Verifica
                     if (!File.Exists(localEmail))
                     {
-                        Util.Util.AdicionaLog("O Download do email.exe falhou ou o arquivo foi para quarentena!");
+                        Util.AdicionaLog("O Download do email.exe falhou ou o arquivo foi para quarentena!");
                         return false;
                     }
                     else
                     {
-                        Util.Util.AdicionaLog("Existe o email.exe!!!");
+                        Util.AdicionaLog("Existe o email.exe!!!");
                     }
                     #endregion
                 }
                 else
                 {
-                    Util.Util.AdicionaLog("Existe o email.exe!!!");
+                    Util.AdicionaLog("Existe o email.exe!!!");
                     if (objParametro.Operacao == enOperacao.DownloadEmail)
                     {
                         VerificaPresencaPinPad(false);
@@ -183,7 +178,7 @@ namespace SyveTix.Telas
             }
             catch (Exception ex)
             {
-                Util.Util.AdicionaLog("VerificarEmail() - ERRO: " + ex.Message, ex.StackTrace);
+                Util.AdicionaLog("VerificarEmail() - ERRO: " + ex.Message, ex.StackTrace);
                 return false;
             }
         }
@@ -192,7 +187,7 @@ namespace SyveTix.Telas
         #region ATUALIZAR TABELAS
         private void AtualizarTabelas()
         {
-            Util.Util.AdicionaLog("AtualizaTabelas");
+            Util.AdicionaLog("AtualizaTabelas");
             if (objParametro.IsModoEscondido)
             {
                 TEFd.setSemTelas(true);
@@ -203,7 +198,7 @@ namespace SyveTix.Telas
 
                 var retorno = (TEFd.AtualizaTabelasPinPad());
 
-                Util.Util.AdicionaLog($"Retorno atualizacao de tabelas: {retorno}", null, true);
+                Util.AdicionaLog($"Retorno atualizacao de tabelas: {retorno}", null, true);
                 if (retorno)
                 {
                     retornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, "SUCESSO", "", "", 0, 0, 0, 0, 0);
@@ -217,7 +212,7 @@ namespace SyveTix.Telas
             }
             else
             {
-                Util.Util.AdicionaLog("Atualizacao Modo Tela", null, true);
+                Util.AdicionaLog("Atualizacao Modo Tela", null, true);
                 var retorno = (TEFd.AtualizaTabelasPinPad()) ? "SUCESSO" : "FALHA";
                 GeraRetorno(retorno);
             }
@@ -230,27 +225,27 @@ namespace SyveTix.Telas
             {
                 if (LimparTb)
                 {
-                    Util.Util.AdicionaLog("Realizando limpeza antes de atualizar as tabelas");
-                    retorno = TEFd.ApagaTabelasPinPad(Util.Util.SoNumeros(objCliMC.Porta));
+                    Util.AdicionaLog("Realizando limpeza antes de atualizar as tabelas");
+                    retorno = TEFd.ApagaTabelasPinPad(Util.SoNumeros(objCliMC.Porta));
                 }
 
                 if (retorno)
                 {
-                    Util.Util.AdicionaLog("Simulando uma Venda Credito para realizar a atualização de tabelas");
+                    Util.AdicionaLog("Simulando uma Venda Credito para realizar a atualização de tabelas");
                     bTeclaPressionada = false;
                     bOperacaoCancelada = false;
                     VendeCredito();
                 }
                 else
                 {
-                    Util.Util.AdicionaLog("Erro ao realizar a limpeza de tabelas");
+                    Util.AdicionaLog("Erro ao realizar a limpeza de tabelas");
                     var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroDisplay, "FALHA", "", "", 0, 0, 0, 0, 0);
                     RetornaComunicacaoAplicacao(sRetornoAplicacao);
                 }
             }
             catch (Exception ex)
             {
-                Util.Util.AdicionaLog("AtualizacaoTabelas() - ERRO: " + ex.Message, ex.StackTrace);
+                Util.AdicionaLog("AtualizacaoTabelas() - ERRO: " + ex.Message, ex.StackTrace);
                 var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroDisplay, "FALHA", "", "", 0, 0, 0, 0, 0);
                 RetornaComunicacaoAplicacao(sRetornoAplicacao);
             }
@@ -263,7 +258,7 @@ namespace SyveTix.Telas
 
         private void ComprovanteVendaPosTEF()
         {
-            Util.Util.AdicionaLog("Comprovante Venda POS TEF");
+            Util.AdicionaLog("Comprovante Venda POS TEF");
 
             string arquivo = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ParamTransacoes.dat");
 
@@ -355,10 +350,10 @@ namespace SyveTix.Telas
                         }
                     }
 
-                    Util.Util.AdicionaLog("Removendo arquivo de parametros");
+                    Util.AdicionaLog("Removendo arquivo de parametros");
                     File.Delete(arquivo);
 
-                    var variaveisVaziasOuNulas = Util.Util.ObterNomesDeVariaveisVaziasOuNulas(objVendaTef);
+                    var variaveisVaziasOuNulas = Util.ObterNomesDeVariaveisVaziasOuNulas(objVendaTef);
 
                     if (variaveisVaziasOuNulas.Count > 0 && ListaIdTransacao.Count() == 0)
                     {
@@ -387,8 +382,8 @@ namespace SyveTix.Telas
                             objVendaTef.Autorizacao.Add(entraString);
                         }
                     }
-                    objVendaTef.DataInicio = Util.Util.ConverteDataHora(objVendaTef.DataInicio, objVendaTef.HoraInicio);
-                    objVendaTef.DataFim = Util.Util.ConverteDataHora(objVendaTef.DataFim, objVendaTef.HoraFim);
+                    objVendaTef.DataInicio = Util.ConverteDataHora(objVendaTef.DataInicio, objVendaTef.HoraInicio);
+                    objVendaTef.DataFim = Util.ConverteDataHora(objVendaTef.DataFim, objVendaTef.HoraFim);
                     var res = MelnovoApi.GetTransacoesPos(objVendaTef, IdentSyveTix);
 
                     if (res == null)
@@ -417,7 +412,7 @@ namespace SyveTix.Telas
                                 return;
                             }
 
-                            if (objParametro.EmpresaSelecionada != Util.Util.SoNumeros(trnComprovante.cnpj) && objParametro.EmpresaSelecionada != "60177876000130")
+                            if (objParametro.EmpresaSelecionada != Util.SoNumeros(trnComprovante.cnpj) && objParametro.EmpresaSelecionada != "60177876000130")
                             {
                                 retorno = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, "A TRANSACAO SELECIONADA NAO PERTENCE AO ESTABELECIMENTO", "", "", 0, 0, 0, 0, 0);
                                 RetornaComunicacaoAplicacao(retorno);
@@ -444,7 +439,7 @@ namespace SyveTix.Telas
                             RetornaComunicacaoAplicacao(retorno);
                         }
 
-                        string menu = Util.Util.ConverterTrnMenu(listaTransacoes);
+                        string menu = Util.ConverterTrnMenu(listaTransacoes);
                         retorno = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Menu, "INFORME A TRANSACAO DESEJADA PARA A IMPRESSAO DO COMPROVANTE", menu, "", 0, 0, 0, 0, 0);
                         RetornaComunicacaoAplicacao(retorno);
                         Aguardar(false, "ComprovanteVendaPosTEF", false);
@@ -485,7 +480,7 @@ namespace SyveTix.Telas
                             return;
                         }
 
-                        if (objParametro.EmpresaSelecionada != Util.Util.SoNumeros(trnComprovante.cnpj) && objParametro.EmpresaSelecionada != "60177876000130")
+                        if (objParametro.EmpresaSelecionada != Util.SoNumeros(trnComprovante.cnpj) && objParametro.EmpresaSelecionada != "60177876000130")
                         {
                             retorno = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, "A TRANSACAO SELECIONADA NAO PERTENCE AO ESTABELECIMENTO", "", "", 0, 0, 0, 0, 0);
                             RetornaComunicacaoAplicacao(retorno);
@@ -501,7 +496,7 @@ namespace SyveTix.Telas
                 }
                 catch (Exception ex)
                 {
-                    Util.Util.AdicionaLog("VendaPosTEF() - ERRO: " + ex.Message, ex.StackTrace);
+                    Util.AdicionaLog("VendaPosTEF() - ERRO: " + ex.Message, ex.StackTrace);
                     string retorno = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, "ERRO AO OBTER COMPROVANTE, SE O ERRO PERSISTIR ENTRE EM CONTATO COM O SUPORTE TECNICO", "", "", 0, 0, 0, 0, 0);
                     RetornaComunicacaoAplicacao(retorno);
                     return;
@@ -517,7 +512,7 @@ namespace SyveTix.Telas
 
         private bool ValidarDataHora(VendaPosTef vendaPosTef)
         {
-            Util.Util.AdicionaLog("ValidarDataHora()");
+            Util.AdicionaLog("ValidarDataHora()");
             string formatoHora = "HH:mm:ss";
             string formatoData = "dd/MM/yyyy";
             CultureInfo culture = CultureInfo.InvariantCulture;
@@ -526,7 +521,7 @@ namespace SyveTix.Telas
             DateTime resultadoHoraInicio;
             if (!DateTime.TryParseExact(vendaPosTef.HoraInicio, formatoHora, culture, DateTimeStyles.None, out resultadoHoraInicio))
             {
-                Util.Util.AdicionaLog("HoraInicio no formato inválido: " + vendaPosTef.HoraInicio);
+                Util.AdicionaLog("HoraInicio no formato inválido: " + vendaPosTef.HoraInicio);
                 return false;
             }
 
@@ -534,7 +529,7 @@ namespace SyveTix.Telas
             DateTime resultadoHoraFim;
             if (!DateTime.TryParseExact(vendaPosTef.HoraFim, formatoHora, culture, DateTimeStyles.None, out resultadoHoraFim))
             {
-                Util.Util.AdicionaLog("HoraFim no formato inválido: " + vendaPosTef.HoraFim);
+                Util.AdicionaLog("HoraFim no formato inválido: " + vendaPosTef.HoraFim);
                 return false;
             }
 
@@ -542,7 +537,7 @@ namespace SyveTix.Telas
             DateTime resultadoDataInicio;
             if (!DateTime.TryParseExact(vendaPosTef.DataInicio, formatoData, culture, DateTimeStyles.None, out resultadoDataInicio))
             {
-                Util.Util.AdicionaLog("DataInicio no formato inválido: " + vendaPosTef.DataInicio);
+                Util.AdicionaLog("DataInicio no formato inválido: " + vendaPosTef.DataInicio);
                 return false;
             }
 
@@ -550,7 +545,7 @@ namespace SyveTix.Telas
             DateTime resultadoDataFim;
             if (!DateTime.TryParseExact(vendaPosTef.DataFim, formatoData, culture, DateTimeStyles.None, out resultadoDataFim))
             {
-                Util.Util.AdicionaLog("DataFim no formato inválido: " + vendaPosTef.DataFim);
+                Util.AdicionaLog("DataFim no formato inválido: " + vendaPosTef.DataFim);
                 return false;
             }
 
@@ -590,7 +585,7 @@ namespace SyveTix.Telas
             ret.Append("CAMPO0504=" + ObjTrn.valorTaxa.ToString("###0.00") + "¬");
             ret.Append("CAMPO0136=" + Bin + "¬");
             ret.Append("CAMPO1190=" + Final + "¬");
-            ret.Append("CAMPO0950=" + Util.Util.RetornaCnpjAutorizadora(ObjTrn.adquirente.nome.ToUpper()) + "¬");
+            ret.Append("CAMPO0950=" + Util.RetornaCnpjAutorizadora(ObjTrn.adquirente.nome.ToUpper()) + "¬");
             ret.Append("CAMPO1003=¬");
             ret.Append("CAMPO0134=" + ObjTrn.nsuHost + "¬");
             ret.Append($"CAMPO0513={ObjTrn.cartao.vencimento}¬");
@@ -628,7 +623,7 @@ namespace SyveTix.Telas
             strComp.Append($"CV: {ObjTrn.nsu}   AUTO: {ObjTrn.autorizacao}|");
             strComp.Append($"VALOR: R$ {ObjTrn.valor.ToString("#,##0.00")}  QTDE PARC: {ObjTrn.parcela.ToString().PadLeft(2, '0')}|");
             strComp.Append($"CUPOM FISCAL:    PDV: {ObjTrn.pdv}|");
-            strComp.Append($"CNPJ EMITENTE: {Util.Util.FormataCnpj(objParametro.EmpresaSelecionada)}|");
+            strComp.Append($"CNPJ EMITENTE: {Util.FormataCnpj(objParametro.EmpresaSelecionada)}|");
             strComp.Append($"{ObjTrn.dataAdministradora}  {ObjTrn.servico.nome}");
             ret.Append($"¬CAMPO0121={strComp}");
 
@@ -660,7 +655,7 @@ namespace SyveTix.Telas
 
         private async Task<bool> DownloadClientM()
         {
-            Util.Util.AdicionaLog("Realizando Download do ClientM.zip");
+            Util.AdicionaLog("Realizando Download do ClientM.zip");
 
             var destinoZip = AppDomain.CurrentDomain.BaseDirectory + "ClientM.zip";
             var endFim = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fimDownload.dat");
@@ -677,7 +672,7 @@ namespace SyveTix.Telas
             }
             catch (Exception ex)
             {
-                Util.Util.AdicionaLog("Erro: " + ex.Message);
+                Util.AdicionaLog("Erro: " + ex.Message);
                 return false;
             }
 
@@ -690,14 +685,14 @@ namespace SyveTix.Telas
             {
                 string sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, "ERRO NO DOWNLOAD DOS ARQUIVOS, TENTE NOVAMENTE", "", "", 0, 0, 0, 0, 0);
                 RetornaComunicacao(sRetornoAplicacao);
-                Util.Util.AdicionaLog($"Excluindo arquivo: errDownload.dat");
+                Util.AdicionaLog($"Excluindo arquivo: errDownload.dat");
                 File.Delete(endErr);
 
                 return false;
             }
             else if (File.Exists(endFim))
             {
-                Util.Util.AdicionaLog($"Excluindo arquivo: fimDownload.dat");
+                Util.AdicionaLog($"Excluindo arquivo: fimDownload.dat");
                 File.Delete(endFim);
                 return true;
             }
@@ -718,10 +713,10 @@ namespace SyveTix.Telas
             {
                 if (e.Cancelled || e.Error != null)
                 {
-                    Util.Util.AdicionaLog(e.Cancelled ? "Download do Arquivo Cancelado!" : "Erro no Download do Arquivo!");
+                    Util.AdicionaLog(e.Cancelled ? "Download do Arquivo Cancelado!" : "Erro no Download do Arquivo!");
                     if (e.Error != null)
                     {
-                        Util.Util.AdicionaLog(e.Error.ToString());
+                        Util.AdicionaLog(e.Error.ToString());
                     }
                     File.Create(endErr).Close();
                 }
@@ -729,9 +724,9 @@ namespace SyveTix.Telas
                 {
                     if (File.Exists(destinoZip))
                     {
-                        Util.Util.AdicionaLog("Extrair ClientM.zip");
+                        Util.AdicionaLog("Extrair ClientM.zip");
 
-                        Util.Util.ExtractZip(destinoZip, AppDomain.CurrentDomain.BaseDirectory ?? "");
+                        Util.ExtractZip(destinoZip, AppDomain.CurrentDomain.BaseDirectory ?? "");
 
                         File.Delete(destinoZip);
 
@@ -743,14 +738,14 @@ namespace SyveTix.Telas
                         File.Move(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientM", "ClientM.exe"), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientM.exe"));
                         Directory.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientM"), true);
 
-                        Util.Util.AdicionaLog("ClientM baixado, arquivo zip e pasta excluida");
+                        Util.AdicionaLog("ClientM baixado, arquivo zip e pasta excluida");
                         File.Create(endFim).Close();
                     }
                 }
             }
             catch (Exception ex)
             {
-                Util.Util.AdicionaLog("ERRO DOWNLOAD - " + ex.Message, ex.StackTrace, true);
+                Util.AdicionaLog("ERRO DOWNLOAD - " + ex.Message, ex.StackTrace, true);
                 File.Create(endErr).Close();
             }
         }

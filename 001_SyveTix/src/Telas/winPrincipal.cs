@@ -1,6 +1,4 @@
 using SyveTix.Classes;
-using SyveTix.Classes.Carteiras;
-using SyveTix.Classes.Guid;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
