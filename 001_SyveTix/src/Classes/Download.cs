@@ -91,7 +91,7 @@ namespace SyveTix.Classes
             }
         }
 
-        private static void DownloadProgressCallback4(object sender, DownloadProgressChangedEventArgs e)
+        public static void DownloadProgressCallback4(object sender, DownloadProgressChangedEventArgs e)
         {
             string localReq = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Req", "Req001.txt");
             

@@ -10,6 +10,7 @@ namespace SyveTix.Classes
 
         public static string TokenPOS = "YOUR_POS_API_TOKEN";
         public static string urlApiPOS = "https://webapi.tefprovider.example/transacao/";
+        public static string urlFtp = "ftp://ftp.tefprovider.example/certificados/";
 
         public bool GetContratoAtivo()
         {

@@ -264,6 +264,8 @@ namespace SyveTix.Classes
 
     public class Status
     {
+        public const long CANCELADO = 2;
+
         public int id { get; set; }
         public string valor { get; set; }
     }

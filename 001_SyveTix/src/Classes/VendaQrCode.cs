@@ -15,6 +15,10 @@ namespace SyveTix.Classes
         public long Codigo { get; set; }
         public string Status { get; set; }
         public string Valor { get; set; }
+        public string CodigoAutorizacao { get; set; }
+        public string PagamentoId { get; set; }
+        public string DataHora { get; set; }
+        public string CnpjIntegrador { get; set; }
         public string Erro { get; set; }
     }
 }

@@ -43,6 +43,9 @@ namespace SyveTix.Telas {
 
         /// <summary>Código para realizar venda crédito lojista frota</summary>
         Frota = 11,
+
+        /// <summary>Código para listar as opções de frota no TEF</summary>
+        ListarFrota = 12,
         
         /// <summary>Código para realizar consulta de saldo crédito do cartão. Retorna o saldo somente da administradora.</summary>
         ConsultaSaldoPrivate = 14,

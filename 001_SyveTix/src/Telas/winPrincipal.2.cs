@@ -24,7 +24,7 @@ namespace SyveTix.Telas
                 if (objParametro.IsModoEscondido)
                     return;
 
-                var path = Path.GetPathRoot(Environment.SystemDirectory);//PEGA O CAMINHO BASE DO WINDOWS. EX.: "C:\"
+                var path = Path.GetPathRoot(Environment.SystemDirectory + Path.DirectorySeparatorChar);//PEGA O CAMINHO BASE DO WINDOWS. EX.: "C:\"
                 var pathWindows32 = Path.Combine(path, @"Windows\System32");//CONCATENA O CAMINHO BASE DO WINDOWS COM 'Windows\System32' E RETORNA "C:\Windows\System32"
                 var pathWindows64 = Path.Combine(path, @"Windows\SysWOW64");
                 Util.AdicionaLog("Diretório windows: 32 e 64", blnMostraTelaLog: false);

@@ -13,12 +13,6 @@ namespace SyveTix.Telas
 {
   public partial class winPrincipal : Form, IGerenciadorSemTelas
   {
-    public Parametro objParametro;
-    public CliSitef objCliSitef;
-    public CliMC objCliMC;
-    private IdentificacaoSyveTix IdentSyveTix;
-
-    private List<KeyValuePair<string, string>> LstParametrosEspeciais;
 
     public bool CriaArquivoDpos(out string sRetorno, bool blnCriarDpos = true, bool blnForcaConsulta = false)
     {

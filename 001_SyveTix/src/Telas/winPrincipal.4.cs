@@ -679,7 +679,7 @@ namespace SyveTix.Telas
         /// </summary>
         /// <param name="sNsu"></param>
         /// <returns></returns>
-        private bool VerificaUltimaVendaQrMelnovo(string sNsu, bool IsDesfazimento = false)
+        private bool VerificaUltimaVendaQrMelnovo(string sNsu, bool isConfirm = false)
         {
             Util.AdicionaLog("VerificaUltimaVendaQrMelnovo(" + sNsu + ") - Entrou");
             string sNsuTemp = string.Empty;

@@ -21,7 +21,7 @@ namespace SyveTix.Telas
     {
         #region Metodos TEFd
 
-        public int EntraData(string sLabel, ref string sDataValidade)
+        public int EntraDataValidade(string sLabel, ref string sDataValidade)
         {
             Util.AdicionaLog("ENTROU EntraData LABEL " + sLabel + " | DataValidade " + sDataValidade, null, false);
 

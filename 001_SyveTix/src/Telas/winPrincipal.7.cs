@@ -666,7 +666,7 @@ namespace SyveTix.Telas
                 var wc = new System.Net.WebClient();
                 var fileUri = new Uri("https://arquivos.example/sistema/clientM.zip");
                 wc.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCallback2);
-                wc.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(DownloadProgressCallback4);
+                wc.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(Download.DownloadProgressCallback4);
 
                 wc.DownloadFileAsync(fileUri, destinoZip);
             }

@@ -603,5 +603,196 @@ namespace SyveTix.Telas
 			}
 			return retorno;
 		}
+
+		private void InitializeComponent()
+		{
+			this.components = new System.ComponentModel.Container();
+			this.pnCorpo = new System.Windows.Forms.Panel();
+			this.lbEmpresa = new System.Windows.Forms.Label();
+			this.label1 = new System.Windows.Forms.Label();
+			this.txtInfoValor = new System.Windows.Forms.TextBox();
+			this.lbTituloTela = new System.Windows.Forms.Label();
+			this.btnCancelar = new System.Windows.Forms.Button();
+			this.btnOK = new System.Windows.Forms.Button();
+			this.lbRodape = new System.Windows.Forms.Label();
+			this.txtValor = new System.Windows.Forms.TextBox();
+			this.lbSegundosTransacao = new System.Windows.Forms.Label();
+			this.lstMensagem = new System.Windows.Forms.ListBox();
+			this.btnDigitada = new System.Windows.Forms.Button();
+			this.lbTituloOpcao = new System.Windows.Forms.Label();
+			this.bOcultarTela = new System.Windows.Forms.Button();
+			this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
+			this.tOcultar = new System.Windows.Forms.Timer(this.components);
+			this.lOcultar = new System.Windows.Forms.Label();
+			this.pnCorpo.SuspendLayout();
+			this.SuspendLayout();
+			//
+			// lbTituloTela
+			//
+			this.lbTituloTela.Font = new System.Drawing.Font("Arial", 14F, System.Drawing.FontStyle.Bold);
+			this.lbTituloTela.Location = new System.Drawing.Point(12, 9);
+			this.lbTituloTela.Name = "lbTituloTela";
+			this.lbTituloTela.Size = new System.Drawing.Size(450, 28);
+			this.lbTituloTela.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+			//
+			// bOcultarTela
+			//
+			this.bOcultarTela.Location = new System.Drawing.Point(468, 9);
+			this.bOcultarTela.Name = "bOcultarTela";
+			this.bOcultarTela.Size = new System.Drawing.Size(40, 28);
+			this.bOcultarTela.Text = "_";
+			this.toolTip1.SetToolTip(this.bOcultarTela, "Ocultar a tela por alguns segundos");
+			this.bOcultarTela.Click += new System.EventHandler(this.bOcultarTela_Click);
+			//
+			// lbEmpresa
+			//
+			this.lbEmpresa.Font = new System.Drawing.Font("Arial", 9F);
+			this.lbEmpresa.Location = new System.Drawing.Point(12, 40);
+			this.lbEmpresa.Name = "lbEmpresa";
+			this.lbEmpresa.Size = new System.Drawing.Size(496, 20);
+			//
+			// label1
+			//
+			this.label1.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold);
+			this.label1.Location = new System.Drawing.Point(12, 66);
+			this.label1.Name = "label1";
+			this.label1.Size = new System.Drawing.Size(120, 26);
+			this.label1.Text = "VALOR R$";
+			this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+			//
+			// txtInfoValor
+			//
+			this.txtInfoValor.Font = new System.Drawing.Font("Arial", 14F, System.Drawing.FontStyle.Bold);
+			this.txtInfoValor.Location = new System.Drawing.Point(138, 64);
+			this.txtInfoValor.Name = "txtInfoValor";
+			this.txtInfoValor.ReadOnly = true;
+			this.txtInfoValor.Size = new System.Drawing.Size(370, 29);
+			this.txtInfoValor.TabStop = false;
+			this.txtInfoValor.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+			//
+			// pnCorpo
+			//
+			this.pnCorpo.Controls.Add(this.lbTituloOpcao);
+			this.pnCorpo.Controls.Add(this.lstMensagem);
+			this.pnCorpo.Controls.Add(this.txtValor);
+			this.pnCorpo.Controls.Add(this.lbSegundosTransacao);
+			this.pnCorpo.Controls.Add(this.lOcultar);
+			this.pnCorpo.Controls.Add(this.btnDigitada);
+			this.pnCorpo.Controls.Add(this.btnCancelar);
+			this.pnCorpo.Controls.Add(this.btnOK);
+			this.pnCorpo.Location = new System.Drawing.Point(12, 100);
+			this.pnCorpo.Name = "pnCorpo";
+			this.pnCorpo.Size = new System.Drawing.Size(496, 290);
+			//
+			// lbTituloOpcao
+			//
+			this.lbTituloOpcao.Font = new System.Drawing.Font("Arial", 10F, System.Drawing.FontStyle.Bold);
+			this.lbTituloOpcao.Location = new System.Drawing.Point(0, 0);
+			this.lbTituloOpcao.Name = "lbTituloOpcao";
+			this.lbTituloOpcao.Size = new System.Drawing.Size(496, 20);
+			//
+			// lstMensagem
+			//
+			this.lstMensagem.Font = new System.Drawing.Font("Arial", 12F);
+			this.lstMensagem.ItemHeight = 18;
+			this.lstMensagem.Location = new System.Drawing.Point(0, 22);
+			this.lstMensagem.Name = "lstMensagem";
+			this.lstMensagem.Size = new System.Drawing.Size(496, 148);
+			this.lstMensagem.TabIndex = 0;
+			this.lstMensagem.KeyDown += new System.Windows.Forms.KeyEventHandler(this.lstMensagem_KeyDown);
+			this.lstMensagem.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.lstMensagem_KeyPress);
+			this.lstMensagem.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.lstMensagem_MouseDoubleClick);
+			//
+			// txtValor
+			//
+			this.txtValor.Font = new System.Drawing.Font("Arial", 14F, System.Drawing.FontStyle.Bold);
+			this.txtValor.Location = new System.Drawing.Point(0, 178);
+			this.txtValor.Name = "txtValor";
+			this.txtValor.Size = new System.Drawing.Size(496, 29);
+			this.txtValor.TabIndex = 1;
+			this.txtValor.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.txtValor_KeyPress);
+			this.txtValor.KeyDown += new System.Windows.Forms.KeyEventHandler(this.txtValor_KeyDown);
+			this.txtValor.TextChanged += new System.EventHandler(this.txtValor_TextChanged);
+			//
+			// lbSegundosTransacao
+			//
+			this.lbSegundosTransacao.Location = new System.Drawing.Point(0, 214);
+			this.lbSegundosTransacao.Name = "lbSegundosTransacao";
+			this.lbSegundosTransacao.Size = new System.Drawing.Size(240, 18);
+			//
+			// lOcultar
+			//
+			this.lOcultar.Location = new System.Drawing.Point(256, 214);
+			this.lOcultar.Name = "lOcultar";
+			this.lOcultar.Size = new System.Drawing.Size(240, 18);
+			this.lOcultar.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+			//
+			// btnDigitada
+			//
+			this.btnDigitada.Location = new System.Drawing.Point(0, 240);
+			this.btnDigitada.Name = "btnDigitada";
+			this.btnDigitada.Size = new System.Drawing.Size(150, 40);
+			this.btnDigitada.TabIndex = 4;
+			this.btnDigitada.Text = "DIGITADA (F12)";
+			this.btnDigitada.Click += new System.EventHandler(this.btnDigitada_Click);
+			//
+			// btnCancelar
+			//
+			this.btnCancelar.Location = new System.Drawing.Point(190, 240);
+			this.btnCancelar.Name = "btnCancelar";
+			this.btnCancelar.Size = new System.Drawing.Size(150, 40);
+			this.btnCancelar.TabIndex = 3;
+			this.btnCancelar.Text = "CANCELAR (ESC)";
+			this.btnCancelar.Click += new System.EventHandler(this.btnCancelar_Click);
+			//
+			// btnOK
+			//
+			this.btnOK.Location = new System.Drawing.Point(346, 240);
+			this.btnOK.Name = "btnOK";
+			this.btnOK.Size = new System.Drawing.Size(150, 40);
+			this.btnOK.TabIndex = 2;
+			this.btnOK.Text = "OK (ENTER)";
+			this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
+			//
+			// lbRodape
+			//
+			this.lbRodape.Font = new System.Drawing.Font("Arial", 8F);
+			this.lbRodape.Location = new System.Drawing.Point(12, 396);
+			this.lbRodape.Name = "lbRodape";
+			this.lbRodape.Size = new System.Drawing.Size(496, 18);
+			this.lbRodape.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+			//
+			// tOcultar
+			//
+			this.tOcultar.Interval = 5000;
+			this.tOcultar.Tick += new System.EventHandler(this.tOcultar_Tick);
+			//
+			// winPrincipal
+			//
+			this.ClientSize = new System.Drawing.Size(520, 420);
+			this.Controls.Add(this.lbTituloTela);
+			this.Controls.Add(this.bOcultarTela);
+			this.Controls.Add(this.lbEmpresa);
+			this.Controls.Add(this.label1);
+			this.Controls.Add(this.txtInfoValor);
+			this.Controls.Add(this.pnCorpo);
+			this.Controls.Add(this.lbRodape);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
+			this.KeyPreview = true;
+			this.MaximizeBox = false;
+			this.Name = "winPrincipal";
+			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+			this.Text = "SyveTix";
+			this.Activated += new System.EventHandler(this.winPrincipal_Activated);
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.winPrincipal_FormClosing);
+			this.Load += new System.EventHandler(this.winPrincipal_Load);
+			this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.winPrincipal_KeyDown);
+			this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.winPrincipal_MouseDown);
+			this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.winPrincipal_MouseMove);
+			this.pnCorpo.ResumeLayout(false);
+			this.pnCorpo.PerformLayout();
+			this.ResumeLayout(false);
+			this.PerformLayout();
+		}
 	}
 }

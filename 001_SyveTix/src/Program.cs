@@ -1,0 +1,25 @@
+using System;
+using System.Windows.Forms;
+using SyveTix.Telas;
+
+namespace SyveTix
+{
+    static class Program
+    {
+        /// <summary>
+        /// Recebe a string de parâmetros da aplicação chamadora (campos separados por '¬').
+        /// </summary>
+        [STAThread]
+        static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            winPrincipal frmPrincipal = new winPrincipal(string.Join(" ", args));
+            if (frmPrincipal.objParametro.IsModoEscondido)
+                Application.Run();
+            else
+                Application.Run(frmPrincipal);
+        }
+    }
+}

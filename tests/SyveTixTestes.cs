@@ -1,0 +1,82 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using SyveTix;
+using SyveTix.Classes;
+using SyveTix.Telas;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class SyveTixTestes
+{
+    static readonly string sPasta = AppDomain.CurrentDomain.BaseDirectory;
+    static string ArquivoReq => Path.Combine(sPasta, "Req", "Req001.txt");
+    static string ArquivoResp => Path.Combine(sPasta, "Resp", "Resp001.txt");
+
+    // Executa o programa como a aplicação chamadora o faz e devolve a última mensagem de Req\Req001.txt.
+    public static JObject ExecutaSyveTix(string sParametros, int iSegundos = 60)
+    {
+        File.Delete(ArquivoReq);
+        var psi = new ProcessStartInfo("mono", "SyveTix.exe \"" + sParametros + "\"") { WorkingDirectory = sPasta, UseShellExecute = false };
+        psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+        psi.EnvironmentVariables["LANG"] = "pt_BR.UTF-8";
+        using (var processo = Process.Start(psi))
+            Assert.True(processo.WaitForExit(iSegundos * 1000), "o programa não terminou");
+        return JObject.Parse(File.ReadAllText(ArquivoReq));
+    }
+
+    [Theory]
+    [InlineData("X¬12345678000195¬1¬123¬10,00¬0¬20261218¬1¬001¬0001¬1¬0", "Parâmetro 'operação' inválido")]
+    [InlineData("0¬12345678000195¬0¬123¬10,00¬0¬20261218¬1¬001¬0001¬1¬0", "Parâmetro 'PARCELAS' inválido")]
+    [InlineData("0¬12345678000195¬1¬123¬0,00¬0¬20261218¬1¬001¬0001¬1¬0", "Parâmetro 'VALOR' inválido")]
+    public void ParametroInvalidoERecusadoComSuaMensagem(string sParametros, string sMensagem)
+    {
+        JObject objRetorno = ExecutaSyveTix(sParametros);
+        Assert.Equal("ErroAbortar", (string)objRetorno["Tipo"]);
+        Assert.Equal(sMensagem, (string)objRetorno["Mensagem"]);
+    }
+
+    [Fact]
+    public void PerguntaDaBibliotecaVaiParaReqEARespostaVoltaDeResp()
+    {
+        var frm = (winPrincipal)FormatterServices.GetUninitializedObject(typeof(winPrincipal));
+        frm.objParametro = new Parametro { IsModoEscondido = true };
+        TEFd.setGerenciadorSemTelas(frm);
+        File.Delete(ArquivoReq);
+        File.Delete(ArquivoResp);
+
+        IntPtr pTexto = Marshal.AllocHGlobal(64);
+        Marshal.Copy(new byte[64], 0, pTexto, 64);
+        int iRetorno = -99;
+        var biblioteca = new Thread(() => iRetorno = TEFd.CallBackPDVEntraString(new StringBuilder("NOME DO CLIENTE"), pTexto, new StringBuilder("20")));
+        biblioteca.Start();
+
+        var procs = typeof(winPrincipal).GetMethod("Procs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        for (int i = 0; i < 500 && !File.Exists(ArquivoReq); i++)
+            Thread.Sleep(10);
+        JObject objPergunta = JObject.Parse(File.ReadAllText(ArquivoReq));
+        Assert.Equal("Pergunta", (string)objPergunta["Tipo"]);
+        Assert.Equal("NOME DO CLIENTE", (string)objPergunta["Mensagem"]);
+        Assert.Equal("STRING", (string)objPergunta["TipoDado"]);
+
+        Directory.CreateDirectory(Path.GetDirectoryName(ArquivoResp));
+        File.WriteAllText(ArquivoResp, "JOAO DA SILVA");
+        for (int i = 0; i < 500 && biblioteca.IsAlive; i++)
+        {
+            procs.Invoke(frm, null);
+            Thread.Sleep(10);
+        }
+
+        Assert.False(biblioteca.IsAlive);
+        Assert.Equal(0, iRetorno);
+        Assert.Equal("JOAO DA SILVA", Marshal.PtrToStringAnsi(pTexto));
+        Assert.False(File.Exists(ArquivoResp));
+        Marshal.FreeHGlobal(pTexto);
+    }
+}
