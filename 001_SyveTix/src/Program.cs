@@ -16,10 +16,19 @@ namespace SyveTix
             Application.SetCompatibleTextRenderingDefault(false);
 
             winPrincipal frmPrincipal = new winPrincipal(string.Join(" ", args));
+            if (frmPrincipal.blnMatarExecucaoSemExibicao)
+                return;
+
             if (frmPrincipal.objParametro.IsModoEscondido)
+            {
+                frmPrincipal.IniciaOperacao();
                 Application.Run();
+            }
             else
+            {
+                frmPrincipal.Shown += (sender, e) => frmPrincipal.IniciaOperacao();
                 Application.Run(frmPrincipal);
+            }
         }
     }
 }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace SyveTix.Telas
@@ -102,7 +103,6 @@ namespace SyveTix.Telas
             }
 
             RetornaComunicacaoAplicacao(RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, sRetorno));
-            blnMatarExecucaoSemExibicao = true;
         }
 
         /// <summary>
@@ -118,7 +118,6 @@ namespace SyveTix.Telas
             Util.AdicionaLog("GeraRetornoErro() - " + sErro, null, false);
 
             RetornaComunicacaoAplicacao(RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, sErro));
-            blnMatarExecucaoSemExibicao = true;
         }
 
         /// <summary>
@@ -149,6 +148,269 @@ namespace SyveTix.Telas
         #endregion
 
         #region Operações
+
+        private delegate int TransacaoTEF(out int iNumeroControle);
+
+        /// <summary>
+        /// Roda a operação pedida (objParametro.Operacao) na thread de trabalho t, para que a janela siga respondendo
+        /// enquanto as perguntas aguardam em Aguardar, e fecha o programa quando ela termina.
+        /// </summary>
+        public void IniciaOperacao()
+        {
+            t = new Thread(() =>
+            {
+                ExecutaOperacao();
+                Util.AdicionaLog("Operação concluída, fechando o programa", null, false, true);
+                Environment.Exit(0);
+            }) { IsBackground = true };
+            t.SetApartmentState(ApartmentState.STA);
+            t.Start();
+        }
+
+        private void ExecutaOperacao()
+        {
+            Util.AdicionaLog($"ExecutaOperacao() - {(int)objParametro.Operacao} {objParametro.Operacao}", null, false, true);
+            try
+            {
+                switch (objParametro.Operacao)
+                {
+                    case enOperacao.CreditoAvista:
+                    case enOperacao.Credito:
+                    case enOperacao.CreditoParceladoLoja:
+                    case enOperacao.CreditoParceladoAdm:
+                        VendeCredito();
+                        break;
+                    case enOperacao.CreditoCompleto:
+                        VendeCreditoCompleto();
+                        break;
+                    case enOperacao.Debito:
+                        ExecutaTransacaoTEF((out int c) => TEFd.TransacaoCartaoDebito(objParametro.Valor, objParametro.Cupom, out c));
+                        break;
+                    case enOperacao.DebitoAVista:
+                    case enOperacao.DebitoCompleto:
+                        VendeDebitoCompleto();
+                        break;
+                    case enOperacao.Cancelamento:
+                        CancelaTransacao(false);
+                        break;
+                    case enOperacao.CancelarCompleto:
+                        CancelaTransacao(true);
+                        break;
+                    case enOperacao.Reimpressao:
+                        Reimpressao();
+                        break;
+                    case enOperacao.ConsultaSaldoCredito:
+                    case enOperacao.ConsultaSaldoDebito:
+                    case enOperacao.ConsultaSaldoPrivate:
+                        ExecutaTransacaoTEF((out int c) => TEFd.TransacaoConsultaSaldo((int)objParametro.Cupom, out c));
+                        break;
+                    case enOperacao.ConsultaSaldoGeral:
+                    case enOperacao.ConsultaSaldoCPF:
+                        string sReservadoSaldo = "";
+                        string sTipoCartao = objParametro.Operacao == enOperacao.ConsultaSaldoCPF ? "CPF" : "GERAL";
+                        ExecutaTransacaoTEF((out int c) => TEFd.TransacaoConsultaSaldoCompleta(objParametro.Cupom, out c, sTipoCartao, true, ref sReservadoSaldo));
+                        break;
+                    case enOperacao.Frota:
+                    case enOperacao.ListarFrota:
+                    case enOperacao.FrotaCompleto:
+                        ExecutaTransacaoTEF((out int c) => TEFd.TransacaoCartaoFrota(objParametro.Valor, objParametro.Cupom, out c));
+                        break;
+                    case enOperacao.PreAutorizacao:
+                        ExecutaTransacaoTEF(TEFd.TransacaoPreAutorizacao);
+                        break;
+                    case enOperacao.ConfirmaPreAutorizacao:
+                        ExecutaTransacaoTEF(TEFd.TransacaoConfirmacaoPreAutorizacao);
+                        break;
+                    case enOperacao.CancelaPreAutorizacao:
+                        ExecutaTransacaoTEF(TEFd.TransacaoCancelamentoPreAutorizacao);
+                        break;
+                    case enOperacao.Voucher:
+                        VendeVoucher();
+                        break;
+                    case enOperacao.CDC:
+                        ExecutaTransacaoTEF((out int c) => TEFd.TransacaoCartaoCrediario(objParametro.Valor, (int)objParametro.Cupom, out c));
+                        break;
+                    case enOperacao.QrCode:
+                        VendeQrCode();
+                        break;
+                    case enOperacao.CartaoPresente:
+                        ExecutaTransacaoTEF((out int c) => TEFd.TransacaoPagamentoCartaoPresente(objParametro.Valor, objParametro.Cupom, out c));
+                        break;
+                    case enOperacao.CarteiraDigital:
+                    case enOperacao.PIX:
+                    case enOperacao.MercadoPago:
+                    case enOperacao.PicPay:
+                        VendeCarteiraDigital();
+                        break;
+                    case enOperacao.CancelarVendaCarteira:
+                        CancelarVendaCarteiraDigital();
+                        break;
+                    case enOperacao.RemoverVendaCarteira:
+                        RemoverVendaCarteiraDigital();
+                        break;
+                    case enOperacao.StatusVendaCarteira:
+                        StatusVendaCarteiraDigital();
+                        break;
+                    case enOperacao.CadastrarLoja:
+                        GeraRetorno(CadastrarLoja(SelecionaCarteiraDigital()));
+                        break;
+                    case enOperacao.CadastrarCaixa:
+                        GeraRetorno(CadastrarCaixa(SelecionaCarteiraDigital()));
+                        break;
+                    case enOperacao.ReimpressaoCarteiraDigital:
+                        ReimpressaoCarteiraDigital();
+                        break;
+                    case enOperacao.ConfirmarVenda:
+                        ConfirmarVenda();
+                        break;
+                    case enOperacao.CancelarVenda:
+                        DesfazVenda();
+                        break;
+                    case enOperacao.AtualizaTabelas:
+                        AtualizarTabelas();
+                        break;
+                    case enOperacao.LimpezaDeTabelas:
+                        AtualizacaoTabelas(true);
+                        break;
+                    case enOperacao.FuncaoAdmBRPremia:
+                        FuncoesAdministrativas("");
+                        break;
+                    case enOperacao.InformaCPF:
+                    case enOperacao.InformaCNPJ:
+                        string sDocumento = TEFd.ColetaCpfCnpj();
+                        if (string.IsNullOrWhiteSpace(sDocumento))
+                            GeraRetornoErro();
+                        else
+                            GeraRetorno(TEFd.ExibeDadosColeta(sDocumento.Trim(), objParametro.Operacao == enOperacao.InformaCNPJ) ? sDocumento.Trim() : "");
+                        break;
+                    case enOperacao.RelatorioTransacao:
+                    case enOperacao.StatusTransacao:
+                        string sData = objParametro.Data.ToString("dd/MM/yyyy");
+                        GeraRetorno(MelnovoApi.GetTransacoes(objParametro.EmpresaSelecionada, sData, sData, "00:00:00", "23:59:59", objParametro.Pdv, "1", "", "S",
+                            objParametro.Operacao == enOperacao.StatusTransacao ? objParametro.Nsu.ToString() : ""));
+                        break;
+                    case enOperacao.ComprovanteVendaPosTEF:
+                        ComprovanteVendaPosTEF();
+                        break;
+                    case enOperacao.LimparTela:
+                        GeraRetorno(TEFd.ExibeMsgTela(objCliMC.MensagemPadrao) ? "SUCESSO" : "FALHA");
+                        break;
+                    case enOperacao.InfoPinPad:
+                    case enOperacao.InfoPinPadTransacao:
+                    case enOperacao.InfoPinPadTrn:
+                        LeIdentificacaoPinpad(objParametro.Operacao != enOperacao.InfoPinPad);
+                        break;
+                    case enOperacao.PresencaPinPad:
+                    case enOperacao.PresencaPinPadTrn:
+                        VerificaPresencaPinPad();
+                        break;
+                    case enOperacao.DownloadEmail:
+                        GeraRetorno(VerificarEmail() ? "SUCESSO" : "FALHA");
+                        break;
+                    case enOperacao.BaixaCertificado:
+                        GeraRetorno(BaixarCertificados() ? "SUCESSO" : "FALHA");
+                        break;
+                    case enOperacao.CadastraPdv:
+                        CadastraPdv(false);
+                        break;
+                    default:
+                        Util.AdicionaLog($"Operação {(int)objParametro.Operacao} sem rotina no programa", null, false, true);
+                        RetornaComunicacaoAplicacao(RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, "Parâmetro 'operação' inválido"));
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                Util.AdicionaLog("ERRO - ExecutaOperacao(): " + ex.Message, ex.StackTrace, false, true);
+                RetornaComunicacaoAplicacao(RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, ex.Message));
+            }
+        }
+
+        /// <summary>
+        /// Caminho único das operações que só têm o invólucro do TEFd: o que os handlers fazem depois do seu.
+        /// </summary>
+        private void ExecutaTransacaoTEF(TransacaoTEF transacao)
+        {
+            TEFd.setSemTelas(true);
+            TEFd.setGerenciadorSemTelas(this);
+
+            if (File.Exists(sCaminho))
+                File.Delete(sCaminho);
+
+            int iNumeroControle;
+            int retorno = transacao(out iNumeroControle);
+
+            AbortarComunicacaoAplicacao(retorno);
+
+            if (retorno == 0)
+            {
+                File.WriteAllText(sCaminho, iNumeroControle.ToString());
+                bOperacaoCancelada = false;
+
+                FinalizaTransacao(iNumeroControle);
+            }
+            else
+            {
+                bOperacaoCancelada = true;
+                GeraRetornoErro();
+            }
+
+            if (bCadastrarPdv)
+                CadastraPdv(false);
+        }
+
+        private void VendeCreditoCompleto()
+        {
+            string sRspRedeAutorizadora = string.Empty;
+            int iRspHostCodigoResposta = 0;
+            int iRspRedeCodigoResposta = 0;
+            DateTime dtRspHoraTransacao = DateTime.MinValue;
+            decimal dRspValorTransacao = 0;
+            string sRspRedeAutorizadoraCliente = string.Empty;
+
+            RetornaDadosTrnsacoesCompleta("CREDITO", ref sRspRedeAutorizadora, ref iRspHostCodigoResposta, ref iRspRedeCodigoResposta, ref dtRspHoraTransacao, ref dRspValorTransacao, ref sRspRedeAutorizadoraCliente);
+
+            string sReservado = "";
+            ExecutaTransacaoTEF((out int c) => TEFd.TransacaoCartaoCreditoCompleta(objParametro.Valor, (int)objParametro.Cupom, out c, sRspRedeAutorizadora,
+                objParametro.QuantidadeParcelas, objParametro.Valor / Math.Max(1, objParametro.QuantidadeParcelas), 0, true, ref sReservado));
+        }
+
+        /// <summary>
+        /// Desfaz a transação do número de controle dado (NSU) ou, sem ele, a última (ultimoControle.txt).
+        /// </summary>
+        private void DesfazVenda()
+        {
+            Util.AdicionaLog("DesfazVenda()", null, false, true);
+
+            TEFd.setSemTelas(true);
+            TEFd.setGerenciadorSemTelas(this);
+
+            int iNumeroControle = objParametro.Nsu;
+            if (iNumeroControle == 0 && File.Exists(sCaminho))
+                int.TryParse(File.ReadAllText(sCaminho), out iNumeroControle);
+
+            int retorno = TEFd.DesfazCartao(iNumeroControle);
+
+            Directory.CreateDirectory(sCaminhoDesfazimento);
+            File.WriteAllText($"{sCaminhoDesfazimento}\\{iNumeroControle}_{objParametro.Pdv}.txt", $"{retorno}");
+
+            AbortarComunicacaoAplicacao(retorno);
+
+            if (retorno == 0)
+                GeraRetorno($"TRANSACAO NSU={iNumeroControle} DESFEITA COM SUCESSO");
+            else
+                GeraRetornoErro();
+        }
+
+        private string SelecionaCarteiraDigital()
+        {
+            string[] arrCarteiras = { "PIX", "MERCADOPAGO", "PICPAY" };
+            int iOpcao = 0;
+            if (SelecionaOpcao("CARTEIRA DIGITAL", "(1,\"PIX\")#(2,\"MERCADOPAGO\")#(3,\"PICPAY\")", ref iOpcao) != 0 || iOpcao < 1 || iOpcao > arrCarteiras.Length)
+                return "";
+
+            return arrCarteiras[iOpcao - 1];
+        }
 
         private void VendeCredito()
         {
