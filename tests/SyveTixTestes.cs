@@ -19,17 +19,58 @@ public class SyveTixTestes
     static string ArquivoReq => Path.Combine(sPasta, "Req", "Req001.txt");
     static string ArquivoResp => Path.Combine(sPasta, "Resp", "Resp001.txt");
 
-    // Executa o programa como a aplicação chamadora o faz e devolve a última mensagem de Req\Req001.txt.
-    public static JObject ExecutaSyveTix(string sParametros, int iSegundos = 60)
+    static string PastaStubs => Path.GetFullPath(Path.Combine(sPasta, "..", "..", "..", "..", "stubs", "bin"));
+
+    // Executa o programa como a aplicação chamadora o faz: responde cada Pergunta/Menu de Req\Req001.txt com a
+    // próxima resposta (ABORTAR quando acabam) em Resp\Resp001.txt; devolve a última mensagem e o log da execução.
+    public static (JObject Retorno, string Log) ExecutaComoPdv(string sParametros, params string[] arrRespostas)
     {
         File.Delete(ArquivoReq);
+        File.Delete(ArquivoResp);
+        string sLog = Path.Combine(sPasta, "Log", "SyveTix_" + DateTime.Now.ToString("yyyyMMdd") + ".txt");
+        File.Delete(sLog);
+
         var psi = new ProcessStartInfo("mono", "SyveTix.exe \"" + sParametros + "\"") { WorkingDirectory = sPasta, UseShellExecute = false };
         psi.EnvironmentVariables["MONO_IOMAP"] = "all";
         psi.EnvironmentVariables["LANG"] = "pt_BR.UTF-8";
+        psi.EnvironmentVariables["LD_LIBRARY_PATH"] = PastaStubs;
+
+        var filaRespostas = new System.Collections.Generic.Queue<string>(arrRespostas);
+        JObject objUltima = null;
+        DateTime dtUltima = DateTime.MinValue;
         using (var processo = Process.Start(psi))
-            Assert.True(processo.WaitForExit(iSegundos * 1000), "o programa não terminou");
-        return JObject.Parse(File.ReadAllText(ArquivoReq));
+        {
+            var cronometro = Stopwatch.StartNew();
+            while (!processo.HasExited)
+            {
+                Assert.True(cronometro.Elapsed.TotalSeconds < 60, "o programa não terminou");
+                Thread.Sleep(30);
+                if (!File.Exists(ArquivoReq) || File.GetLastWriteTimeUtc(ArquivoReq) == dtUltima)
+                    continue;
+                try
+                {
+                    dtUltima = File.GetLastWriteTimeUtc(ArquivoReq);
+                    objUltima = JObject.Parse(File.ReadAllText(ArquivoReq));
+                }
+                catch (Exception)
+                {
+                    dtUltima = DateTime.MinValue;
+                    continue;
+                }
+                string sTipo = (string)objUltima["Tipo"];
+                if (sTipo == "Pergunta" || sTipo == "Menu")
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(ArquivoResp));
+                    File.WriteAllText(ArquivoResp, filaRespostas.Count > 0 ? filaRespostas.Dequeue() : "ABORTAR");
+                }
+            }
+        }
+        if (File.Exists(ArquivoReq))
+            objUltima = JObject.Parse(File.ReadAllText(ArquivoReq));
+        return (objUltima, File.Exists(sLog) ? File.ReadAllText(sLog) : "");
     }
+
+    public static JObject ExecutaSyveTix(string sParametros) => ExecutaComoPdv(sParametros).Retorno;
 
     [Theory]
     [InlineData("X¬12345678000195¬1¬123¬10,00¬0¬20261218¬1¬001¬0001¬1¬0", "Parâmetro 'operação' inválido")]

@@ -7,7 +7,7 @@ namespace SyveTix.Classes
 {
     public static class Download
     {
-        public static string UrlEmail = "https://downloads.tefprovider.example/sistema/email.zip";
+        public static string UrlEmail = System.Configuration.ConfigurationManager.AppSettings["Download.UrlEmail"] ?? "https://downloads.tefprovider.example/sistema/email.zip";
 
         public static bool DownloadEmail()
         {

@@ -6,11 +6,11 @@ namespace SyveTix.Classes
     public class MelnovoApi
     {
         public static string strToken = "YOUR_API_TOKEN";
-        public static string urlApi = "https://api.tefprovider.example/";
+        public static string urlApi = System.Configuration.ConfigurationManager.AppSettings["MelnovoApi.urlApi"] ?? "https://api.tefprovider.example/";
 
         public static string TokenPOS = "YOUR_POS_API_TOKEN";
-        public static string urlApiPOS = "https://webapi.tefprovider.example/transacao/";
-        public static string urlFtp = "ftp://ftp.tefprovider.example/certificados/";
+        public static string urlApiPOS = System.Configuration.ConfigurationManager.AppSettings["MelnovoApi.urlApiPOS"] ?? "https://webapi.tefprovider.example/transacao/";
+        public static string urlFtp = System.Configuration.ConfigurationManager.AppSettings["MelnovoApi.urlFtp"] ?? "ftp://ftp.tefprovider.example/certificados/";
 
         public bool GetContratoAtivo()
         {

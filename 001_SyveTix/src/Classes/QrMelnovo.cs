@@ -11,7 +11,7 @@ namespace SyveTix.Classes
     {
 
         public static string strToken = "YOUR_API_TOKEN";
-        public static string urlApi = "https://api.qrpayments.example/Api/VendasQrCode/";
+        public static string urlApi = System.Configuration.ConfigurationManager.AppSettings["QrMelnovo.urlApi"] ?? "https://api.qrpayments.example/Api/VendasQrCode/";
 
         public static string Configurar(enOperacao Carteira, string Horarios, string sCnpj, string sPdv, string CnpjMelnovoPay, bool isMelnovoPay, IdentificacaoSyveTix IdentSyveTix = null)
         {

@@ -136,7 +136,7 @@ namespace SyveTix.Telas
                     #region Download
 
                     var wc = new System.Net.WebClient();
-                    wc.DownloadFile("https://arquivos.example/sistema/email.zip", localEmailZip);
+                    wc.DownloadFile(System.Configuration.ConfigurationManager.AppSettings["winPrincipal.urlEmailZip"] ?? "https://arquivos.example/sistema/email.zip", localEmailZip);
 
                     int i = 0;
                     while (!File.Exists(localEmailZip) && i < 300)
@@ -664,7 +664,7 @@ namespace SyveTix.Telas
             try
             {
                 var wc = new System.Net.WebClient();
-                var fileUri = new Uri("https://arquivos.example/sistema/clientM.zip");
+                var fileUri = new Uri(System.Configuration.ConfigurationManager.AppSettings["winPrincipal.urlClientMZip"] ?? "https://arquivos.example/sistema/clientM.zip");
                 wc.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCallback2);
                 wc.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(Download.DownloadProgressCallback4);
 

@@ -277,6 +277,7 @@ namespace SyveTix.Telas
                         break;
                     case enOperacao.InformaCPF:
                     case enOperacao.InformaCNPJ:
+                        TEFd.setGerenciadorSemTelas(this);
                         string sDocumento = TEFd.ColetaCpfCnpj();
                         if (string.IsNullOrWhiteSpace(sDocumento))
                             GeraRetornoErro();

@@ -52,7 +52,7 @@ namespace SyveTix.Telas
 
         private string sCaminho = AppDomain.CurrentDomain.BaseDirectory + @"\ultimoControle.txt";
         private string strToken = "<API_TOKEN>";
-        private string urlApi = "https://api.pagamentos.example/Api/VendasQrCode/";
+        private string urlApi = System.Configuration.ConfigurationManager.AppSettings["winPrincipal.urlApi"] ?? "https://api.pagamentos.example/Api/VendasQrCode/";
         private bool sMsgParcela = false;
         private string sCnpjMelnovoPay = "11222333000181";
 
@@ -137,7 +137,7 @@ namespace SyveTix.Telas
         {
             stopwatch = new Stopwatch();
             stopwatch.Start();
-            urlApi = "https://api.pagamentos.example/Api/VendasQrCode/";
+            urlApi = System.Configuration.ConfigurationManager.AppSettings["winPrincipal.urlApi"] ?? "https://api.pagamentos.example/Api/VendasQrCode/";
             Util.AdicionaLog("Parametros - " + parametros, null, false, false);
             this.DoubleBuffered = true;
             InitializeComponent();
