@@ -23,7 +23,9 @@ public class SyveTixTestes
 
     // Executa o programa como a aplicação chamadora o faz: responde cada Pergunta/Menu de Req\Req001.txt com a
     // próxima resposta (ABORTAR quando acabam) em Resp\Resp001.txt; devolve a última mensagem e o log da execução.
-    public static (JObject Retorno, string Log) ExecutaComoPdv(string sParametros, params string[] arrRespostas)
+    public static (JObject Retorno, string Log) ExecutaComoPdv(string sParametros, params string[] arrRespostas) => ExecutaComoPdv(sParametros, null, arrRespostas);
+
+    public static (JObject Retorno, string Log) ExecutaComoPdv(string sParametros, Action<JObject> acaoMensagem, params string[] arrRespostas)
     {
         File.Delete(ArquivoReq);
         File.Delete(ArquivoResp);
@@ -57,6 +59,7 @@ public class SyveTixTestes
                     dtUltima = DateTime.MinValue;
                     continue;
                 }
+                acaoMensagem?.Invoke(objUltima);
                 string sTipo = (string)objUltima["Tipo"];
                 if (sTipo == "Pergunta" || sTipo == "Menu")
                 {

@@ -120,7 +120,7 @@ namespace SyveTix.Telas
                 }
             }
 
-            Util.AdicionaLog("QR Melnovo - Opção Selecionada: PIX");
+            iOpcaoSelecionada = OpcaoCarteiraDigital(operacao);
 
             switch (iOpcaoSelecionada)
             {

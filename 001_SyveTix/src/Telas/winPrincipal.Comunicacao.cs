@@ -403,14 +403,28 @@ namespace SyveTix.Telas
                 GeraRetornoErro();
         }
 
+        /// <summary>
+        /// A carteira digital da operação (1 PIX, 2 MERCADOPAGO, 3 PICPAY) ou, sem ela, a escolhida no menu.
+        /// </summary>
+        private int OpcaoCarteiraDigital(enOperacao operacao)
+        {
+            if (operacao == enOperacao.PIX)
+                return 1;
+            if (operacao == enOperacao.MercadoPago)
+                return 2;
+            if (operacao == enOperacao.PicPay)
+                return 3;
+
+            int iOpcao = 0;
+            SelecionaOpcao("CARTEIRA DIGITAL", "(1,\"PIX\")#(2,\"MERCADOPAGO\")#(3,\"PICPAY\")", ref iOpcao);
+            return iOpcao;
+        }
+
         private string SelecionaCarteiraDigital()
         {
             string[] arrCarteiras = { "PIX", "MERCADOPAGO", "PICPAY" };
-            int iOpcao = 0;
-            if (SelecionaOpcao("CARTEIRA DIGITAL", "(1,\"PIX\")#(2,\"MERCADOPAGO\")#(3,\"PICPAY\")", ref iOpcao) != 0 || iOpcao < 1 || iOpcao > arrCarteiras.Length)
-                return "";
-
-            return arrCarteiras[iOpcao - 1];
+            int iOpcao = OpcaoCarteiraDigital(objParametro.Operacao);
+            return iOpcao >= 1 && iOpcao <= arrCarteiras.Length ? arrCarteiras[iOpcao - 1] : "";
         }
 
         private void VendeCredito()
