@@ -6,7 +6,7 @@
  *   dposdrv_ultima.txt    last approved transaction, one line in the extended-log layout below
  *   dposdrv_mensagem.txt  last message (line 1) and last error (line 2, empty after an approval)
  *   dposdrv_admin.txt     what the administrative calls did, one dated line each
- *   cupons/NNNNNN.PRN, cupons/ULTIMO.PRN   receipts;  pinpad_tela.txt   what the pinpad showed
+ *   cupons/NNNNNN.PRN, cupons/ULTIMO.PRN   receipts;  Interno/NNNNNN.TXT   pending (not yet confirmed)  pinpad_tela.txt   what the pinpad showed
  * Return codes: 0 approved, 11 cancelled (winPrincipal reads 11 as OPERACAO CANCELADA), 10 not done. */
 #include <ctype.h>
 #include <stdarg.h>
@@ -280,6 +280,10 @@ static int aprova(trn_t *t, char *controle)
         fprintf(f, LAYOUT "\n", nsu, t->cupom, 'P', data, hora, t->valor, t->parcelas, t->cartao, t->operacao);
         fclose(f);
     }
+    /* pending until confirmed or undone: Interno/NNNNNN.TXT (the receipt), as ConfirmarVenda looks for */
+    mkdir("Interno", 0777);
+    snprintf(arq, sizeof arq, "Interno/%06ld.TXT", nsu);
+    if ((f = fopen(arq, "w"))) { fputs(cupom, f); fclose(f); }
     size_t w = strlen(controle);
     snprintf(controle, (w < 6 ? 6 : w) + 1, "%0*ld", (int)(w < 6 ? 6 : w), nsu);
     mensagens("TRANSACAO APROVADA", "");
@@ -513,12 +517,14 @@ int TransacaoReimpressaoCupom(void)
 
 static int muda_estado(const char *controle, char novo, char proibido, const char *nome, const char *erro)
 {
-    char l[128], s[16];
+    char l[128], s[32];
     long pedido = controle ? atol(controle) : 0;
     int ok = le_ultima(l, sizeof l) && atol(campo(l, 6, s)) == pedido;
     if (!ok) { anexa("dposdrv_admin.txt", 1, "%s %06ld: NSU NAO ENCONTRADO", nome, pedido); return falha(NAO_REALIZADA, "NSU NAO ENCONTRADO"); }
     if (l[12] == proibido) { anexa("dposdrv_admin.txt", 1, "%s %06ld: %s", nome, pedido, erro); return falha(NAO_REALIZADA, erro); }
     l[12] = novo;
+    snprintf(s, sizeof s, "Interno/%06ld.TXT", pedido);
+    remove(s);
     FILE *f = fopen("dposdrv_ultima.txt", "w");
     if (f) { fprintf(f, "%s\n", l); fclose(f); }
     anexa("dposdrv_admin.txt", 1, "%s %06ld: %s", nome, pedido, novo == 'C' ? "CONFIRMADA" : "DESFEITA");

@@ -98,8 +98,9 @@ namespace SyveTix.Telas
                 sb.Append("CAMPO122=" + string.Join("|", vstrPrint ?? new string[0]) + "¬");
                 sRetorno = sb.ToString();
 
-                if (File.Exists(sCaminho))
-                    AtualizarTrn(File.ReadAllText(sCaminho).Trim(), objParametro.Operacao == enOperacao.Cancelamento ? "78" : "00", DateTime.Now.ToString("yyyyMMddHHmmss"));
+                bool blnCancelamento = objParametro.Operacao == enOperacao.Cancelamento || objParametro.Operacao == enOperacao.CancelarCompleto;
+                if (sLogEstendido != null && (blnCancelamento || File.Exists(sCaminho)))
+                    AtualizarTrn(blnCancelamento ? objParametro.Nsu.ToString() : File.ReadAllText(sCaminho).Trim(), blnCancelamento ? "78" : "00", DateTime.Now.ToString());
             }
 
             RetornaComunicacaoAplicacao(RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, sRetorno));
@@ -261,7 +262,7 @@ namespace SyveTix.Telas
                         ReimpressaoCarteiraDigital();
                         break;
                     case enOperacao.ConfirmarVenda:
-                        ConfirmarVenda();
+                        ConfirmarVenda(objParametro.Nsu);
                         break;
                     case enOperacao.CancelarVenda:
                         DesfazVenda();
