@@ -707,7 +707,8 @@ class Servicos:
 
 class Cabecalhos:
     """Request headers by name, any case; "" when absent. http.server reads them as Latin-1:
-    values that are UTF-8 bytes are decoded again."""
+    values that are UTF-8 bytes are decoded again, and %XX escapes (SyveTix sends characters
+    outside ASCII so, Util.CabecalhoAscii) are undone."""
 
     def __init__(self, cabecalhos):
         self.cabecalhos = cabecalhos
@@ -715,9 +716,10 @@ class Cabecalhos:
     def get(self, nome):
         valor = self.cabecalhos.get(nome) or ""
         try:
-            return valor.encode("latin-1").decode("utf-8")
+            valor = valor.encode("latin-1").decode("utf-8")
         except (UnicodeEncodeError, UnicodeDecodeError):
-            return valor
+            pass
+        return urllib.parse.unquote(valor)
 
 
 def manipulador(servicos):

@@ -21,7 +21,7 @@ namespace SyveTix
                     if (header != null)
                     {
                         foreach (var prop in header.GetType().GetProperties())
-                            client.DefaultRequestHeaders.Add(prop.Name, (string)GetPropValue(header, prop.Name));
+                            client.DefaultRequestHeaders.Add(prop.Name, Util.CabecalhoAscii((string)GetPropValue(header, prop.Name)));
 
                         if (idSyveTix != null)
                         {
@@ -99,7 +99,7 @@ namespace SyveTix
                     if (header != null)
                     {
                         foreach (var prop in header.GetType().GetProperties())
-                            client.DefaultRequestHeaders.Add(prop.Name, (string)GetPropValue(header, prop.Name));
+                            client.DefaultRequestHeaders.Add(prop.Name, Util.CabecalhoAscii((string)GetPropValue(header, prop.Name)));
 
                         if (idSyveTix != null)
                         {

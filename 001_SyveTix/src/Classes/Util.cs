@@ -54,6 +54,15 @@ namespace SyveTix.Classes
             }
         }
 
+        // O HttpClient do Mono só aceita valores de cabeçalho em ASCII: fora dele, cada caractere vai como %XX dos seus bytes UTF-8.
+        public static string CabecalhoAscii(string sValor)
+        {
+            if (sValor == null || sValor.All(c => c < 128))
+                return sValor;
+
+            return string.Concat(sValor.Select(c => c < 128 ? c.ToString() : Uri.EscapeDataString(c.ToString())));
+        }
+
         public static int ToIntDef(string sValor, int iPadrao)
         {
             int iRetorno;

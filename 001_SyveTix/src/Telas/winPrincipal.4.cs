@@ -343,7 +343,7 @@ namespace SyveTix.Telas
                 else
                 {
                     Util.AdicionaLog("CancelamentoProcessoQrMelnovo: !emiteComprovante");
-                    CancelamentoProcessoQrMelnovo(retorno.Codigo.ToString(), cnpjEc, cnpjAutomacao, false);
+                    CancelamentoProcessoQrMelnovo(venda.Codigo.ToString(), cnpjEc, cnpjAutomacao, false);
 
                     return;
                 }
