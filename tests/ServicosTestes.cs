@@ -32,6 +32,45 @@ public class ServicosWeb : IDisposable
             return cliente.UploadString("http://127.0.0.1:8765/pagar/" + sCodigo, "");
     }
 
+    // O cliente paga a próxima venda assim que o programa a cria, como faria o banco dele.
+    public System.Threading.Tasks.Task PagarQuandoCriada()
+    {
+        int iCodigo = int.Parse(CriaVendaPendente()) + 1;
+        return System.Threading.Tasks.Task.Run(() =>
+        {
+            for (int i = 0; i < 600; i++, Thread.Sleep(100))
+            {
+                using (var cliente = new WebClient())
+                {
+                    cliente.Headers.Add("Cnpj", "12345678000195");
+                    cliente.Headers.Add("CodigoVenda", iCodigo.ToString());
+                    try
+                    {
+                        if (!cliente.UploadString("http://127.0.0.1:8765/Api/VendasQrCode/GetInformacoesVendaQrCode", "").Contains("PENDENTE"))
+                            continue;
+                    }
+                    catch (WebException)
+                    {
+                        continue;
+                    }
+                }
+                Thread.Sleep(1000);
+                Pagar(iCodigo.ToString());
+                return;
+            }
+        });
+    }
+
+    public string CriaVendaPendente()
+    {
+        using (var cliente = new WebClient())
+        {
+            foreach (var par in new[] { "Cnpj=12345678000195", "Valor=10,00", "Integrador=PIX", "CaixaId=00112345678000195" })
+                cliente.Headers.Add(par.Split('=')[0], par.Split('=')[1]);
+            return Regex.Match(cliente.UploadString("http://127.0.0.1:8765/Api/VendasQrCode/SetVendaQrCode", ""), "\"Codigo\": (\\d+)").Groups[1].Value;
+        }
+    }
+
     public void Dispose()
     {
         File.Delete(Path.Combine(sPasta, "servicos.config"));
@@ -55,6 +94,90 @@ public class ServicosTestes : IClassFixture<ServicosWeb>
         Assert.Equal("ErroDisplay", (string)objRetorno["Tipo"]);
         Assert.Equal("CONTRATO INATIVO COM O FORNECEDOR.", (string)objRetorno["Mensagem"]);
         Assert.DoesNotContain("ExecutaOperacao()", sLog);
+    }
+
+    static string Campo(Newtonsoft.Json.Linq.JObject objRetorno, string sCampo) => Regex.Match((string)objRetorno["Mensagem"], sCampo + "=([^¬]*)").Groups[1].Value;
+
+    static void ComCliMC(string sChave, string sValor, Action acao)
+    {
+        string sCliMC = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CliMC.ini");
+        string sOriginal = File.ReadAllText(sCliMC);
+        File.WriteAllText(sCliMC, Regex.Replace(sOriginal, sChave + "=.*", sChave + "=" + sValor));
+        try { acao(); }
+        finally { File.WriteAllText(sCliMC, sOriginal); }
+    }
+
+    [Theory]
+    [InlineData(50, "1", "MERCADOPAGO", new[] { "2" })]
+    [InlineData(53, "3", "PICPAY", new string[0])]
+    public void VendaEmCarteiraComQrCodeNaJanelaOuNoPinpadTerminaNoPagamento(int iOperacao, string sExibirQrCode, string sCarteira, string[] arrRespostas)
+    {
+        ComCliMC("EXIBIRQRCODE", sExibirQrCode, () =>
+        {
+            var pagamento = servicos.PagarQuandoCriada();
+            var (objRetorno, sLog) = SyveTixTestes.ExecutaComoPdv(Parametros(iOperacao), arrRespostas);
+            pagamento.Wait();
+            Assert.Contains("winQrCode() - Exibir: " + sExibirQrCode, sLog);
+            Assert.Contains("QR Melnovo - Opção Selecionada: " + sCarteira, sLog);
+            Assert.Equal("Retorno", (string)objRetorno["Tipo"]);
+            Assert.Contains("VENDA PIX", Campo(objRetorno, "CAMPO122"));
+            if (sExibirQrCode == "3")
+                Assert.Contains("QRCODE: 000201", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "pinpad_tela.txt")));
+        });
+    }
+
+    [Fact]
+    public void CancelarAVendaPendenteRemoveANaApiETerminaComOAbort()
+    {
+        var (objRetorno, sLog) = SyveTixTestes.ExecutaComoPdv(Parametros(51), objMensagem =>
+        {
+            if (((string)objMensagem["Mensagem"]).StartsWith("NSU="))
+                File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resp", "Resp001.txt"), "ABORTAR");
+        });
+        Assert.Equal("ErroAbortar", (string)objRetorno["Tipo"]);
+        string sNsu = Regex.Match(sLog, "Retorno Venda - \\{\"Codigo\": (\\d+)").Groups[1].Value;
+        Assert.Equal($"NSU={sNsu}|VALOR=10,00|STATUS=REMOVIDA", (string)SyveTixTestes.ExecutaComoPdv(Parametros(56, sNsu)).Retorno["Mensagem"]);
+    }
+
+    [Fact]
+    public void StatusReimpressaoEstornoDaVendaAprovadaERemocaoDaPendente()
+    {
+        var (objVenda, _) = SyveTixTestes.ExecutaComoPdv(Parametros(51), objMensagem =>
+        {
+            Match m = Regex.Match((string)objMensagem["Mensagem"], @"^NSU=(\d+)\|");
+            if (m.Success)
+                servicos.Pagar(m.Groups[1].Value);
+        });
+        string sNsu = Campo(objVenda, "CAMPO0133");
+
+        Assert.Equal($"NSU={sNsu}|VALOR=10,00|STATUS=APROVADO", (string)SyveTixTestes.ExecutaComoPdv(Parametros(56, sNsu)).Retorno["Mensagem"]);
+        Assert.Contains("*** REIMPRESSÃO ***", Campo(SyveTixTestes.ExecutaComoPdv(Parametros(59, sNsu)).Retorno, "CAMPO122"));
+        Assert.Contains("CANCELAMENTO PIX", Campo(SyveTixTestes.ExecutaComoPdv(Parametros(54, sNsu)).Retorno, "CAMPO122"));
+        var (objSegundoEstorno, _) = SyveTixTestes.ExecutaComoPdv(Parametros(54, sNsu));
+        Assert.Equal("ErroAbortar", (string)objSegundoEstorno["Tipo"]);
+        Assert.Contains("não se encontra aprovada", (string)objSegundoEstorno["Mensagem"]);
+
+        string sPendente = servicos.CriaVendaPendente();
+        Assert.Equal($"NSU={sPendente}|VALOR=10,00|STATUS=REMOVIDA", (string)SyveTixTestes.ExecutaComoPdv(Parametros(55, sPendente)).Retorno["Mensagem"]);
+    }
+
+    [Fact]
+    public void CadastroDeLojaEDeCaixaReconheceOJaFeitoERecusaOutraCarteiraNoCaixa()
+    {
+        string sPasta = AppDomain.CurrentDomain.BaseDirectory;
+        File.Delete(Path.Combine(sPasta, "InitializedQRMelnovo.dat"));
+        File.Delete(Path.Combine(sPasta, "InitializedCxQRMelnovo.dat"));
+
+        Assert.Equal("OK", (string)SyveTixTestes.ExecutaComoPdv(Parametros(57), "2").Retorno["Mensagem"]);
+        File.Delete(Path.Combine(sPasta, "InitializedQRMelnovo.dat"));
+        Assert.Equal("Cadastre o Caixa", (string)SyveTixTestes.ExecutaComoPdv(Parametros(57), "2").Retorno["Mensagem"]);
+
+        Assert.Equal("ERRO - A Carteira digital informada deve ser MERCADOPAGO", (string)SyveTixTestes.ExecutaComoPdv(Parametros(58), "1").Retorno["Mensagem"]);
+        Assert.Equal("OK", (string)SyveTixTestes.ExecutaComoPdv(Parametros(58), "2").Retorno["Mensagem"]);
+        Assert.True(File.Exists(Path.Combine(sPasta, "InitializedCxQRMelnovo.dat")));
+        File.Delete(Path.Combine(sPasta, "InitializedCxQRMelnovo.dat"));
+        Assert.Equal("OK", (string)SyveTixTestes.ExecutaComoPdv(Parametros(58), "2").Retorno["Mensagem"]);
+        Assert.False(File.Exists(Path.Combine(sPasta, "InitializedCxQRMelnovo.dat")));
     }
 
     [Fact]

@@ -45,7 +45,11 @@ public class SyveTixTestes
             var cronometro = Stopwatch.StartNew();
             while (!processo.HasExited)
             {
-                Assert.True(cronometro.Elapsed.TotalSeconds < 60, "o programa não terminou");
+                if (cronometro.Elapsed.TotalSeconds > 60)
+                {
+                    processo.Kill();
+                    Assert.Fail("o programa não terminou");
+                }
                 Thread.Sleep(30);
                 if (!File.Exists(ArquivoReq) || File.GetLastWriteTimeUtc(ArquivoReq) == dtUltima)
                     continue;
