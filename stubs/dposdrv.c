@@ -158,6 +158,10 @@ static int inicia(trn_t *t, const char *operacao, const char *valor, const char 
     if (valor) snprintf(s, sizeof s, "%s R$ %s", operacao, reais(t->valor, v));
     else snprintf(s, sizeof s, "%s", operacao);
     mostra(s);
+    if (remove("dposdrv_tabelas_apagadas") == 0) {
+        mostra("ATUALIZANDO TABELAS DO PINPAD");
+        anexa("dposdrv_admin.txt", 1, "TABELAS DO PINPAD CARREGADAS");
+    }
     if (exigeValor && t->valor <= 0) return falha(NAO_REALIZADA, "VALOR INVALIDO");
     return cancelou(0) ? CANCELA() : 0;
 }
@@ -645,9 +649,19 @@ int CadastraPDV(void)
 
 /* 100 characters: fabricante 0-19, hardware 20-38, firmware 40-59, especificacao 60-63,
  * aplicacao 64-79, numero de serie 80-99 (from the host name) */
+/* the stand-in's pinpad is unplugged while a file pinpad_desconectado exists in the current directory */
+static int sem_pinpad(void)
+{
+    FILE *f = fopen("pinpad_desconectado", "r");
+    if (!f) return 0;
+    fclose(f);
+    return falha(NAO_REALIZADA, "PINPAD NAO CONECTADO");
+}
+
 int LeIdentificacaoPinPad(unsigned char *d)
 {
     char host[256] = "", serie[24];
+    if (sem_pinpad()) return NAO_REALIZADA;
     unsigned h = 2166136261u;
     struct utsname u;
     gethostname(host, sizeof host - 1);
@@ -664,14 +678,18 @@ int ProcuraPinPad(unsigned char *d)
     return LeIdentificacaoPinPad(d);
 }
 
+/* erased tables are loaded again at the start of the next transaction (inicia) */
 int ApagaTabelasPinPad(const char *porta)
 {
+    if (sem_pinpad()) return NAO_REALIZADA;
     anexa("dposdrv_admin.txt", 1, "APAGA TABELAS DO PINPAD, PORTA %s", porta ? porta : "");
+    anexa("dposdrv_tabelas_apagadas", 0, "%s", porta ? porta : "");
     return 0;
 }
 
 int ForcaAtualizacaoTabelasPinpad(void)
 {
+    if (sem_pinpad()) return NAO_REALIZADA;
     anexa("dposdrv_admin.txt", 1, "ATUALIZA TABELAS DO PINPAD");
     return 0;
 }

@@ -120,7 +120,7 @@ namespace SyveTix.Telas
         private bool VerificarEmail()
         {
             Util.AdicionaLog("Verificando se existe o email.exe");
-            var localEmail = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "email.exe");
+            var localEmail = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Email.exe");
             var localEmailZip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "email.zip");
             try
             {
