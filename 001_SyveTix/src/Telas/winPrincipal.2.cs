@@ -566,7 +566,7 @@ namespace SyveTix.Telas
             btnDigitada.Visible = false;
             if (!File.Exists(Util.sCaminhoArqConfig))
             {
-                btnCancelar.Location = new System.Drawing.Point(332, 357);
+                btnCancelar.Location = new System.Drawing.Point(btnOK.Left - btnCancelar.Width - 6, btnOK.Top);
             }
         }
 

@@ -672,11 +672,11 @@ namespace SyveTix.Telas
                 string backgroundPath = string.Empty;    
                 if (AppDomain.CurrentDomain.BaseDirectory.ToUpper().Contains("DEBUG"))
                 {                      
-                    backgroundPath = AppDomain.CurrentDomain.BaseDirectory.ToUpper().Replace("DEBUG", "") + "\\Imagens\\venda\\tela_credito.png";
+                    backgroundPath = System.Text.RegularExpressions.Regex.Replace(AppDomain.CurrentDomain.BaseDirectory, "DEBUG", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase) + "\\Imagens\\venda\\tela_credito.png";
                 }
                 else
                 {
-                    backgroundPath = AppDomain.CurrentDomain.BaseDirectory.ToUpper().Replace("SYVETIX", "") + "\\Imagens\\venda\\tela_credito.png";
+                    backgroundPath = System.Text.RegularExpressions.Regex.Replace(AppDomain.CurrentDomain.BaseDirectory, "SYVETIX", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase) + "\\Imagens\\venda\\tela_credito.png";
                 }
 
                 this.BackgroundImage = Image.FromFile(backgroundPath);

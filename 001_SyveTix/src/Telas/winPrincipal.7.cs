@@ -668,7 +668,7 @@ namespace SyveTix.Telas
                 wc.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCallback2);
                 wc.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(Download.DownloadProgressCallback4);
 
-                wc.DownloadFileAsync(fileUri, destinoZip);
+                Task.Run(() => wc.DownloadFileAsync(fileUri, destinoZip)).Wait();
             }
             catch (Exception ex)
             {

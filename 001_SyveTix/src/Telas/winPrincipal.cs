@@ -400,14 +400,16 @@ namespace SyveTix.Telas
                     return;
                 }
             }
+            else if (objParametro.ArquivoConfiguracao == 1)
+                CarregaArquivoCliMC(); // a janela também lê o CliMC.ini (EXIBIRQRCODE, porta e mensagem do pinpad da carteira digital)
 
             Util.AdicionaLog("Carregou Parametros", null, false, false);
             Util.AdicionaLog("Carregou Layout", null, true, false);
 
             if (AppDomain.CurrentDomain.BaseDirectory.ToUpper().Contains("DEBUG"))
-                Util.sCaminhoArqConfig = (AppDomain.CurrentDomain.BaseDirectory + "\\configuracoes_layout_tela.ocx").ToUpper().Replace("DEBUG", "");
+                Util.sCaminhoArqConfig = System.Text.RegularExpressions.Regex.Replace(AppDomain.CurrentDomain.BaseDirectory + "\\configuracoes_layout_tela.ocx", "DEBUG", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             else
-                Util.sCaminhoArqConfig = (AppDomain.CurrentDomain.BaseDirectory + "\\configuracoes_layout_tela.ocx").ToUpper().Replace("SYVETIX", "");
+                Util.sCaminhoArqConfig = System.Text.RegularExpressions.Regex.Replace(AppDomain.CurrentDomain.BaseDirectory + "\\configuracoes_layout_tela.ocx", "SYVETIX", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
             try
             {
