@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
+using SyveTix.Classes;
 using Xunit;
 
 // Sobe a substituta dos serviços web (stubs/servicos.py) num estado novo e põe stubs/servicos.config ao lado do programa.
@@ -161,6 +162,147 @@ public class ServicosTestes : IClassFixture<ServicosWeb>
         Assert.Equal($"NSU={sPendente}|VALOR=10,00|STATUS=REMOVIDA", (string)SyveTixTestes.ExecutaComoPdv(Parametros(55, sPendente)).Retorno["Mensagem"]);
     }
 
+    static readonly string sPasta = AppDomain.CurrentDomain.BaseDirectory;
+
+    static void ArmazenaTransacao(string sNsu, string sAutorizacao)
+    {
+        MelnovoApi.urlApi = "http://127.0.0.1:8765/";
+        Assert.Equal("OK", MelnovoApi.EnviarTransacao(new TrnEnvio { Cnpj = "12345678000195", CodigoEmpresa = "0001", Pdv = "001", Nsu = sNsu, CodigoAutorizacao = sAutorizacao, Valor = "10,00", Parcelas = "1", CodigoResposta = "00", DataHora = DateTime.Now.ToString() }));
+    }
+
+    static void ApagaInstalacao()
+    {
+        File.Delete(Path.Combine(sPasta, "InitializedSyveTix.dat"));
+        File.Delete(Path.Combine(sPasta, DateTime.Now.ToString("ddMMyyyy") + "_infos.dat"));
+    }
+
+    [Fact]
+    public void PrimeiraExecucaoDoDiaRegistraOPdvEUmPdvDeOutraMaquinaERecusado()
+    {
+        ApagaInstalacao();
+        SyveTixTestes.ExecutaComoPdv(Parametros(56, "1"));
+        string[] arrInstalacao = File.ReadAllLines(Path.Combine(sPasta, "InitializedSyveTix.dat"));
+        Assert.Equal(Environment.MachineName, new Criptografia().Decrypt(arrInstalacao[3]));
+        Assert.True(File.Exists(Path.Combine(sPasta, DateTime.Now.ToString("ddMMyyyy") + "_infos.dat")));
+
+        using (var cliente = new WebClient())
+        {
+            foreach (var par in new[] { "cnpjemitente=12345678000195", "codigoempresa=0001", "codigofilial=0001", "pdv=002", "hostname=OUTRA-MAQUINA" })
+                cliente.Headers.Add(par.Split('=')[0], par.Split('=')[1]);
+            Assert.Equal("OK", cliente.UploadString("http://127.0.0.1:8765/Servicos/SetPDVMicro", ""));
+        }
+        ApagaInstalacao();
+        var (objRetorno, _) = SyveTixTestes.ExecutaComoPdv("56¬12345678000195¬1¬123¬10,00¬1¬20261218¬1¬002¬0001¬1¬0");
+        Assert.Equal("ErroDisplay", (string)objRetorno["Tipo"]);
+        Assert.StartsWith("O PDV: \"002\", JA FOI INSTALADO EM OUTRO COMPUTADOR", (string)objRetorno["Mensagem"]);
+        ApagaInstalacao();
+    }
+
+    [Fact]
+    public void EmpresaSitefPassaAoClientMEBaixaSuaAtualizacao()
+    {
+        File.Delete(Path.Combine(sPasta, "ClientM.exe"));
+        var (objRetorno, sLog) = SyveTixTestes.ExecutaComoPdv("1¬98765432000198¬1¬123¬10,00¬0¬20261218¬1¬001¬0002¬1¬0");
+        Assert.Contains("*** IDENTIFICOU QUE O CLIENTE É SITEF ***", sLog);
+        Assert.True(File.Exists(Path.Combine(sPasta, "Req", "Iniciar.dat")));
+        Assert.True(File.Exists(Path.Combine(sPasta, "ClientM.exe")));
+        Assert.Equal("Atualizacao Concluida, Refaca a Transacao", (string)objRetorno["Mensagem"]);
+    }
+
+    [Fact]
+    public void MudancaNoCliMCFicaNoLog()
+    {
+        SyveTixTestes.ExecutaComoPdv(Parametros(56, "1"));
+        ComCliMC("MENSAGEMPADRAO", "OUTRA MENSAGEM", () =>
+            Assert.Contains("HOUVE ALTERACAO NO ARQUIVO CliMC.ini", SyveTixTestes.ExecutaComoPdv(Parametros(56, "1")).Log));
+    }
+
+    [Fact]
+    public void DownloadDoEmailSoQuandoFalta()
+    {
+        string sEmail = Path.Combine(sPasta, "Email.exe");
+        File.Delete(sEmail);
+        Assert.Equal("SUCESSO", (string)SyveTixTestes.ExecutaComoPdv(Parametros(805)).Retorno["Mensagem"]);
+        DateTime dtBaixado = File.GetLastWriteTimeUtc(sEmail);
+        Assert.Equal("SUCESSO", (string)SyveTixTestes.ExecutaComoPdv(Parametros(805)).Retorno["Mensagem"]);
+        Assert.Equal(dtBaixado, File.GetLastWriteTimeUtc(sEmail));
+    }
+
+    [Fact]
+    public void StatusDeTransacaoVemDasTransacoesGuardadasNaApi()
+    {
+        ArmazenaTransacao("701", "123456");
+        var objLista = Newtonsoft.Json.Linq.JObject.Parse((string)SyveTixTestes.ExecutaComoPdv(Parametros(700, "701")).Retorno["Mensagem"]);
+        Assert.Contains("701", objLista["Transacoes"].ToString());
+    }
+
+    [Fact]
+    public void ComprovanteDeVendaPosSegueOsFiltrosDoParamTransacoesEPedeAAutorizacaoQuandoFalta()
+    {
+        ArmazenaTransacao("401", "654321");
+        string sConfig = Path.Combine(sPasta, "servicos.config");
+        string sCompleto = File.ReadAllText(sConfig);
+        File.WriteAllText(sConfig, "<appSettings><add key=\"MelnovoApi.urlApiPOS\" value=\"http://127.0.0.1:8765/transacao/\" /></appSettings>");
+        string sParam = Path.Combine(sPasta, "ParamTransacoes.dat");
+        string sData = DateTime.Now.ToString("dd/MM/yyyy");
+        try
+        {
+            File.WriteAllText(sParam, $"DATAINICIO={sData}¬DATAFIM={sData}¬HORAINICIO=00:00:00¬HORAFIM=23:59:59¬PAGINA=1¬QTDEREGISTROS=10¬NSU=401¬AUTORIZACAO=654321");
+            var (objRetorno, _) = SyveTixTestes.ExecutaComoPdv(Parametros(400));
+            Assert.Contains("NSU: 401  AUT: 654321", (string)objRetorno["Mensagem"]);
+            Assert.False(File.Exists(sParam));
+
+            File.WriteAllText(sParam, $"DATAINICIO={sData}¬DATAFIM={sData}¬HORAINICIO=00:00:00¬HORAFIM=23:59:59¬PAGINA=1¬QTDEREGISTROS=10¬NSU=¬AUTORIZACAO=");
+            Assert.Contains("NSU: 401  AUT: 654321", (string)SyveTixTestes.ExecutaComoPdv(Parametros(400), "654321").Retorno["Mensagem"]);
+        }
+        finally
+        {
+            File.WriteAllText(sConfig, sCompleto);
+        }
+    }
+
+    [Fact]
+    public void CertificadosVpnVemDaApiOuDoFtpEOsKeyFicamAoLadoDoPrograma()
+    {
+        MelnovoApi.urlApi = "http://127.0.0.1:8765/";
+        MelnovoApi.urlFtp = "ftp://127.0.0.1:2121/certificados/";
+        var frm = (SyveTix.Telas.winPrincipal)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SyveTix.Telas.winPrincipal));
+        frm.objParametro = new Parametro { IsModoEscondido = true, Nome = "12345678000195_0001_0001_0001", Descricao = "MelnovoCard" };
+        string sKey = Path.Combine(sPasta, frm.objParametro.Nome + ".key");
+
+        File.Delete(sKey);
+        Assert.True(frm.BaixarCertificados());
+        Assert.True(File.Exists(sKey));
+
+        File.Delete(sKey);
+        Assert.True((bool)typeof(SyveTix.Telas.winPrincipal).GetMethod("BaixarCertificadoFtpMelnovo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frm, null));
+        Assert.True(File.Exists(sKey));
+        File.Delete(sKey);
+    }
+
+    [Fact]
+    public void VendaPixEntregaOQrCodeEOComprovanteDepoisDoPagamento()
+    {
+        var (objRetorno, sLog) = SyveTixTestes.ExecutaComoPdv(Parametros(51), objMensagem =>
+        {
+            Match m = Regex.Match((string)objMensagem["Mensagem"], @"^NSU=(\d+)\|ORIGEM=PIX\|VALOR=10,00\|QRCODE=000201");
+            if (m.Success)
+                servicos.Pagar(m.Groups[1].Value);
+        });
+        Assert.Equal("Retorno", (string)objRetorno["Tipo"]);
+        Assert.Contains("VENDA PIX", (string)objRetorno["Mensagem"]);
+        Assert.Contains("VALOR TOTAL: R$ 10,00", (string)objRetorno["Mensagem"]);
+        Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ultimo_qrmelnovo.txt")));
+    }
+}
+
+// Numa substituta nova: o primeiro cadastro da loja ainda não foi feito por outra venda.
+public class CadastroCarteiraTestes : IClassFixture<ServicosWeb>
+{
+    public CadastroCarteiraTestes(ServicosWeb servicos) { }
+
+    static string Parametros(int iOperacao) => $"{iOperacao}¬12345678000195¬1¬123¬10,00¬0¬20261218¬1¬001¬0001¬1¬0";
+
     [Fact]
     public void CadastroDeLojaEDeCaixaReconheceOJaFeitoERecusaOutraCarteiraNoCaixa()
     {
@@ -180,18 +322,4 @@ public class ServicosTestes : IClassFixture<ServicosWeb>
         Assert.False(File.Exists(Path.Combine(sPasta, "InitializedCxQRMelnovo.dat")));
     }
 
-    [Fact]
-    public void VendaPixEntregaOQrCodeEOComprovanteDepoisDoPagamento()
-    {
-        var (objRetorno, sLog) = SyveTixTestes.ExecutaComoPdv(Parametros(51), objMensagem =>
-        {
-            Match m = Regex.Match((string)objMensagem["Mensagem"], @"^NSU=(\d+)\|ORIGEM=PIX\|VALOR=10,00\|QRCODE=000201");
-            if (m.Success)
-                servicos.Pagar(m.Groups[1].Value);
-        });
-        Assert.Equal("Retorno", (string)objRetorno["Tipo"]);
-        Assert.Contains("VENDA PIX", (string)objRetorno["Mensagem"]);
-        Assert.Contains("VALOR TOTAL: R$ 10,00", (string)objRetorno["Mensagem"]);
-        Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ultimo_qrmelnovo.txt")));
-    }
 }

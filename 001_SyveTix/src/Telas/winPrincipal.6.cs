@@ -672,11 +672,11 @@ namespace SyveTix.Telas
                 string backgroundPath = string.Empty;    
                 if (AppDomain.CurrentDomain.BaseDirectory.ToUpper().Contains("DEBUG"))
                 {                      
-                    backgroundPath = System.Text.RegularExpressions.Regex.Replace(AppDomain.CurrentDomain.BaseDirectory, "DEBUG", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase) + "\\Imagens\\venda\\tela_credito.png";
+                    backgroundPath = Path.Combine(System.Text.RegularExpressions.Regex.Replace(AppDomain.CurrentDomain.BaseDirectory, "DEBUG", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase), "Imagens", "venda", "tela_credito.png");
                 }
                 else
                 {
-                    backgroundPath = System.Text.RegularExpressions.Regex.Replace(AppDomain.CurrentDomain.BaseDirectory, "SYVETIX", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase) + "\\Imagens\\venda\\tela_credito.png";
+                    backgroundPath = Path.Combine(System.Text.RegularExpressions.Regex.Replace(AppDomain.CurrentDomain.BaseDirectory, "SYVETIX", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase), "Imagens", "venda", "tela_credito.png");
                 }
 
                 this.BackgroundImage = Image.FromFile(backgroundPath);
@@ -686,7 +686,7 @@ namespace SyveTix.Telas
                 {
                     winMessageBox frm = new winMessageBox(enTipoMessageBox.Ok, "Não foi possível carregar os parametros do sistema. Contate o suporte.");
                     frm.ShowDialog();
-                    Close();
+                    Environment.Exit(0); // como os outros erros de carga da tela no construtor: a janela ainda não foi aberta
                 }
 
                 Util.PercorreControles(Controls, frmConfig);
