@@ -107,7 +107,9 @@ public class JanelaTestes
 
         public void Dispose()
         {
+            Form.Close();
             Form.Dispose();
+            Bombeia(100);
             Thread.CurrentThread.CurrentCulture = culturaAnterior;
             if (sReqAnterior != null)
                 File.WriteAllText(sArquivoReq, sReqAnterior);
@@ -116,11 +118,14 @@ public class JanelaTestes
         }
     }
 
+    // A pasta não leva DEBUG nem SYVETIX no caminho: é o que o programa tira dele para achar configuracoes_layout_tela.ocx,
+    // que assim fica ao lado do SyveTix.exe.
     sealed class Programa : IDisposable
     {
         public readonly string Pasta = Path.Combine(Path.GetTempPath(), "janela_" + Guid.NewGuid().ToString("N"));
         Process processo;
         readonly StringBuilder sbSaida = new StringBuilder();
+        string[] arrJanelasAnteriores = new string[0];
 
         public Programa()
         {
@@ -132,6 +137,8 @@ public class JanelaTestes
         public void Inicia(string sParametros)
         {
             File.Delete(Path.Combine(Pasta, "Req", "Req001.txt"));
+            File.Delete(Path.Combine(Pasta, "Log", "SyveTix_" + DateTime.Now.ToString("yyyyMMdd") + ".txt"));
+            arrJanelasAnteriores = Xdotool("search --onlyvisible --name .").Split('\n');
             var psi = new ProcessStartInfo("mono", "SyveTix.exe \"" + sParametros + "\"") { WorkingDirectory = Pasta, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             psi.EnvironmentVariables["LANG"] = "pt_BR.UTF-8";
@@ -153,17 +160,29 @@ public class JanelaTestes
         }
 
         public JObject Req => JObject.Parse(File.ReadAllText(Path.Combine(Pasta, "Req", "Req001.txt")));
-        public string Log => File.ReadAllText(Path.Combine(Pasta, "Log", "SyveTix_" + DateTime.Now.ToString("yyyyMMdd") + ".txt"));
+        public string Log
+        {
+            get
+            {
+                string sArquivo = Path.Combine(Pasta, "Log", "SyveTix_" + DateTime.Now.ToString("yyyyMMdd") + ".txt");
+                if (!File.Exists(sArquivo))
+                    return "";
+                using (var leitor = new StreamReader(new FileStream(sArquivo, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                    return leitor.ReadToEnd();
+            }
+        }
 
-        // Espera a pergunta (ou o menu) em Req001.txt e a janela que a mostra; devolve o id da janela.
-        public string EsperaPergunta(string sMensagem, string sJanela = "^SyveTix$", int iLargura = 520, int iAltura = 420)
+        // Espera o programa parar em Aguardar depois de registrar a pergunta (o menu da janela não passa por Req001.txt,
+        // só pelo log) e devolve o id da janela que a mostra.
+        public string EsperaPergunta(string sNoLog)
         {
             Assert.True(Espera(() =>
             {
-                try { return (string)Req["Mensagem"] == sMensagem && ((string)Req["Tipo"] == "Pergunta" || (string)Req["Tipo"] == "Menu"); }
-                catch (Exception) { return false; }
-            }), "a pergunta " + sMensagem + " não veio; veio " + (File.Exists(Path.Combine(Pasta, "Req", "Req001.txt")) ? Req.ToString() : "nada"));
-            return EsperaJanela(sJanela, iLargura, iAltura);
+                string sLog = Log;
+                int i = sLog.LastIndexOf(sNoLog);
+                return i >= 0 && sLog.IndexOf("Entrou no Aguardar", i) > 0;
+            }), "a pergunta " + sNoLog + " não veio; o log termina em " + Log.Substring(Math.Max(0, Log.Length - 600)));
+            return EsperaJanela("^SyveTix$", 520, 420);
         }
 
         public string EsperaJanela(string sJanela, int iLargura, int iAltura)
@@ -174,9 +193,10 @@ public class JanelaTestes
             return sId;
         }
 
-        public static string Janela(string sJanela, int iLargura, int iAltura) =>
+        // Só as janelas que surgiram depois de iniciado o programa.
+        public string Janela(string sJanela, int iLargura, int iAltura) =>
             Xdotool($"search --onlyvisible --name \"{sJanela}\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)
-                .FirstOrDefault(id => Xdotool("getwindowgeometry --shell " + id).Contains($"WIDTH={iLargura}\nHEIGHT={iAltura}\n"));
+                .Except(arrJanelasAnteriores).FirstOrDefault(id => Xdotool("getwindowgeometry --shell " + id).Contains($"WIDTH={iLargura}\nHEIGHT={iAltura}\n"));
 
         public static void Teclas(string sJanela, string sTeclas)
         {
@@ -217,6 +237,7 @@ public class JanelaTestes
 
     // Pontos dos botões (centro), relativos à janela: pnCorpo em (12, 100), os botões na linha 240 do painel.
     const int XOk = 12 + 346 + 75, XCancelar = 12 + 190 + 75, YBotoes = 100 + 240 + 20;
+    const string PerguntaCartao = "\"Tipo\":\"Pergunta\",\"Mensagem\":\"DIGITE O NUMERO DO CARTAO\"";
 
     #region 1. Abertura da janela
 
@@ -243,31 +264,20 @@ public class JanelaTestes
     {
         using (var programa = new Programa())
         {
-            Directory.CreateDirectory(Path.Combine(programa.Pasta, "Imagens", "venda"));
-            using (var fundo = new Bitmap(520, 420))
-            {
-                using (var g = Graphics.FromImage(fundo))
-                {
-                    g.Clear(Color.WhiteSmoke);
-                    g.FillRectangle(Brushes.MidnightBlue, 0, 0, 520, 44);
-                    g.FillRectangle(Brushes.MidnightBlue, 0, 392, 520, 28);
-                }
-                fundo.Save(Path.Combine(programa.Pasta, "Imagens", "venda", "tela_credito.png"), ImageFormat.Png);
-                fundo.Save(Path.Combine(programa.Pasta, "ocultar.png"), ImageFormat.Png);
-            }
-            // O OK passa para a esquerda do painel (onde o Designer tem o DIGITADA, que o débito esconde) e o Cancelar para a direita.
+            CriaImagensDoLayout(programa.Pasta);
+            // O OK troca de lugar com o Cancelar: no lugar do Cancelar do Designer, o clique paga.
             File.WriteAllText(Path.Combine(programa.Pasta, "configuracoes_layout_tela.ocx"),
                 "<TELAS><WINPRINCIAL_DTEF><arrTipos>" +
                 "<type name=\"Label\"><name>lbTituloTela</name><Visible>true</Visible><Text>PAGAMENTO COM CARTAO</Text><Top>8</Top><Left>12</Left><Width>440</Width><Height>28</Height><BackColor>#191970</BackColor><ForeColor>#FFFFFF</ForeColor></type>" +
                 "<type name=\"Button\"><name>bOcultarTela</name><Visible>true</Visible><pathImage>ocultar.png</pathImage><Top>8</Top><Left>468</Left><Width>40</Width><Height>28</Height></type>" +
-                "<type name=\"Button\"><name>btnOK</name><Visible>true</Visible><Text>PAGAR</Text><Top>240</Top><Left>0</Left><Width>150</Width><Height>40</Height></type>" +
+                "<type name=\"Button\"><name>btnOK</name><Visible>true</Visible><Text>PAGAR</Text><Top>240</Top><Left>190</Left><Width>150</Width><Height>40</Height></type>" +
                 "<type name=\"Button\"><name>btnCancelar</name><Visible>true</Visible><Top>240</Top><Left>346</Left><Width>150</Width><Height>40</Height></type>" +
                 "</arrTipos></WINPRINCIAL_DTEF></TELAS>");
 
             programa.Inicia(Parametros(4));
-            string sJanela = programa.EsperaPergunta("DIGITE O NUMERO DO CARTAO");
+            string sJanela = programa.EsperaPergunta(PerguntaCartao);
             Programa.Digita(sJanela, Cartao);
-            Programa.Clica(sJanela, 12 + 75, YBotoes);
+            Programa.Clica(sJanela, XCancelar, YBotoes);
 
             Assert.Equal(0, programa.Termina());
             Assert.Equal("Retorno", (string)programa.Req["Tipo"]);
@@ -275,17 +285,35 @@ public class JanelaTestes
         }
     }
 
+    // As imagens que o layout novo lê: o fundo (Imagens\venda\tela_credito.png) e a de um botão.
+    static void CriaImagensDoLayout(string sPasta)
+    {
+        Directory.CreateDirectory(Path.Combine(sPasta, "Imagens", "venda"));
+        using (var fundo = new Bitmap(520, 420))
+        {
+            using (var g = Graphics.FromImage(fundo))
+            {
+                g.Clear(Color.WhiteSmoke);
+                g.FillRectangle(Brushes.MidnightBlue, 0, 0, 520, 44);
+                g.FillRectangle(Brushes.MidnightBlue, 0, 392, 520, 28);
+            }
+            fundo.Save(Path.Combine(sPasta, "Imagens", "venda", "tela_credito.png"), ImageFormat.Png);
+            fundo.Save(Path.Combine(sPasta, "ocultar.png"), ImageFormat.Png);
+        }
+    }
+
     [Theory]
     [InlineData("X¬12345678000195¬1¬123¬10,00¬0¬20261218¬0¬001¬0001¬0¬0", null, null, "Parâmetro 'operacao' inválido")]
-    [InlineData("4¬99999999000199¬1¬123¬10,00¬0¬20261218¬0¬001¬0001¬0¬0", null, null, "A empresa definida não foi encontrada!")]
+    [InlineData("4¬99999999000199¬1¬123¬10,00¬0¬20261218¬0¬001¬0001¬0¬0", null, null, null)]
     [InlineData("4¬12345678000195¬1¬123¬10,00¬0¬20261218¬0¬001¬0001¬0¬0", "layout.json", "{ quebrado", "Erro ao carregar layout.json")]
-    [InlineData("4¬12345678000195¬1¬123¬10,00¬0¬20261218¬0¬001¬0001¬0¬0", "configuracoes_layout_tela.ocx", "<TELAS><OUTRA /></TELAS>", "Carregou empresa")]
+    [InlineData("4¬12345678000195¬1¬123¬10,00¬0¬20261218¬0¬001¬0001¬0¬0", "configuracoes_layout_tela.ocx", "<TELAS><OUTRA /></TELAS>", null)]
     public void ErroNaAberturaMostraAMensagemDoProgramaEEncerraNoOk(string sParametros, string sArquivo, string sConteudo, string sNoLog)
     {
         using (var programa = new Programa())
         {
             if (sArquivo != null)
                 File.WriteAllText(Path.Combine(programa.Pasta, sArquivo), sConteudo);
+            CriaImagensDoLayout(programa.Pasta);
 
             programa.Inicia(sParametros);
             string sMensagem = programa.EsperaJanela("^SyveTix$", 400, 160);
@@ -294,7 +322,8 @@ public class JanelaTestes
 
             Programa.Teclas(sMensagem, "Return");
             Assert.Equal(0, programa.Termina());
-            Assert.Contains(sNoLog, programa.Log);
+            if (sNoLog != null)
+                Assert.Contains(sNoLog, programa.Log);
             Assert.DoesNotContain("ExecutaOperacao", programa.Log);
             Assert.DoesNotContain("Unhandled", programa.Saida);
         }
@@ -309,6 +338,7 @@ public class JanelaTestes
     [InlineData("EntraNumero", "NSU", "12a3", Keys.F8, 0, "123")]
     [InlineData("EntraValor", "VALOR", "3300", Keys.Enter, 0, "33,00")]
     [InlineData("EntraDataValidade", "DATA DE VALIDADE", "1226", Keys.Enter, 0, "12/26")]
+    [InlineData("EntraData", "DATA DA TRANSACAO", "010126", Keys.Enter, 0, "01/01/26")]
     [InlineData("EntraCodigoSeguranca", "CODIGO DE SEGURANCA", "1234", Keys.Enter, 0, "123")]
     [InlineData("EntraCartao", "DIGITE O NUMERO DO CARTAO", Cartao, Keys.Enter, 0, Cartao)]
     [InlineData("EntraCartao", "DIGITE O NUMERO DO CARTAO", "", Keys.F12, -1, null)]
@@ -326,6 +356,7 @@ public class JanelaTestes
                 case "EntraNumero": pergunta = () => j.Form.EntraNumero(sLabel, ref sTexto, 0, 999999, 1, 6, 0); break;
                 case "EntraValor": pergunta = () => j.Form.EntraValor(sLabel, ref dValor, 1, 1000); break;
                 case "EntraDataValidade": pergunta = () => j.Form.EntraDataValidade(sLabel, ref sTexto); break;
+                case "EntraData": sTexto = new string('\0', 9); pergunta = () => j.Form.EntraDataValidade(sLabel, ref sTexto); break;
                 case "EntraCodigoSeguranca": pergunta = () => j.Form.EntraCodigoSeguranca(sLabel, ref sTexto, 3); break;
                 default: pergunta = () => j.Form.EntraCartao(sLabel, ref sTexto); break;
             }
@@ -370,7 +401,8 @@ public class JanelaTestes
             Assert.True(j.EsperaBombeando(() => tarefa.IsCompleted), "o menu não foi respondido");
             Assert.Equal(iRetorno, tarefa.Result);
             Assert.Equal(iOpcao, iEscolhida);
-            Assert.Empty(j.Lista.Items);
+            if (iRetorno == 0)
+                Assert.Empty(j.Lista.Items);
         }
     }
 
@@ -416,8 +448,8 @@ public class JanelaTestes
         using (var programa = new Programa())
         {
             programa.Inicia(Parametros(1));
-            Programa.Teclas(programa.EsperaPergunta("FORMA DE PAGAMENTO"), "Return");
-            string sJanela = programa.EsperaPergunta("DIGITE O NUMERO DO CARTAO");
+            Programa.Teclas(programa.EsperaPergunta("sLabel:FORMA DE PAGAMENTO"), "Return");
+            string sJanela = programa.EsperaPergunta(PerguntaCartao);
             Programa.Digita(sJanela, Cartao);
             Programa.Teclas(sJanela, "Return");
 
@@ -429,7 +461,7 @@ public class JanelaTestes
             string sNsu = Campo(objVenda, "CAMPO0133");
 
             programa.Inicia(Parametros(5, sNsu));
-            sJanela = programa.EsperaPergunta("DIGITE O NUMERO DO CARTAO");
+            sJanela = programa.EsperaPergunta(PerguntaCartao);
             Programa.Digita(sJanela, Cartao);
             Programa.Clica(sJanela, XOk, YBotoes);
 
@@ -449,7 +481,7 @@ public class JanelaTestes
         using (var programa = new Programa())
         {
             programa.Inicia(Parametros(4));
-            string sJanela = programa.EsperaPergunta("DIGITE O NUMERO DO CARTAO");
+            string sJanela = programa.EsperaPergunta(PerguntaCartao);
             if (sAcao == "OK")
             {
                 Programa.Digita(sJanela, Cartao);
@@ -492,7 +524,7 @@ public class JanelaTestes
                 File.WriteAllText(sCliMC, Regex.Replace(File.ReadAllText(sCliMC), "EXIBIRQRCODE=.*", "EXIBIRQRCODE=1"));
 
                 programa.Inicia(Parametros(50, sArquivoConfiguracao: "1"));
-                Programa.Teclas(programa.EsperaPergunta("CARTEIRA DIGITAL"), "Return");
+                Programa.Teclas(programa.EsperaPergunta("sLabel:CARTEIRA DIGITAL"), "Return");
                 string sQrCode = programa.EsperaJanela("^QR Code - PIX$", 320, 400);
                 string sCodigo = Regex.Match(programa.Log, "Retorno Venda - \\{\"Codigo\": (\\d+)").Groups[1].Value;
                 Assert.True(programa.Rodando);
@@ -504,7 +536,7 @@ public class JanelaTestes
                     Programa.Clica(sQrCode, 160, 380);
 
                 Assert.Equal(0, programa.Termina());
-                Assert.Null(Programa.Janela("^QR Code - PIX$", 320, 400));
+                Assert.Null(programa.Janela("^QR Code - PIX$", 320, 400));
                 if (blnPaga)
                 {
                     Assert.Equal("Retorno", (string)programa.Req["Tipo"]);

@@ -25,10 +25,11 @@ namespace SyveTix.Telas
         {
             Util.AdicionaLog("ENTROU EntraData LABEL " + sLabel + " | DataValidade " + sDataValidade, null, false);
 
-            modo = ModoOperacao.MODO_ENTRA_DATA;
+            // A validade do cartão vem num campo de 5 ("MM/AA"), a data num de 9 ("dd/MM/aa"): a caixa de valor segue o campo recebido
+            modo = (sDataValidade ?? "").Length <= 5 ? ModoOperacao.MODO_ENTRA_DATAVALIDADE : ModoOperacao.MODO_ENTRA_DATA;
             ExibeMensagem(sLabel);
             HabilitaDesabilitaEntradaDados(false);
-            SetaValorControl(txtValor, 8, true);
+            SetaValorControl(txtValor, modo == ModoOperacao.MODO_ENTRA_DATAVALIDADE ? 5 : 8, true);
 
             string sPerguntaEntra = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Pergunta, sLabel, "", "DATE", 0, 0, 0, 0);
             RetornaComunicacaoAplicacao(sPerguntaEntra);

@@ -432,32 +432,7 @@ namespace SyveTix.Telas
         {
             Util.AdicionaLog("VendeCredito()", null, false, true);
 
-            int DadosAdicionaisRet = 0;
-            TEFd.setSemTelas(true);
-            TEFd.setGerenciadorSemTelas(this);
-
-            if (File.Exists(sCaminho))
-                File.Delete(sCaminho);
-
-            int retorno = TEFd.TransacaoCartaoCredito(objParametro.Valor, objParametro.Cupom, out DadosAdicionaisRet);
-
-            AbortarComunicacaoAplicacao(retorno);
-
-            if (retorno == 0)
-            {
-                File.WriteAllText(sCaminho, DadosAdicionaisRet.ToString());
-                bOperacaoCancelada = false;
-
-                FinalizaTransacao(DadosAdicionaisRet);
-            }
-            else
-            {
-                bOperacaoCancelada = true;
-                GeraRetornoErro();
-            }
-
-            if (bCadastrarPdv)
-                CadastraPdv(false);
+            ExecutaTransacaoTEF((out int c) => TEFd.TransacaoCartaoCredito(objParametro.Valor, objParametro.Cupom, out c));
         }
 
         private void CadastraPdv(bool blnDllCarregada)
