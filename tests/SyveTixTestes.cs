@@ -90,8 +90,10 @@ public class SyveTixTestes
         Assert.Equal(sMensagem, (string)objRetorno["Mensagem"]);
     }
 
-    [Fact]
-    public void PerguntaDaBibliotecaVaiParaReqEARespostaVoltaDeResp()
+    [Theory]
+    [InlineData("NOME DO CLIENTE", "STRING", "JOAO DA SILVA")]
+    [InlineData("CODIGO DE SEGURANCA", "INT", "123")]
+    public void PerguntaDaBibliotecaVaiParaReqEARespostaVoltaDeResp(string sRotulo, string sTipoDado, string sResposta)
     {
         var frm = (winPrincipal)FormatterServices.GetUninitializedObject(typeof(winPrincipal));
         frm.objParametro = new Parametro { IsModoEscondido = true };
@@ -102,7 +104,9 @@ public class SyveTixTestes
         IntPtr pTexto = Marshal.AllocHGlobal(64);
         Marshal.Copy(new byte[64], 0, pTexto, 64);
         int iRetorno = -99;
-        var biblioteca = new Thread(() => iRetorno = TEFd.CallBackPDVEntraString(new StringBuilder("NOME DO CLIENTE"), pTexto, new StringBuilder("20")));
+        var biblioteca = new Thread(() => iRetorno = sTipoDado == "STRING"
+            ? TEFd.CallBackPDVEntraString(new StringBuilder(sRotulo), pTexto, new StringBuilder("20"))
+            : TEFd.CallBackPDVEntraCodigoSeguranca(new StringBuilder(sRotulo), pTexto, 3));
         biblioteca.Start();
 
         var procs = typeof(winPrincipal).GetMethod("Procs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
@@ -110,11 +114,11 @@ public class SyveTixTestes
             Thread.Sleep(10);
         JObject objPergunta = JObject.Parse(File.ReadAllText(ArquivoReq));
         Assert.Equal("Pergunta", (string)objPergunta["Tipo"]);
-        Assert.Equal("NOME DO CLIENTE", (string)objPergunta["Mensagem"]);
-        Assert.Equal("STRING", (string)objPergunta["TipoDado"]);
+        Assert.Equal(sRotulo, (string)objPergunta["Mensagem"]);
+        Assert.Equal(sTipoDado, (string)objPergunta["TipoDado"]);
 
         Directory.CreateDirectory(Path.GetDirectoryName(ArquivoResp));
-        File.WriteAllText(ArquivoResp, "JOAO DA SILVA");
+        File.WriteAllText(ArquivoResp, sResposta);
         for (int i = 0; i < 500 && biblioteca.IsAlive; i++)
         {
             procs.Invoke(frm, null);
@@ -123,7 +127,7 @@ public class SyveTixTestes
 
         Assert.False(biblioteca.IsAlive);
         Assert.Equal(0, iRetorno);
-        Assert.Equal("JOAO DA SILVA", Marshal.PtrToStringAnsi(pTexto));
+        Assert.Equal(sResposta, Marshal.PtrToStringAnsi(pTexto));
         Assert.False(File.Exists(ArquivoResp));
         Marshal.FreeHGlobal(pTexto);
     }

@@ -663,6 +663,7 @@ namespace SyveTix.Telas
                                 sRespEntraString = sConteudo;
                                 break;
                             case ModoOperacao.MODO_ENTRA_CARTAO:
+                            case ModoOperacao.MODO_ENTRA_CODIGO_SEGURANCA:
                                 sRespEntraString = sConteudo;
                                 break;
                             default:
