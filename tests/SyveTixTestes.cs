@@ -110,7 +110,7 @@ public class SyveTixTestes
         biblioteca.Start();
 
         var procs = typeof(winPrincipal).GetMethod("Procs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        for (int i = 0; i < 500 && !File.Exists(ArquivoReq); i++)
+        for (int i = 0; i < 500 && !(File.Exists(ArquivoReq) && File.ReadAllText(ArquivoReq).EndsWith("}")); i++)
             Thread.Sleep(10);
         JObject objPergunta = JObject.Parse(File.ReadAllText(ArquivoReq));
         Assert.Equal("Pergunta", (string)objPergunta["Tipo"]);

@@ -86,12 +86,13 @@ namespace SyveTix.Telas
             string sRetorno = sLogTransacoes ?? "";
             if (sLogEstendido != null || vstrPrint != null)
             {
+                string sControle = File.Exists(sCaminho) ? File.ReadAllText(sCaminho).Trim() : null;
                 StringBuilder sb = new StringBuilder();
                 sb.Append($"CAMPO0160={objParametro.Cupom}¬");
                 sb.Append($"CAMPO0002={objParametro.Valor:0.00}¬");
                 sb.Append($"CAMPO0505={objParametro.QuantidadeParcelas}¬");
-                if (File.Exists(sCaminho))
-                    sb.Append($"CAMPO0133={File.ReadAllText(sCaminho).Trim()}¬");
+                if (sControle != null)
+                    sb.Append($"CAMPO0133={sControle}¬");
                 sb.Append($"LOGTRANSACAO={(sLogTransacoes ?? "").Trim().TrimEnd('\0')}¬");
                 sb.Append($"LOGESTENDIDO={(sLogEstendido ?? "").Trim().TrimEnd('\0')}¬");
                 sb.Append($"LOGFAMILIA={(sLogFamilia ?? "").Trim().TrimEnd('\0')}¬");
@@ -99,8 +100,8 @@ namespace SyveTix.Telas
                 sRetorno = sb.ToString();
 
                 bool blnCancelamento = objParametro.Operacao == enOperacao.Cancelamento || objParametro.Operacao == enOperacao.CancelarCompleto;
-                if (sLogEstendido != null && (blnCancelamento || File.Exists(sCaminho)))
-                    AtualizarTrn(blnCancelamento ? objParametro.Nsu.ToString() : File.ReadAllText(sCaminho).Trim(), blnCancelamento ? "78" : "00", DateTime.Now.ToString());
+                if (sLogEstendido != null && (blnCancelamento || sControle != null))
+                    AtualizarTrn(blnCancelamento ? objParametro.Nsu.ToString() : sControle, blnCancelamento ? "78" : "00", DateTime.Now.ToString());
             }
 
             RetornaComunicacaoAplicacao(RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, sRetorno));
