@@ -262,22 +262,25 @@ public class ServicosTestes : IClassFixture<ServicosWeb>
     }
 
     [Fact]
-    public void CertificadosVpnVemDaApiOuDoFtpEOsKeyFicamAoLadoDoPrograma()
+    public void CertificadosVpnVemDa998OuDoFtpEOsKeyFicamAoLadoDoPrograma()
     {
-        MelnovoApi.urlApi = "http://127.0.0.1:8765/";
+        const string sNome = "12345678000195_0001_0001_0001";
+        string sKey = Path.Combine(sPasta, sNome + ".key");
+
+        File.Delete(sKey);
+        Assert.Equal("SUCESSO", (string)SyveTixTestes.ExecutaSyveTix($"998¬{sNome}¬MelnovoCard")["Mensagem"]);
+        Assert.True(File.Exists(sKey));
+        Assert.True(File.Exists(Path.Combine(sPasta, sNome + ".crt")));
+        Assert.Equal("FALHA", (string)SyveTixTestes.ExecutaSyveTix("998¬99999999000199_0001_0001_0001¬MelnovoCard")["Mensagem"]);
+
+        File.Delete(sKey);
         MelnovoApi.urlFtp = "ftp://127.0.0.1:2121/certificados/";
         var frm = (SyveTix.Telas.winPrincipal)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SyveTix.Telas.winPrincipal));
-        frm.objParametro = new Parametro { IsModoEscondido = true, Nome = "12345678000195_0001_0001_0001", Descricao = "MelnovoCard" };
-        string sKey = Path.Combine(sPasta, frm.objParametro.Nome + ".key");
-
-        File.Delete(sKey);
-        Assert.True(frm.BaixarCertificados());
-        Assert.True(File.Exists(sKey));
-
-        File.Delete(sKey);
+        frm.objParametro = new Parametro { Nome = sNome };
         Assert.True((bool)typeof(SyveTix.Telas.winPrincipal).GetMethod("BaixarCertificadoFtpMelnovo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frm, null));
         Assert.True(File.Exists(sKey));
         File.Delete(sKey);
+        File.Delete(Path.Combine(sPasta, sNome + ".crt"));
     }
 
     [Fact]

@@ -691,8 +691,8 @@ namespace SyveTix.Telas
                     objParametro = new Parametro
                     {
                         Operacao = (enOperacao)intOperacao,
-                        Nome = arrParametros[0],
-                        Descricao = arrParametros[1]
+                        Nome = arrParametros[1],
+                        Descricao = arrParametros[2]
                     };
                     return true;
                 }

@@ -456,7 +456,8 @@ namespace SyveTix.Telas
             Util.AdicionaLog("Carregou configurações", null, false, false);
 
             if (Util.Configuracoes.arrEmpresas.FirstOrDefault(p => p.CNPJ == objParametro.EmpresaSelecionada) == null
-                && objParametro.Operacao != enOperacao.LimpezaDeTabelas)
+                && objParametro.Operacao != enOperacao.LimpezaDeTabelas
+                && objParametro.Operacao != enOperacao.BaixaCertificado)
             {
                 string sErroEmpresaNaoEncontrada = "A empresa definida não foi encontrada! Por favor, entre em contato com o suporte!";
                 if (objParametro.IsModoEscondido)
