@@ -57,7 +57,7 @@ namespace MPC_GP
     {
       if (LOG == null)
         return;
-      LOG.WriteLine(String.Format(DateTime.Now.ToString() + " " + _Buffer));
+      LOG.WriteLine(String.Format("{0} {1}", DateTime.Now, _Buffer));
       LOG.Flush();
     }
 
@@ -65,8 +65,12 @@ namespace MPC_GP
     {
       try
       { 
-        IPHostEntry lIPHostEntry = Dns.GetHostEntry(_IP);
-        IPAddress lIPAddress = lIPHostEntry.AddressList[1];
+        IPAddress lIPAddress;
+        if (!IPAddress.TryParse(_IP, out lIPAddress))
+        {
+          IPHostEntry lIPHostEntry = Dns.GetHostEntry(_IP);
+          lIPAddress = lIPHostEntry.AddressList[lIPHostEntry.AddressList.Length - 1];
+        }
         IPEndPoint ep = new IPEndPoint(lIPAddress, _Port);
         h = new Socket(lIPAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
         LogOpen("LOG_MPC_CLIENT.txt");
@@ -78,34 +82,42 @@ namespace MPC_GP
       catch (Exception ex)
       {
         LogWrite("***** OPEN ERROR -> " + ex.ToString(), false);
+        if (h != null)
+          h.Close();
         if (LOG != null)
           LOG.Close();
+        LOG = null;
         return(-2);
       }
     }
 
     public Int32 Listen (Int32 _Port)
     {
+      Socket lSocket = null;
       try
       {
         IPHostEntry lIPHostEntry = Dns.GetHostEntry("localhost");
-        IPAddress lIPAddress = lIPHostEntry.AddressList[1];
+        IPAddress lIPAddress = lIPHostEntry.AddressList[lIPHostEntry.AddressList.Length - 1];
         IPEndPoint localEndPoint = new IPEndPoint(lIPAddress, _Port);
-        Socket lSocket = new Socket(lIPAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+        lSocket = new Socket(lIPAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
         lSocket.Bind(localEndPoint);
         lSocket.Listen(10);
 
         LogOpen("LOG_MPC_SERVER.txt");
         LogWrite("Aguardando conexão...");
         h = lSocket.Accept();
+        lSocket.Close();
         LogWrite("Conectado.");
         return(0);
       }
       catch (Exception ex)
       {
         LogWrite("***** OPEN ERROR -> " + ex.ToString(), false);
+        if (lSocket != null)
+          lSocket.Close();
         if (LOG != null)
           LOG.Close();
+        LOG = null;
         return(-2);
       }
     }
@@ -127,7 +139,7 @@ namespace MPC_GP
           return(-1);
         }
       
-        if(h.Available <= 2)
+        if(h.Available < 2)
         {
           _Comando = new StringBuilder("");
           return(0);
@@ -159,7 +171,9 @@ namespace MPC_GP
       catch (Exception ex)
       {
         LogWrite("***** READ ERROR -> " + ex.ToString(), false);
-        LOG.Close();
+        if (LOG != null)
+          LOG.Close();
+        LOG = null;
         return(-2);
       }
     }
@@ -176,9 +190,10 @@ namespace MPC_GP
           return(-1);
         }
 
-        byte[] len = BitConverter.GetBytes((Int16)_Comando.Length);
+        byte[] dados = Encoding.UTF8.GetBytes(_Comando.ToString());
+        byte[] len = BitConverter.GetBytes((Int16)dados.Length);
         h.Send(len);
-        h.Send(Encoding.ASCII.GetBytes(_Comando.ToString()));
+        h.Send(dados);
 
         LogWrite("Enviado  '" + _Comando.ToString() + "'");
 
@@ -187,7 +202,9 @@ namespace MPC_GP
       catch (Exception ex)
       {
         LogWrite("***** WRITE ERROR -> " + ex.ToString(), true);
-        LOG.Close();
+        if (LOG != null)
+          LOG.Close();
+        LOG = null;
         return(-2);
       }
     }
@@ -200,13 +217,17 @@ namespace MPC_GP
         h.Close();
         LogWrite("Close.");
 
-        LOG.Close();
+        if (LOG != null)
+          LOG.Close();
+        LOG = null;
         return(0);
       }
       catch (Exception ex)
       {
         LogWrite("*** CLOSE ERROR -> " + ex.ToString(), false);
-        LOG.Close();
+        if (LOG != null)
+          LOG.Close();
+        LOG = null;
         return(-2);
       }
     }
