@@ -754,8 +754,9 @@ namespace SyveTix
         /// <summary>
         /// The full Parcele Mais call. It returns 11 if loading fails, otherwise the native code.
         /// </summary>
-        public static int TransacaoCartaoParceleMaisCompleta(decimal dValorTransacao, int iNumeroCupom, int iNumeroControle, int iCodigoTabela, int iNumeroParcelas, decimal dValorParcela, int iVencimentoPrimeiraParcela, bool bPermiteAlteracao)
+        public static int TransacaoCartaoParceleMaisCompleta(decimal dValorTransacao, int iNumeroCupom, out int iNumeroControle, int iCodigoTabela, int iNumeroParcelas, decimal dValorParcela, int iVencimentoPrimeiraParcela, bool bPermiteAlteracao)
         {
+            iNumeroControle = 0;
             // All buffers are built before CarregaDLL, so an exception while formatting is thrown
             // before the library is loaded.
             StringBuilder sValorTransacaoDPOS = new StringBuilder(FormataValorDPOS(12, dValorTransacao, false));

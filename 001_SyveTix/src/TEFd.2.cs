@@ -85,9 +85,9 @@ namespace SyveTix
 
             if (rc == 0)
             {
-                // Passing true makes FormataValorDPOS choose its multiplier from the width it
-                // receives, which here is the digit count of the incoming formatted value.
-                bufferEntrada = Encoding.ASCII.GetBytes((FormataValorDPOS(valorFormatado.Length, aux, true) + '\0').ToCharArray());
+                // The value is scaled back by 10 to the number of decimals, as it was read, and
+                // padded to the digit count of the incoming formatted value.
+                bufferEntrada = Encoding.ASCII.GetBytes((string.Format("{0:d" + valorFormatado.Length + "}", (long)(aux * (decimal)Math.Pow(10, quantidadeDecimais))) + '\0').ToCharArray());
                 Marshal.Copy(bufferEntrada, 0, valor, bufferEntrada.Length);
             }
 
@@ -169,8 +169,9 @@ namespace SyveTix
 
             if (rc == 0)
             {
-                // Only the string's own ASCII bytes are copied, with no NUL appended.
-                byte[] bufferEntrada = Encoding.ASCII.GetBytes(stringAux.ToCharArray());
+                // The string's ASCII bytes are copied followed by a NUL, so no earlier contents
+                // of the buffer are read as part of it.
+                byte[] bufferEntrada = Encoding.ASCII.GetBytes((stringAux + '\0').ToCharArray());
                 Marshal.Copy(bufferEntrada, 0, pString, bufferEntrada.Length);
             }
 
@@ -313,11 +314,11 @@ namespace SyveTix
             // The installment count is an int parsed from 3 bytes.
             int numeroParcelasAux = Util.ToIntDef(Encoding.ASCII.GetString(bufferNumeroParcelas), 0);
             decimal valorTransacaoAux = Util.ToDecimalDef(Encoding.ASCII.GetString(bufferValorTransacao), decimal.Zero);
-            valorMinimoParcelaAux = valorMinimoParcelaAux / 100.0m;
+            valorTransacaoAux = valorTransacaoAux / 100.0m;
             decimal valorParcelaAux = Util.ToDecimalDef(Encoding.ASCII.GetString(bufferValorParcela), decimal.Zero);
-            valorMinimoParcelaAux = valorMinimoParcelaAux / 100.0m;
+            valorParcelaAux = valorParcelaAux / 100.0m;
             decimal valorEntradaAux = Util.ToDecimalDef(Encoding.ASCII.GetString(bufferValorEntrada), decimal.Zero);
-            valorMinimoParcelaAux = valorMinimoParcelaAux / 100.0m;
+            valorEntradaAux = valorEntradaAux / 100.0m;
             string dataAux = Encoding.ASCII.GetString(bufferData);
 
             // Only valorMinimoParcelaAux goes in by value; the count, the amounts and the date are
@@ -326,15 +327,15 @@ namespace SyveTix
 
             if (rc == 0)
             {
-                // Amounts are written back with decimal.ToString() plus a NUL, not in the
-                // zero-padded cents form that FormataValorDPOS produces.
-                bufferValorMinimoParcela = Encoding.ASCII.GetBytes((valorMinimoParcelaAux.ToString() + '\0').ToCharArray());
+                // Amounts are written back as 12 zero-padded digits in cents (FormataValorDPOS)
+                // plus a NUL, the form they were read in.
+                bufferValorMinimoParcela = Encoding.ASCII.GetBytes((FormataValorDPOS(12, valorMinimoParcelaAux) + '\0').ToCharArray());
                 // {0:d2} pads the count to two digits, so 3 becomes 03, which with the NUL fills
                 // the 3-byte buffer exactly.
                 bufferNumeroParcelas = Encoding.ASCII.GetBytes((String.Format("{0:d2}", numeroParcelasAux) + '\0').ToCharArray());
-                bufferValorTransacao = Encoding.ASCII.GetBytes((valorTransacaoAux.ToString() + '\0').ToCharArray());
-                bufferValorParcela = Encoding.ASCII.GetBytes((valorParcelaAux.ToString() + '\0').ToCharArray());
-                bufferValorEntrada = Encoding.ASCII.GetBytes((valorEntradaAux.ToString() + '\0').ToCharArray());
+                bufferValorTransacao = Encoding.ASCII.GetBytes((FormataValorDPOS(12, valorTransacaoAux) + '\0').ToCharArray());
+                bufferValorParcela = Encoding.ASCII.GetBytes((FormataValorDPOS(12, valorParcelaAux) + '\0').ToCharArray());
+                bufferValorEntrada = Encoding.ASCII.GetBytes((FormataValorDPOS(12, valorEntradaAux) + '\0').ToCharArray());
                 // The date text goes back as the handler left it, plus a NUL.
                 bufferData = Encoding.ASCII.GetBytes((dataAux + '\0').ToCharArray());
 

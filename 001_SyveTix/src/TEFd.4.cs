@@ -234,11 +234,11 @@ namespace SyveTix
 
         public static int TransacaoEspecial(int iCodigoTransacao, ref string sDados)
         {
+            Byte[] bDados = Encoding.ASCII.GetBytes(string.Format("{0,-2048}", sDados).ToCharArray());
+
             sDados = "";
 
             if (!CarregaDLL()) return 11;
-
-            Byte[] bDados = Encoding.ASCII.GetBytes(string.Format("{0,-2048}", sDados).ToCharArray());
 
             int iRetorno = dllTransacaoEspecial(iCodigoTransacao, bDados);
 
@@ -284,7 +284,7 @@ namespace SyveTix
             StringBuilder sNumeroEmpresa = new StringBuilder(String.Format("{0:d4}", iNumeroEmpresa));
             StringBuilder sNumeroLoja = new StringBuilder(String.Format("{0:d4}", iNumeroLoja));
             StringBuilder sNumeroPDV = new StringBuilder(String.Format("{0:d3}", iNumeroPDV));
-            StringBuilder sDadosSolicitacao = new StringBuilder(String.Format("{0:-102}", sSolicitacao));
+            StringBuilder sDadosSolicitacao = new StringBuilder(String.Format("{0,-102}", sSolicitacao));
 
             Byte[] bDadosResposta = new Byte[102];
             Byte[] bMensagemErro = new Byte[64];
@@ -307,9 +307,9 @@ namespace SyveTix
         {
             if (!CarregaDLL()) return 11;
 
-            StringBuilder sNome = new StringBuilder(String.Format("{0:-20}", sNomeAutomacao));
-            StringBuilder sVersao = new StringBuilder(String.Format("{0:-20}", sVersaoAutomacao));
-            StringBuilder sResrv = new StringBuilder(String.Format("{0:-256}", sReservado));
+            StringBuilder sNome = new StringBuilder(String.Format("{0,-20}", sNomeAutomacao));
+            StringBuilder sVersao = new StringBuilder(String.Format("{0,-20}", sVersaoAutomacao));
+            StringBuilder sResrv = new StringBuilder(String.Format("{0,-256}", sReservado));
 
             dllIdentificacaoAutomacaoComercial = (_IdentificacaoAutomacaoComercial)GetDelegateFromDLL("IdentificacaoAutomacaoComercial", typeof(_IdentificacaoAutomacaoComercial));
             int iRetorno = dllIdentificacaoAutomacaoComercial(sNome, sVersao, sResrv);
@@ -412,7 +412,7 @@ namespace SyveTix
             StringBuilder sValorTransacao = new StringBuilder(FormataValorDPOS(12, dValorTransacao, false));
             StringBuilder sNumeroCupom = new StringBuilder(String.Format("{0:d6}", iNumeroCupom));
             StringBuilder sNumeroControle = new StringBuilder("0000000");
-            StringBuilder sReservadoParam = new StringBuilder(String.Format("{0:-128}", sReservado));
+            StringBuilder sReservadoParam = new StringBuilder(String.Format("{0,-128}", sReservado));
             
 
             dllTransacaoFuncoesAdministrativas = (_TransacaoFuncoesAdministrativas)GetDelegateFromDLL("TransacaoFuncoesAdministrativas", typeof(_TransacaoFuncoesAdministrativas));

@@ -205,7 +205,7 @@ namespace SyveTix
         /// <summary>
         /// Método que carrega a DLL e retorna reposta da requisição.
         /// </summary>
-        public static int CadastraPDVTelemarketing(decimal valorTransacao, string numeroLoja, int numeroPDV, out string mensagemPDV)
+        public static int CadastraPDVTelemarketing(int iNumeroEmpresa, string numeroLoja, int numeroPDV, out string mensagemPDV)
         {
             mensagemPDV = "";
 
@@ -215,7 +215,7 @@ namespace SyveTix
             }
 
             StringBuilder numeroEmpresa = new StringBuilder();
-            numeroEmpresa.AppendFormat("{0:d12}", (int)(valorTransacao * 100));
+            numeroEmpresa.AppendFormat("{0:d4}", iNumeroEmpresa);
             StringBuilder vendLoja = new StringBuilder(numeroLoja);
             StringBuilder nvendPDV = new StringBuilder(numeroPDV.ToString());
 

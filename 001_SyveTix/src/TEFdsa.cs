@@ -268,7 +268,7 @@ namespace SyveTix
             // The d2 format pads the area code to two digits, so 5 becomes "05" and 11 stays "11".
             // A value with three or more digits is sent in full.
             StringBuilder sbCodigoArea = new StringBuilder(String.Format("{0:d2}", iCodigoArea));
-            StringBuilder sbNumeroTelefone = new StringBuilder(String.Format("{0:-9}", sNumeroTelefone));
+            StringBuilder sbNumeroTelefone = new StringBuilder(String.Format("{0,-9}", sNumeroTelefone));
             StringBuilder sbNumeroControle = new StringBuilder("0000000");
 
             dllTransacaoRecargaCelular = (_TransacaoRecargaCelular)GetDelegateFromDLL("TransacaoRecargaCelular", typeof(_TransacaoRecargaCelular));
@@ -301,8 +301,8 @@ namespace SyveTix
             if (!CarregaDLL())
                 return 11;
 
-            StringBuilder sbNumeroCupom = new StringBuilder("000000");
-            StringBuilder sbNumeroControle = new StringBuilder(String.Format("{0:d6}", iNumeroCupom));
+            StringBuilder sbNumeroCupom = new StringBuilder(String.Format("{0:d6}", iNumeroCupom));
+            StringBuilder sbNumeroControle = new StringBuilder("0000000");
 
             dllTransacaoResgatePremio = (_TransacaoResgatePremio)GetDelegateFromDLL("TransacaoResgatePremio", typeof(_TransacaoResgatePremio));
 
@@ -311,7 +311,7 @@ namespace SyveTix
             if (!TEFd.bManterDLLCarregada) DescarregaDLL();
 
             if (iRetorno == 0)
-                iNumeroControle = Util.ToIntDef(sbNumeroCupom.ToString(), 0);
+                iNumeroControle = Util.ToIntDef(sbNumeroControle.ToString(), 0);
 
             return iRetorno;
         }
@@ -354,22 +354,22 @@ namespace SyveTix
             if (!CarregaDLL())
                 return 11;
 
-            StringBuilder sbCNPJ = new StringBuilder(String.Format("{0:-14}", sCNPJ));
-            StringBuilder sbNumeroSerie = new StringBuilder(String.Format("{0:-11}", sNumeroSerie));
-            StringBuilder sbCodigoFrentista = new StringBuilder(String.Format("{0:-5}", sCodigoFrentista));
-            StringBuilder sbCPFCNPJ = new StringBuilder(String.Format("{0:-14}", sCPFCNPJ));
+            StringBuilder sbCNPJ = new StringBuilder(String.Format("{0,-14}", sCNPJ));
+            StringBuilder sbNumeroSerie = new StringBuilder(String.Format("{0,-11}", sNumeroSerie));
+            StringBuilder sbCodigoFrentista = new StringBuilder(String.Format("{0,-5}", sCodigoFrentista));
+            StringBuilder sbCPFCNPJ = new StringBuilder(String.Format("{0,-14}", sCPFCNPJ));
             // The payment-mode boolean is converted to text by FormataSimNaoDPOS, because every
             // argument passed to this export is a StringBuilder.
             StringBuilder sbPagamentoTEF = new StringBuilder(FormataSimNaoDPOS(bPagamentoTEF));            
-            StringBuilder sbCartaoProprio = new StringBuilder(String.Format("{0:-6}", sCartaoProprio));
+            StringBuilder sbCartaoProprio = new StringBuilder(String.Format("{0,-6}", sCartaoProprio));
             // The sale value goes through FormataValorDPOS with width argument 12.
             StringBuilder sbDValor= new StringBuilder(FormataValorDPOS(12,dValor,false));
-            StringBuilder sbTelefoneCliente = new StringBuilder(String.Format("{0:-10}", sTelefoneCliente));
-            StringBuilder sbCodigoOrigem = new StringBuilder(String.Format("{0:-5}", sCodigoOrigem));
+            StringBuilder sbTelefoneCliente = new StringBuilder(String.Format("{0,-10}", sTelefoneCliente));
+            StringBuilder sbCodigoOrigem = new StringBuilder(String.Format("{0,-5}", sCodigoOrigem));
             // The points balance goes through the same amount formatter as the sale value, so both
             // are sent with the same call shape.
             StringBuilder sbDSaldoPontos = new StringBuilder(FormataValorDPOS(12, dSaldoPontos,false));
-            StringBuilder sbCodigoPesquisa = new StringBuilder(String.Format("{0:-4}", sCodigoPesquisa));
+            StringBuilder sbCodigoPesquisa = new StringBuilder(String.Format("{0,-4}", sCodigoPesquisa));
             // The reserved field is left-aligned and padded with spaces to 250 characters. A null
             // value gives 250 spaces, and longer text is passed at its full length.
             StringBuilder sbReservado = new StringBuilder(String.Format("{0,-250}", sReservado));
@@ -436,16 +436,16 @@ namespace SyveTix
             if (!CarregaDLL())
                 return 11;
 
-            StringBuilder sbCNPJ = new StringBuilder(String.Format("{0:-14}", sCNPJ));
-            StringBuilder sbNumeroSerie = new StringBuilder(String.Format("{0:-11}", sNumeroSerie));
-            StringBuilder sbCodigoFrentista = new StringBuilder(String.Format("{0:-5}", sCodigoFrentista));
-            StringBuilder sbCPFCNPJ = new StringBuilder(String.Format("{0:-14}", sCPFCNPJ));
+            StringBuilder sbCNPJ = new StringBuilder(String.Format("{0,-14}", sCNPJ));
+            StringBuilder sbNumeroSerie = new StringBuilder(String.Format("{0,-11}", sNumeroSerie));
+            StringBuilder sbCodigoFrentista = new StringBuilder(String.Format("{0,-5}", sCodigoFrentista));
+            StringBuilder sbCPFCNPJ = new StringBuilder(String.Format("{0,-14}", sCPFCNPJ));
             // The date of the sale being reversed is converted to text by FormataDataDPOS.
             StringBuilder sbDtEstorno = new StringBuilder(FormataDataDPOS(dtEstorno));
             // The NSU of the original sale is zero-padded to at least six digits, so 987 becomes
             // "000987".
             StringBuilder sbNSUEstorno = new StringBuilder(String.Format("{0:d6}", iNSUEstorno));
-            StringBuilder sbAutorizacaoEstorno = new StringBuilder(String.Format("{0:-8}", sAutorizacaoEstorno));
+            StringBuilder sbAutorizacaoEstorno = new StringBuilder(String.Format("{0,-8}", sAutorizacaoEstorno));
             // The points used in the original sale are formatted with the same helper and
             // arguments as in TransacaoVendaPOS.
             StringBuilder sbSaldoPontos = new StringBuilder(FormataValorDPOS(12, dSaldoPontos, false));
@@ -535,7 +535,7 @@ namespace SyveTix
             sbValorTransacao.AppendFormat("{0:d12}", ((int)(valorTransacao * 100)));
 
             StringBuilder sbNumeroCupom = new StringBuilder();
-            sbNumeroCupom.AppendFormat("{0:d6}", numeroCupom);
+            sbNumeroCupom.Append(numeroCupom.PadLeft(6, '0'));
 
             // Control-number seed, seven zeros.
             StringBuilder sbNumeroControle = new StringBuilder("0000000");
@@ -581,7 +581,9 @@ namespace SyveTix
             // The reserved text is sent exactly as given, with no padding. A null value produces
             // an empty builder.
             StringBuilder sbReservado = new StringBuilder(reservado);
-            StringBuilder sbPlanos = new StringBuilder(planos);
+            // The library writes the base64 plan list into this builder, so it gets room for 4096
+            // characters rather than the default capacity.
+            StringBuilder sbPlanos = new StringBuilder(planos, 4096);
 
             dllTransacaoConsultaPlanos = (_TransacaoConsultaPlanos)GetDelegateFromDLL("TransacaoConsultaPlanos", typeof(_TransacaoConsultaPlanos));
 
