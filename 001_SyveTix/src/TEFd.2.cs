@@ -434,10 +434,11 @@ namespace SyveTix
             }
             Util.AdicionaLog("Carregou DLLs");
 
-            // Registration repeats on every call, even when the library was already loaded, so
-            // each call allocates a new set of GCHandles.
+            // Registration repeats on every call, even when the library was already loaded; the
+            // GCHandles of the previous registration are freed first, so they do not accumulate.
             if (getSemTelas())
             {
+                Dispose();
                 // Every registration follows the same steps. It looks up the Reg export and wraps
                 // the managed method in its delegate type. It holds that delegate with a GCHandle
                 // so it is not collected while native code keeps the function pointer, then passes
@@ -658,6 +659,7 @@ namespace SyveTix
                 if (ret != 0)
                 {
                     Util.AdicionaLog("ERRO NA TRANSAÇÃO PARA OBTER CPF");
+                    if (!bManterDLLCarregada) DescarregaDLL();
                     return "";
                 }
 
@@ -665,8 +667,7 @@ namespace SyveTix
                 // including any padding, is returned without trimming.
                 result = Encoding.ASCII.GetString(parametrosBytes).Substring(6);
 
-                // The library is unloaded only on this success path; the error returns above leave
-                // it loaded.
+                // The library is unloaded here and on the error returns, unless it is kept loaded.
                 if (!bManterDLLCarregada)
                 {
                     DescarregaDLL();
@@ -676,6 +677,7 @@ namespace SyveTix
             catch (Exception ex)
             {
                 Util.AdicionaLog("ERRO: " + ex.Message);
+                if (!bManterDLLCarregada) DescarregaDLL();
                 return "";
             }
 
@@ -703,6 +705,7 @@ namespace SyveTix
                 if (ret != 0)
                 {
                     Util.AdicionaLog("ERRO AO EXIBIR DADOS COLETADOS");
+                    if (!bManterDLLCarregada) DescarregaDLL();
                     return false;
                 }
 
@@ -729,6 +732,7 @@ namespace SyveTix
             catch (Exception ex)
             {
                 Util.AdicionaLog("ERRO: " + ex.Message);
+                if (!bManterDLLCarregada) DescarregaDLL();
                 return false;
             }
         }
@@ -778,6 +782,7 @@ namespace SyveTix
             catch (Exception ex)
             {
                 Util.AdicionaLog("ERRO: " + ex.Message);
+                if (!bManterDLLCarregada) DescarregaDLL();
                 return resultado;
             }
         }

@@ -652,7 +652,8 @@ namespace SyveTix
                 // The stack trace is appended so the log shows where the exception surfaced.
                 Util.AdicionaLog("ERRO EM dllTransacaoCartaoFrota(pValorTransacao, pNumeroCupom, pNumeroControle): " + Mensagem + " - Trace: " + ex.StackTrace);
                 // Any exception from the call becomes status 11, so callers handle it through the
-                // same branch as a load failure.
+                // same branch as a load failure; the library is unloaded first unless kept loaded.
+                if (!TEFd.bManterDLLCarregada) DescarregaDLL();
                 return 11;
             }
             finally
