@@ -411,7 +411,7 @@ class Servicos:
 
     def get_transacoes(self, h):
         """Headers token, cnpj, dataInicio, dataFim, horaInicio, horaFim, numPdv, numeroPagina,
-        qtdePorPagina ("SERVER": the server's page size), retornaJson, Nsu. Answers the stored
+        qtdePorPagina (empty: the server's page size of 50), retornaJson, Nsu. Answers the stored
         transactions as RelatorioTrnConsulta JSON (the program has no caller of it to say more)."""
         if not digitos(h.get("cnpj")):
             return erro("cnpj obrigatorio")

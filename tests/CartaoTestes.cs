@@ -74,6 +74,9 @@ public class CartaoTestes
             var (objDesfazimento, _) = SyveTixTestes.ExecutaComoPdv(Parametros(99));
             Assert.Equal($"TRANSACAO NSU={sNsu} DESFEITA COM SUCESSO", (string)objDesfazimento["Mensagem"]);
             Assert.Equal("0", File.ReadAllText(Path.Combine(sPasta, "Desfazimento", sNsu + "_001.txt")));
+
+            File.Delete(Path.Combine(sPasta, "ultimoControle.txt"));
+            Assert.Equal("TRANSACAO NSU=77 HOUVE ERROS AO CONFIRMAR", (string)SyveTixTestes.ExecutaComoPdv(Parametros(98, sNsu: "77")).Retorno["Mensagem"]);
         }
         finally
         {

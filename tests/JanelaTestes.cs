@@ -343,6 +343,7 @@ public class JanelaTestes
     [InlineData("EntraCartao", "DIGITE O NUMERO DO CARTAO", Cartao, Keys.Enter, 0, Cartao)]
     [InlineData("EntraCartao", "DIGITE O NUMERO DO CARTAO", "", Keys.F12, -1, null)]
     [InlineData("EntraString", "NOME DO CLIENTE", "Ana", Keys.Escape, -1, null)]
+    [InlineData("EntraNumero", "NSU", "123", Keys.Escape, -1, null)]
     public void PerguntaDaBibliotecaApareceNaListaEACaixaDeValorARespondeComAsTeclas(string sPergunta, string sLabel, string sDigitado, Keys tecla, int iRetorno, string sResposta)
     {
         using (var j = new JanelaNoProcesso(1))

@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using SyveTix.Classes;
 using Xunit;
 
 // Pinpad, tabelas e CPF/CNPJ como o PDV os roda, com os stand-ins da biblioteca e do pinpad.
@@ -63,5 +67,26 @@ public class OperacoesTestes
         Assert.Equal("12345678000195", Resultado(201, "12345678000195", "1"));
         Assert.Contains("Confirma o CNPJ? 12345678000195", File.ReadAllText(Path.Combine(sPasta, "pinpad_tela.txt")));
         Assert.Equal("", Resultado(201, "12345678000195", "2"));
+    }
+
+    [Fact]
+    public void SocketServidorDevolveSoOTextoRecebido()
+    {
+        var escuta = new TcpListener(IPAddress.Loopback, 9595);
+        escuta.Start();
+        try
+        {
+            var servidor = new SocketServidor();
+            servidor.IniciarServidor();
+            using (var par = escuta.AcceptSocket())
+            {
+                par.Send(Encoding.UTF8.GetBytes("PINPAD OK"));
+                Assert.Equal("PINPAD OK", servidor.CapturaMensagem());
+            }
+        }
+        finally
+        {
+            escuta.Stop();
+        }
     }
 }

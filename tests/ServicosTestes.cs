@@ -128,6 +128,17 @@ public class ServicosTestes : IClassFixture<ServicosWeb>
     }
 
     [Fact]
+    public void SemOParametroDeExibicaoDoQrCodeAVendaEmCarteiraParaSemCriarACobranca()
+    {
+        ComCliMC("EXIBIRQRCODE", "", () =>
+        {
+            var (objRetorno, sLog) = SyveTixTestes.ExecutaComoPdv(Parametros(53));
+            Assert.Equal("ErroAbortar", (string)objRetorno["Tipo"]);
+            Assert.DoesNotContain("QR Melnovo - Opção Selecionada", sLog);
+        });
+    }
+
+    [Fact]
     public void CancelarAVendaPendenteRemoveANaApiETerminaComOAbort()
     {
         var (objRetorno, sLog) = SyveTixTestes.ExecutaComoPdv(Parametros(51), objMensagem =>
@@ -164,10 +175,10 @@ public class ServicosTestes : IClassFixture<ServicosWeb>
 
     static readonly string sPasta = AppDomain.CurrentDomain.BaseDirectory;
 
-    static void ArmazenaTransacao(string sNsu, string sAutorizacao)
+    static void ArmazenaTransacao(string sNsu, string sAutorizacao, string sValor = "10,00")
     {
         MelnovoApi.urlApi = "http://127.0.0.1:8765/";
-        Assert.Equal("OK", MelnovoApi.EnviarTransacao(new TrnEnvio { Cnpj = "12345678000195", CodigoEmpresa = "0001", Pdv = "001", Nsu = sNsu, CodigoAutorizacao = sAutorizacao, Valor = "10,00", Parcelas = "1", CodigoResposta = "00", DataHora = DateTime.Now.ToString() }));
+        Assert.Equal("OK", MelnovoApi.EnviarTransacao(new TrnEnvio { Cnpj = "12345678000195", CodigoEmpresa = "0001", Pdv = "001", Nsu = sNsu, CodigoAutorizacao = sAutorizacao, Valor = sValor, Parcelas = "1", CodigoResposta = "00", DataHora = DateTime.Now.ToString() }));
     }
 
     static void ApagaInstalacao()
@@ -184,6 +195,9 @@ public class ServicosTestes : IClassFixture<ServicosWeb>
         string[] arrInstalacao = File.ReadAllLines(Path.Combine(sPasta, "InitializedSyveTix.dat"));
         Assert.Equal(Environment.MachineName, new Criptografia().Decrypt(arrInstalacao[3]));
         Assert.True(File.Exists(Path.Combine(sPasta, DateTime.Now.ToString("ddMMyyyy") + "_infos.dat")));
+        SyveTixTestes.ExecutaComoPdv("56¬12345678000195¬1¬123¬10,00¬1¬20261218¬1¬001¬0001¬0¬0");
+        arrInstalacao = File.ReadAllLines(Path.Combine(sPasta, "InitializedSyveTix.dat"));
+        Assert.Equal("DESABILITADA A IDENTIFICACAO", new Criptografia().Decrypt(arrInstalacao[arrInstalacao.Length - 1]));
 
         using (var cliente = new WebClient())
         {
@@ -234,6 +248,7 @@ public class ServicosTestes : IClassFixture<ServicosWeb>
         ArmazenaTransacao("701", "123456");
         var objLista = Newtonsoft.Json.Linq.JObject.Parse((string)SyveTixTestes.ExecutaComoPdv(Parametros(700, "701")).Retorno["Mensagem"]);
         Assert.Contains("701", objLista["Transacoes"].ToString());
+        Assert.Contains("\"QtdeRegistrosPorPagina\": 1,", MelnovoApi.GetTransacoes("12345678000195", DateTime.Now.ToString("dd/MM/yyyy"), DateTime.Now.ToString("dd/MM/yyyy"), "00:00:00", "23:59:59", "001", "1", "1", "S"));
     }
 
     [Fact]
@@ -254,9 +269,20 @@ public class ServicosTestes : IClassFixture<ServicosWeb>
 
             File.WriteAllText(sParam, $"DATAINICIO={sData}¬DATAFIM={sData}¬HORAINICIO=00:00:00¬HORAFIM=23:59:59¬PAGINA=1¬QTDEREGISTROS=10¬NSU=¬AUTORIZACAO=");
             Assert.Contains("NSU: 401  AUT: 654321", (string)SyveTixTestes.ExecutaComoPdv(Parametros(400), "654321").Retorno["Mensagem"]);
+
+            ArmazenaTransacao("402", "654321");
+            File.WriteAllText(sParam, $"DATAINICIO={sData}¬DATAFIM={sData}¬HORAINICIO=00:00:00¬HORAFIM=23:59:59¬PAGINA=1¬QTDEREGISTROS=10¬NSU=¬AUTORIZACAO=");
+            var (objNenhuma, _) = SyveTixTestes.ExecutaComoPdv("400¬12345678000195¬1¬123¬99,99¬0¬20261218¬1¬001¬0001¬1¬0", "654321");
+            Assert.Equal("NAO FORAM ENCONTRADAS TRANSACOES", (string)objNenhuma["Mensagem"]);
+
+            ArmazenaTransacao("403", "112233", "1234,56");
+            File.WriteAllText(sParam, $"DATAINICIO={sData}¬DATAFIM={sData}¬HORAINICIO=00:00:00¬HORAFIM=23:59:59¬PAGINA=1¬QTDEREGISTROS=10¬NSU=403¬AUTORIZACAO=112233");
+            SyveTixTestes.Idioma = "C.UTF-8";
+            Assert.Equal("1234.56", Campo(SyveTixTestes.ExecutaComoPdv(Parametros(400)).Retorno, "CAMPO0002"));
         }
         finally
         {
+            SyveTixTestes.Idioma = "pt_BR.UTF-8";
             File.WriteAllText(sConfig, sCompleto);
         }
     }
@@ -314,10 +340,13 @@ public class CadastroCarteiraTestes : IClassFixture<ServicosWeb>
         File.Delete(Path.Combine(sPasta, "InitializedCxQRMelnovo.dat"));
 
         Assert.Equal("OK", (string)SyveTixTestes.ExecutaComoPdv(Parametros(57), "2").Retorno["Mensagem"]);
+        Assert.Equal("OK", (string)SyveTixTestes.ExecutaComoPdv(Parametros(57), "2").Retorno["Mensagem"]);
+        Assert.True(File.Exists(Path.Combine(sPasta, "InitializedQRMelnovo.dat")));
         File.Delete(Path.Combine(sPasta, "InitializedQRMelnovo.dat"));
         Assert.Equal("Cadastre o Caixa", (string)SyveTixTestes.ExecutaComoPdv(Parametros(57), "2").Retorno["Mensagem"]);
 
         Assert.Equal("ERRO - A Carteira digital informada deve ser MERCADOPAGO", (string)SyveTixTestes.ExecutaComoPdv(Parametros(58), "1").Retorno["Mensagem"]);
+        Assert.Equal("OK", (string)SyveTixTestes.ExecutaComoPdv(Parametros(58), "2").Retorno["Mensagem"]);
         Assert.Equal("OK", (string)SyveTixTestes.ExecutaComoPdv(Parametros(58), "2").Retorno["Mensagem"]);
         Assert.True(File.Exists(Path.Combine(sPasta, "InitializedCxQRMelnovo.dat")));
         File.Delete(Path.Combine(sPasta, "InitializedCxQRMelnovo.dat"));

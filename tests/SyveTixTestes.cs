@@ -19,6 +19,8 @@ public class SyveTixTestes
     static string ArquivoReq => Path.Combine(sPasta, "Req", "Req001.txt");
     static string ArquivoResp => Path.Combine(sPasta, "Resp", "Resp001.txt");
 
+    public static string Idioma = "pt_BR.UTF-8";
+
     static string PastaStubs => Path.GetFullPath(Path.Combine(sPasta, "..", "..", "..", "..", "stubs", "bin"));
 
     // Executa o programa como a aplicação chamadora o faz: responde cada Pergunta/Menu de Req\Req001.txt com a
@@ -34,7 +36,7 @@ public class SyveTixTestes
 
         var psi = new ProcessStartInfo("mono", "SyveTix.exe \"" + sParametros + "\"") { WorkingDirectory = sPasta, UseShellExecute = false };
         psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-        psi.EnvironmentVariables["LANG"] = "pt_BR.UTF-8";
+        psi.EnvironmentVariables["LANG"] = Idioma;
         psi.EnvironmentVariables["LD_LIBRARY_PATH"] = PastaStubs;
 
         var filaRespostas = new System.Collections.Generic.Queue<string>(arrRespostas);

@@ -84,6 +84,7 @@ namespace SyveTix.Classes
                     }
                 }
             }
+            ImgRecebiveis.Dispose();
         }
         public Bitmap ResizeBitmap(Bitmap bmp, int width, int height)
         {

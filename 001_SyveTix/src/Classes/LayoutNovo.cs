@@ -48,7 +48,7 @@ namespace SyveTix.Classes
                     return null;
 
                 var sExportTelas = elemList[0].OuterXml;
-                sExportTelas = sExportTelas.Replace(sNomeTela, "LayoutNovo");
+                sExportTelas = sExportTelas.Replace("<" + sNomeTela, "<LayoutNovo").Replace("</" + sNomeTela + ">", "</LayoutNovo>");
                 MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(sExportTelas));
                 ms.Position = 0;
 

@@ -31,7 +31,7 @@ namespace SyveTix.Classes
 
             try
             {
-                var retorno = ApiRequest.RequestStatusCodeHeader(urlApi + "/Servicos/", parametros, "ExecutarSegundoPlano", false, "", IdentSyveTix);
+                var retorno = ApiRequest.RequestStatusCodeHeader(urlApi + "Servicos/", parametros, "ExecutarSegundoPlano", false, "", IdentSyveTix);
                 return true;
             }
             catch (Exception e)
@@ -58,14 +58,14 @@ namespace SyveTix.Classes
                 horaFim = HoraFim,
                 numPdv = Terminal,
                 numeroPagina = NumeroPagina,
-                qtdePorPagina = "SERVER",
+                qtdePorPagina = QtdePorPagina,
                 retornaJson = RetornaJson,
                 Nsu = Nsu
             };
 
             try
             {
-                return ApiRequest.RequestStatusCodeHeader(urlApi + "/Servicos/", parametros, "GetTransacoes");
+                return ApiRequest.RequestStatusCodeHeader(urlApi + "Servicos/", parametros, "GetTransacoes");
             }
             catch (Exception e)
             {
@@ -93,7 +93,7 @@ namespace SyveTix.Classes
 
             try
             {
-                resultado = ApiRequest.RequestStatusCodeHeader(urlApi + "/Servicos/", parametros, "GetMicroDiferenteEmpresaFilialPDV");
+                resultado = ApiRequest.RequestStatusCodeHeader(urlApi + "Servicos/", parametros, "GetMicroDiferenteEmpresaFilialPDV");
 
                 if (resultado == "N")
                     return false;
@@ -124,7 +124,7 @@ namespace SyveTix.Classes
 
             try
             {
-                resultado = ApiRequest.RequestStatusCodeHeader(urlApi + "/Servicos/", parametros, "GetParametrosEspeciais");
+                resultado = ApiRequest.RequestStatusCodeHeader(urlApi + "Servicos/", parametros, "GetParametrosEspeciais");
                 Util.AdicionaLog("Retorno da Consulta: " + resultado);
 
 

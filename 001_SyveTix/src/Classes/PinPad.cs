@@ -105,7 +105,7 @@ namespace SyveTix.Classes {
 
             if (string.IsNullOrWhiteSpace(msg)) {
                 PPC_CloseSerial(ref dwResult);
-                return true;
+                return dwResult == 0;
             }
 
             try {             
@@ -152,7 +152,7 @@ namespace SyveTix.Classes {
                 PPC_LCD_Clear(ref dwResult);
                 Classes.Util.AdicionaLog(string.Format("ExibirQrCodePinPad - PPC_LCD_Clear: {0}", dwResult), null, true);
 
-                PPC_QRCode(Convert.ToByte(Timeout) , Convert.ToByte(ExibirCabecalho), iCharCab, Encoding.ASCII.GetBytes(strCabecalho), iCharCode, Encoding.ASCII.GetBytes(strQrCode), ref bResp, ref dwResult);
+                PPC_QRCode(Convert.ToByte(Timeout) , Convert.ToByte(ExibirCabecalho), iCharCab, Encoding.ASCII.GetBytes(strCabecalho ?? ""), iCharCode, Encoding.ASCII.GetBytes(strQrCode), ref bResp, ref dwResult);
                 if (bResp == 85) {
                     Classes.Util.AdicionaLog(string.Format("Cancelada Exibição do QR CODE - ExibirQrCodePinPad - PPC_QRCode: {0}, bResp: {1}", dwResult, bResp), null, true);
                     return false;
@@ -225,7 +225,7 @@ namespace SyveTix.Classes {
                 return false;
             }
 
-            byte bLine = 4;
+            byte bLine = (byte)linha;
             byte[] sString = new byte[16];
 
             sString = Encoding.ASCII.GetBytes(strMensagem);

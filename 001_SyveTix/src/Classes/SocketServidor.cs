@@ -44,9 +44,9 @@ namespace SyveTix.Classes
             clienteSock.ReceiveBufferSize = 1024;
             Byte[] buffer = new Byte[1024];
 
-            clienteSock.Receive(buffer);
+            int iRecebidos = clienteSock.Receive(buffer);
 
-            return Encoding.UTF8.GetString(buffer);
+            return Encoding.UTF8.GetString(buffer, 0, iRecebidos);
         }
 
         /// <summary>

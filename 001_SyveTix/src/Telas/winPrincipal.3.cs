@@ -397,7 +397,7 @@ namespace SyveTix.Telas
       int intTemPinpad = 0;
       if (objParametro.ArquivoConfiguracao == 0)
       {
-        if (Int32.TryParse(objCliSitef.Porta, out intPortaPinpad))
+        if (Int32.TryParse(objCliSitef?.Porta, out intPortaPinpad))
         {
           intPortaPinpad = intPortaPinpad - 1;
         }
@@ -410,7 +410,7 @@ namespace SyveTix.Telas
       else
       if (objParametro.ArquivoConfiguracao == 1)
       {
-        if (Int32.TryParse(objCliMC.Porta, out intPortaPinpad))
+        if (Int32.TryParse(objCliMC?.Porta, out intPortaPinpad))
         {
           intPortaPinpad = intPortaPinpad - 1;
           Util.AdicionaLog("Não mudou a porta do pinpad", null, false, false);

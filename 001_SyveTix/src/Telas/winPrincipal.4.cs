@@ -52,6 +52,7 @@ namespace SyveTix.Telas
                     tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, "Parametro de Exibição do QR CODE Ausente");
                     RetornaComunicacaoAplicacao(tes);
                     AbortarComunicacaoAplicacao(11);
+                    return;
                 }
 
             if (!IsQrMelnovoConfigurado())
@@ -375,7 +376,7 @@ namespace SyveTix.Telas
             }
             else
             {
-                if (strRetorno.Contains("00"))
+                if (strRetorno.Contains("status: 00"))
                 {
                     Util.AdicionaLog("Retorno Status 00 - A Transação está aprovada");
                     RetornoTransacaoQrCode retorno = SyveTix.Classes.QrMelnovo.StatusVendaQrCode(Codigo, Cnpj, CnpjEc, IdentSyveTix);

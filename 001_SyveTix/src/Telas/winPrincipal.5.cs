@@ -46,7 +46,6 @@ namespace SyveTix.Telas
             {
                 if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + "\\InitializedQRMelnovo.dat"))
                 {
-                    File.Delete(AppDomain.CurrentDomain.BaseDirectory + "\\InitializedQRMelnovo.dat");
                     return "OK";
                 }
 
@@ -96,7 +95,6 @@ namespace SyveTix.Telas
 
                 if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + "\\InitializedCxQRMelnovo.dat"))
                 {
-                    File.Delete(AppDomain.CurrentDomain.BaseDirectory + "\\InitializedCxQRMelnovo.dat");
                     return "OK";
                 }
 
@@ -150,7 +148,7 @@ namespace SyveTix.Telas
             else
             {
                 Util.AdicionaLog("ERRO - " + QrCode.Erro, null, false);
-                sRetornoMensagemTransacaoQrMelnovo = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroDisplay, $"Erro ao Realizar Reimpressão da Transação - {QrCode}");
+                sRetornoMensagemTransacaoQrMelnovo = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroDisplay, $"Erro ao Realizar Reimpressão da Transação - {QrCode.Erro}");
                 RetornaComunicacaoAplicacao(sRetornoMensagemTransacaoQrMelnovo);
                 AbortarComunicacaoAplicacao(11);
             }
@@ -563,8 +561,9 @@ namespace SyveTix.Telas
                 if (objCliMC?.ConfirmacaoAutomatica.ToUpper() == "NAO" || objCliMC?.ConfirmacaoAutomatica.ToUpper() == "NÃO")
                 {
                     Util.AdicionaLog("Retorno do Status da Transacao", null, true);
-                    string mensagem=string.Empty;
-                    if (VerificaUltimaVendaQrMelnovo(objParametro.Nsu.ToString(), isConfirm: false)) //Verificar QR Melnovo
+                    string mensagem = $"TRANSACAO NSU={objParametro.Nsu} HOUVE ERROS AO CONFIRMAR";
+                    bool bConfirmada = VerificaUltimaVendaQrMelnovo(objParametro.Nsu.ToString(), isConfirm: false); //Verificar QR Melnovo
+                    if (bConfirmada)
                     {
                         mensagem = $"TRANSACAO NSU={objParametro.Nsu} CONFIRMADA COM SUCESSO";
                     }
@@ -573,7 +572,7 @@ namespace SyveTix.Telas
                         File.Delete(CaminhotArquivoReq1);
                     var view = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, mensagem);
                     RetornaComunicacaoAplicacao(view);
-                    return true;
+                    return bConfirmada;
                 }
             }
 

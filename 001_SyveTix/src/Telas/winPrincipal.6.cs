@@ -467,7 +467,7 @@ namespace SyveTix.Telas
                             }
                             #endregion
                         }
-                        else
+                        else if (!bOperacaoCancelada)
                         {
                             Util.AdicionaLog("## ATRIBUIU VALOR: "+txtValor.Text, null, false);
                             sNumero = txtValor.Text;
@@ -596,7 +596,7 @@ namespace SyveTix.Telas
             try
             {
                 Util.AdicionaLog("Criação do Arquivo para informar execução do SyveTix", null, true);
-                File.Create(sCaminhoExec);
+                File.Create(sCaminhoExec).Close();
                 Thread.Sleep(700);
             }
             catch (Exception ex)

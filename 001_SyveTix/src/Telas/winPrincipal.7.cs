@@ -437,6 +437,7 @@ namespace SyveTix.Telas
                         {
                             retorno = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroDisplay, "NAO FORAM ENCONTRADAS TRANSACOES", "", "", 0, 0, 0, 0, 0);
                             RetornaComunicacaoAplicacao(retorno);
+                            return;
                         }
 
                         string menu = Util.ConverterTrnMenu(listaTransacoes);
@@ -571,7 +572,7 @@ namespace SyveTix.Telas
             ret.Append("CAMPO0160=¬");
             if (pula == ".")
             {
-                ret.Append("CAMPO0002=" + ObjTrn.valor.ToString("#,##0.00").Replace(',', '.') + "¬");
+                ret.Append("CAMPO0002=" + ObjTrn.valor.ToString("0.00") + "¬");
             }
             else
             {
@@ -741,6 +742,8 @@ namespace SyveTix.Telas
                         Util.AdicionaLog("ClientM baixado, arquivo zip e pasta excluida");
                         File.Create(endFim).Close();
                     }
+                    else
+                        File.Create(endErr).Close();
                 }
             }
             catch (Exception ex)

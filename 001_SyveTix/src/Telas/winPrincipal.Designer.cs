@@ -400,7 +400,7 @@ namespace SyveTix.Telas
 				}
 
 
-				if (objCliMC.InfoPinpad.ToUpper() == "SIM")
+				if (objCliMC?.InfoPinpad.ToUpper() == "SIM")
 				{
 					try
 					{
@@ -501,7 +501,7 @@ namespace SyveTix.Telas
 
 							//Exclui Arqs antigos
 							ExcluirArqInfoVerificacao();
-							File.Create(AppDomain.CurrentDomain.BaseDirectory + $"{ DateTime.Now.ToString("ddMMyyyy")}_infos.dat");
+							File.Create(AppDomain.CurrentDomain.BaseDirectory + $"{ DateTime.Now.ToString("ddMMyyyy")}_infos.dat").Close();
 						}
 						else
 						{

@@ -268,7 +268,7 @@ namespace SyveTix.Telas
                             if (!string.IsNullOrWhiteSpace(sLinhaPinPad))
                                 sPinPad = new Criptografia().Decrypt(sLinhaPinPad);
 
-                            if (objCliMC.InfoPinpad.ToUpper() == "SIM")
+                            if (objCliMC?.InfoPinpad.ToUpper() == "SIM")
                             {
                                 try
                                 {
