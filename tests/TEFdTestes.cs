@@ -100,20 +100,9 @@ public class TEFdTestes
     [Fact]
     public void TransacaoEspecialLevaABibliotecaOsDadosDoChamador()
     {
-        TEFd.setManterDLLCarregada(true);
-        try
-        {
-            // TransacaoEspecial usa o delegate já obtido (como ExibeMsgTela o obtém).
-            Assert.True(TEFd.CarregaDLL());
-            TEFd.dllTransacaoEspecial = (TEFd._TransacaoEspecial)TEFd.GetDelegateFromDLL("TransacaoEspecial", typeof(TEFd._TransacaoEspecial));
-            string sDados = "OLA DO TESTE";
-            Assert.Equal(0, TEFd.TransacaoEspecial(106, ref sDados));
-            Assert.Equal("TEXTO: OLA DO TESTE", File.ReadAllLines("pinpad_tela.txt").Last());
-        }
-        finally
-        {
-            TEFd.setManterDLLCarregada(false);
-            TEFd.DescarregaDLL();
-        }
+        TEFd.dllTransacaoEspecial = null;
+        string sDados = "OLA DO TESTE";
+        Assert.Equal(0, TEFd.TransacaoEspecial(106, ref sDados));
+        Assert.Equal("TEXTO: OLA DO TESTE", File.ReadAllLines("pinpad_tela.txt").Last());
     }
 }

@@ -240,6 +240,7 @@ namespace SyveTix
 
             if (!CarregaDLL()) return 11;
 
+            dllTransacaoEspecial = (_TransacaoEspecial)GetDelegateFromDLL("TransacaoEspecial", typeof(_TransacaoEspecial));
             int iRetorno = dllTransacaoEspecial(iCodigoTransacao, bDados);
 
             if (iRetorno == 0)
