@@ -257,7 +257,7 @@ namespace SyveTix.Telas
 					sRetorno = "Erro no formato dos dados retornado do cliente (configuracoes iniciais).";
 					isValido = false;
 				}
-				else if (emitente.Length < 6)
+				else if (emitente.Length < 7)
 				{
 					sRetorno = "Erro no formato dos dados retornado do cliente (configuracoes iniciais).";
 					isValido = false;
