@@ -67,7 +67,7 @@ public class SyveTixTestes
                 }
                 acaoMensagem?.Invoke(objUltima);
                 string sTipo = (string)objUltima["Tipo"];
-                if (sTipo == "Pergunta" || sTipo == "Menu")
+                if ((sTipo == "Pergunta" || sTipo == "Menu") && !File.Exists(ArquivoResp)) // a resposta ainda não lida: a mesma pergunta relida
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(ArquivoResp));
                     File.WriteAllText(ArquivoResp, filaRespostas.Count > 0 ? filaRespostas.Dequeue() : "ABORTAR");
