@@ -49,8 +49,11 @@ namespace SyveTix.Telas
 
                 string sArquivoTemp = Path.Combine(sPastaReq, "Req001.tmp");
                 File.WriteAllText(sArquivoTemp, sMensagem);
-                File.Copy(sArquivoTemp, Path.Combine(sPastaReq, "Req001.txt"), true);
-                File.Delete(sArquivoTemp);
+                string sArquivoReq = Path.Combine(sPastaReq, "Req001.txt");
+                if (File.Exists(sArquivoReq))
+                    File.Replace(sArquivoTemp, sArquivoReq, null); // troca de uma vez: a aplicação nunca lê o arquivo pela metade
+                else
+                    File.Move(sArquivoTemp, sArquivoReq);
 
                 Util.AdicionaLog("ENVIADO Req001.txt: " + sMensagem, null, false);
             }
