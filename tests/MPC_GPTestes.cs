@@ -7,18 +7,25 @@ using Xunit;
 
 public class MPC_GPTestes
 {
-    [Fact]
-    public void ComandoEscritoNumLadoELidoInteiroNoOutro()
+    // Um lado escuta na porta e o outro conecta a localhost; os dois Open devem dar 0.
+    static (cMPC_GP Servidor, cMPC_GP Cliente) Conecta(string sPorta)
     {
         var servidor = new cMPC_GP();
         int iAberto = -1;
-        var escuta = new Thread(() => iAberto = servidor.Open("5171"));
+        var escuta = new Thread(() => iAberto = servidor.Open(sPorta));
         escuta.Start();
         Thread.Sleep(300);
         var cliente = new cMPC_GP();
-        Assert.Equal(0, cliente.Open("localhost", "5171"));
+        Assert.Equal(0, cliente.Open("localhost", sPorta));
         escuta.Join();
         Assert.Equal(0, iAberto);
+        return (servidor, cliente);
+    }
+
+    [Fact]
+    public void ComandoEscritoNumLadoELidoInteiroNoOutro()
+    {
+        var (servidor, cliente) = Conecta("5171");
 
         StringBuilder sbLido;
         Assert.Equal(0, servidor.Read(out sbLido));
@@ -49,15 +56,7 @@ public class MPC_GPTestes
     {
         for (int i = 0; i < 2; i++)
         {
-            var servidor = new cMPC_GP();
-            int iAberto = -1;
-            var escuta = new Thread(() => iAberto = servidor.Open("5172"));
-            escuta.Start();
-            Thread.Sleep(300);
-            var cliente = new cMPC_GP();
-            Assert.Equal(0, cliente.Open("localhost", "5172"));
-            escuta.Join();
-            Assert.Equal(0, iAberto);
+            var (servidor, cliente) = Conecta("5172");
             Assert.Equal(0, cliente.Close());
             Assert.Equal(0, servidor.Close());
         }

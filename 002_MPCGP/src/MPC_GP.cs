@@ -53,6 +53,13 @@ namespace MPC_GP
       LogWrite(CTE_VERSION, true);
     }
 
+    private void LogClose ()
+    {
+      if (LOG != null)
+        LOG.Close();
+      LOG = null;
+    }
+
     public void LogWrite (string _Buffer, bool _Console = true)
     {
       if (LOG == null)
@@ -84,9 +91,7 @@ namespace MPC_GP
         LogWrite("***** OPEN ERROR -> " + ex.ToString(), false);
         if (h != null)
           h.Close();
-        if (LOG != null)
-          LOG.Close();
-        LOG = null;
+        LogClose();
         return(-2);
       }
     }
@@ -115,9 +120,7 @@ namespace MPC_GP
         LogWrite("***** OPEN ERROR -> " + ex.ToString(), false);
         if (lSocket != null)
           lSocket.Close();
-        if (LOG != null)
-          LOG.Close();
-        LOG = null;
+        LogClose();
         return(-2);
       }
     }
@@ -171,9 +174,7 @@ namespace MPC_GP
       catch (Exception ex)
       {
         LogWrite("***** READ ERROR -> " + ex.ToString(), false);
-        if (LOG != null)
-          LOG.Close();
-        LOG = null;
+        LogClose();
         return(-2);
       }
     }
@@ -202,9 +203,7 @@ namespace MPC_GP
       catch (Exception ex)
       {
         LogWrite("***** WRITE ERROR -> " + ex.ToString(), true);
-        if (LOG != null)
-          LOG.Close();
-        LOG = null;
+        LogClose();
         return(-2);
       }
     }
@@ -217,17 +216,13 @@ namespace MPC_GP
         h.Close();
         LogWrite("Close.");
 
-        if (LOG != null)
-          LOG.Close();
-        LOG = null;
+        LogClose();
         return(0);
       }
       catch (Exception ex)
       {
         LogWrite("*** CLOSE ERROR -> " + ex.ToString(), false);
-        if (LOG != null)
-          LOG.Close();
-        LOG = null;
+        LogClose();
         return(-2);
       }
     }
