@@ -154,12 +154,11 @@ public class ServicosTestes : IClassFixture<ServicosWeb>
     [Fact]
     public void StatusReimpressaoEstornoDaVendaAprovadaERemocaoDaPendente()
     {
-        bool blnPaga = false; // a mesma mensagem pode ser lida duas vezes enquanto o arquivo é copiado
         var (objVenda, _) = SyveTixTestes.ExecutaComoPdv(Parametros(51), objMensagem =>
         {
             Match m = Regex.Match((string)objMensagem["Mensagem"], @"^NSU=(\d+)\|");
-            if (m.Success && !blnPaga)
-                blnPaga = servicos.Pagar(m.Groups[1].Value) != null;
+            if (m.Success)
+                servicos.Pagar(m.Groups[1].Value);
         });
         string sNsu = Campo(objVenda, "CAMPO0133");
 
@@ -313,12 +312,11 @@ public class ServicosTestes : IClassFixture<ServicosWeb>
     [Fact]
     public void VendaPixEntregaOQrCodeEOComprovanteDepoisDoPagamento()
     {
-        bool blnPaga = false; // a mesma mensagem pode ser lida duas vezes enquanto o arquivo é copiado
         var (objRetorno, sLog) = SyveTixTestes.ExecutaComoPdv(Parametros(51), objMensagem =>
         {
             Match m = Regex.Match((string)objMensagem["Mensagem"], @"^NSU=(\d+)\|ORIGEM=PIX\|VALOR=10,00\|QRCODE=000201");
-            if (m.Success && !blnPaga)
-                blnPaga = servicos.Pagar(m.Groups[1].Value) != null;
+            if (m.Success)
+                servicos.Pagar(m.Groups[1].Value);
         });
         Assert.Equal("Retorno", (string)objRetorno["Tipo"]);
         Assert.Contains("VENDA PIX", (string)objRetorno["Mensagem"]);
