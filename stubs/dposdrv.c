@@ -27,7 +27,7 @@
  * 27-38, parcelas 39-40, cartao masked 41-59, operacao 60-89. */
 #define LAYOUT "%06ld%-6.6s%c%.8s%.6s%012lld%02d%-19.19s%-30.30s"
 
-/* The callbacks, in the forms of TEFd.5.cs's _CallBack* delegates. */
+/* The callbacks, in the forms of TEFd.CadastroPDV.cs's _CallBack* delegates. */
 typedef void (*cb_texto)(const char *);
 typedef int (*cb_confirma)(const char *);
 typedef int (*cb_campo)(const char *label, char *campo);

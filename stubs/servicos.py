@@ -12,7 +12,7 @@ It replaces, on 127.0.0.1:
     /transacao/<id>             POS API, one transaction with its receipt
     /Api/VendasQrCode/<Metodo>  QR-code payment API (QrMelnovo.urlApi, winPrincipal.urlApi)
     /sistema/<arquivo>.zip      download server (Download.UrlEmail, the email.zip and clientM.zip
-                                addresses of winPrincipal.7.cs): zips built at start
+                                addresses of winPrincipal.PinPadETabelas.cs): zips built at start
     POST /pagar/<codigo>        not part of any API: the customer's bank approving a QR sale,
                                 for testers and tests (SyveTix cannot pay its own sales)
   FTP (default port 2121, anonymous, read-only)
@@ -207,7 +207,7 @@ class Servicos:
     def nome_tabela(self, tabela, cod, prefixo):
         return self.dados.get(tabela, {}).get(codigo(cod)) or "{} {}".format(prefixo, cod).strip()
 
-    # -- downloads (Download.UrlEmail, winPrincipal.7.cs): placeholders, never binaries
+    # -- downloads (Download.UrlEmail, winPrincipal.PinPadETabelas.cs): placeholders, never binaries
 
     def monta_downloads(self):
         pacotes = {"email.zip": "Email.exe", "clientM.zip": "ClientM/ClientM.exe"}
