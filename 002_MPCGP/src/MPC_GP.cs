@@ -40,7 +40,7 @@ namespace MPC_GP
   //  Classe de implementação 
   public class cSocket
   {
-    private System.Net.Sockets.Socket h;
+    private System.Net.Sockets.Socket Conexao;
     private StreamWriter LOG;
     private const string CTE_VERSION = "Versao 2.00";
 
@@ -79,18 +79,18 @@ namespace MPC_GP
           lIPAddress = lIPHostEntry.AddressList[lIPHostEntry.AddressList.Length - 1];
         }
         IPEndPoint ep = new IPEndPoint(lIPAddress, _Port);
-        h = new Socket(lIPAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+        Conexao = new Socket(lIPAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
         LogOpen("LOG_MPC_CLIENT.txt");
         LogWrite("Conectando...");
-        h.Connect(ep);
+        Conexao.Connect(ep);
         LogWrite("Conectado.");
         return(0);
       }
       catch (Exception ex)
       {
         LogWrite("***** OPEN ERROR -> " + ex.ToString(), false);
-        if (h != null)
-          h.Close();
+        if (Conexao != null)
+          Conexao.Close();
         LogClose();
         return(-2);
       }
@@ -110,7 +110,7 @@ namespace MPC_GP
 
         LogOpen("LOG_MPC_SERVER.txt");
         LogWrite("Aguardando conexão...");
-        h = lSocket.Accept();
+        Conexao = lSocket.Accept();
         lSocket.Close();
         LogWrite("Conectado.");
         return(0);
@@ -134,29 +134,29 @@ namespace MPC_GP
       try
       {
 
-        byte[] b = new byte[2];
+        byte[] cabecalho = new byte[2];
 
-        if(h.Connected == false)
+        if(Conexao.Connected == false)
         {
           LogWrite("***** READ ERROR connection down", false);
           return(-1);
         }
       
-        if(h.Available < 2)
+        if(Conexao.Available < 2)
         {
           _Comando = new StringBuilder("");
           return(0);
         }
       
-        h.Receive(b, 2, SocketFlags.None);
+        Conexao.Receive(cabecalho, 2, SocketFlags.None);
       
-        Int32 len = BitConverter.ToUInt16(b, 0);
+        Int32 len = BitConverter.ToUInt16(cabecalho, 0);
 
         byte[] data = new byte[len];
         Int32 total = 0;
         while (total < len)
         {
-          Int32 n = h.Receive(data, total, len - total, SocketFlags.None);
+          Int32 n = Conexao.Receive(data, total, len - total, SocketFlags.None);
           if (n <= 0)
           {
             LogWrite("***** READ ERROR connection down", false);
@@ -185,7 +185,7 @@ namespace MPC_GP
       // Insere o tamanho dos dados no inicio do pacote 
       try
       {
-        if(h.Connected == false)
+        if(Conexao.Connected == false)
         {
           LogWrite("***** WRITE ERROR connection down", false);
           return(-1);
@@ -193,8 +193,8 @@ namespace MPC_GP
 
         byte[] dados = Encoding.UTF8.GetBytes(_Comando.ToString());
         byte[] len = BitConverter.GetBytes((Int16)dados.Length);
-        h.Send(len);
-        h.Send(dados);
+        Conexao.Send(len);
+        Conexao.Send(dados);
 
         LogWrite("Enviado  '" + _Comando.ToString() + "'");
 
@@ -212,8 +212,8 @@ namespace MPC_GP
     {
       try
       {
-        h.Shutdown(SocketShutdown.Both);
-        h.Close();
+        Conexao.Shutdown(SocketShutdown.Both);
+        Conexao.Close();
         LogWrite("Close.");
 
         LogClose();
