@@ -94,11 +94,11 @@ namespace SyveTix.Classes {
 
             uint dwResult = 0;
             
-            string auxMsg = msg ?? "";
+            string strMensagem = msg ?? "";
 
-            byte[] abData = Encoding.ASCII.GetBytes(auxMsg.PadRight(64, ' '));
+            byte[] abData = Encoding.ASCII.GetBytes(strMensagem.PadRight(64, ' '));
             byte[] pvExtra = null;
-            ushort usDataLen = (ushort)auxMsg.Length;
+            ushort usDataLen = (ushort)strMensagem.Length;
             ushort usLine = 1;
             ushort usColumn = 1;
             byte boBacklight = Convert.ToByte(0);
@@ -286,9 +286,9 @@ namespace SyveTix.Classes {
 
             try {
                 PPC_GetFWInfo(sSN, sDevName, sFWVer, sFWDate, ref dwResult) ;
-                string pinBoardVersion = System.Text.Encoding.UTF8.GetString(sDevName);
+                string strNomeDispositivo = System.Text.Encoding.UTF8.GetString(sDevName);
 
-                if (pinBoardVersion.Contains("PPC930") || pinBoardVersion.Contains("PPC-930")) {
+                if (strNomeDispositivo.Contains("PPC930") || strNomeDispositivo.Contains("PPC-930")) {
                     return true;
                 }
 
