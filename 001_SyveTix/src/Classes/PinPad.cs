@@ -101,7 +101,7 @@ namespace SyveTix.Classes {
             ushort usDataLen = (ushort)strMensagem.Length;
             ushort usLine = 1;
             ushort usColumn = 1;
-            byte boBacklight = Convert.ToByte(0);
+            byte boBacklight = 0;
 
             if (string.IsNullOrWhiteSpace(msg)) {
                 PPC_CloseSerial(ref dwResult);
@@ -130,7 +130,7 @@ namespace SyveTix.Classes {
             uint dwResult = 0;
             uint iCharCab = (uint) (strCabecalho?.Length ?? 0);
             uint iCharCode = (uint) (strQrCode?.Length ?? 0);
-            byte bResp = (byte) 0;
+            byte bResp = 0;
 
             if (string.IsNullOrWhiteSpace(strQrCode)) {
                 Classes.Util.AdicionaLog("ERRO - ExibirQrCodePinPad - String com o QR CODE está vazia", null, false);
@@ -158,7 +158,7 @@ namespace SyveTix.Classes {
                     return false;
                 }
 
-                if (dwResult != 0 || Convert.ToChar(bResp) != '0') {
+                if (dwResult != 0 || bResp != '0') {
                     Classes.Util.AdicionaLog(string.Format("ERRO - ExibirQrCodePinPad - PPC_QRCode: {0}, bResp: {1}", dwResult, bResp), null, true);
                     return false;
                 }
@@ -196,7 +196,7 @@ namespace SyveTix.Classes {
                     return false;
                 }
 
-                PPC_FS_Delete(Convert.ToByte(1), Encoding.ASCII.GetBytes("images/" + nomeImg), ref dwResult);
+                PPC_FS_Delete(1, Encoding.ASCII.GetBytes("images/" + nomeImg), ref dwResult);
 
                 if (dwResult != 0) {
                     Classes.Util.AdicionaLog(string.Format("ExibirImgPinPad - PPC_IMG_DisplayFile: {0}", dwResult), null, true);
@@ -226,9 +226,7 @@ namespace SyveTix.Classes {
             }
 
             byte bLine = (byte)linha;
-            byte[] sString = new byte[16];
-
-            sString = Encoding.ASCII.GetBytes(strMensagem);
+            byte[] sString = Encoding.ASCII.GetBytes(strMensagem);
 
             try {
                 PPC_ClearDisplay(ref dwResult);
