@@ -46,7 +46,7 @@ namespace SyveTix.Classes
                         dataComprovante = detalheTransacaoPOS.dataComprovante,
                         Id = detalheTransacaoPOS.id,
                         Status = detalheTransacaoPOS.status.valor,
-                        IsImpresso = detalheTransacaoPOS.dataComprovante == null ? false : true,
+                        IsImpresso = detalheTransacaoPOS.dataComprovante != null,
                         Indice = string.Format( "{0}", indice )
                     }
                     );
