@@ -12,7 +12,7 @@ namespace SyveTix.Classes
         /// <returns></returns>
         public static ListaTrnComprv ConverteTrn(TransacoesPOS transacoesPOS)
         {
-            ListaTrnComprv _ListaTrnComprv = new ListaTrnComprv
+            ListaTrnComprv objListaTrnComprv = new ListaTrnComprv
             {
                 PaginaAtual = transacoesPOS.paginaAtual,
                 UltimaPagina = transacoesPOS.quantidadeDePaginas,
@@ -26,7 +26,7 @@ namespace SyveTix.Classes
 
             foreach (DetalheTransacaoPOS detalheTransacaoPOS in transacoesPOS.data)
             {
-                _ListaTrnComprv.Transacoes.Add(
+                objListaTrnComprv.Transacoes.Add(
                     new ListaTransacaoDetalhe
                     {
                         BandeiraNome = detalheTransacaoPOS.bandeira.nome,
@@ -54,7 +54,7 @@ namespace SyveTix.Classes
                 indice++;
             }
 
-            return _ListaTrnComprv;
+            return objListaTrnComprv;
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace SyveTix.Classes
         /// <returns></returns>
         public static List<RelTransacaoPOS> ConverteTrnSimples(TransacoesPOS transacoesPOS, decimal ValorTrn)
         {
-            List<RelTransacaoPOS> _RelTransacaoPOS = new List<RelTransacaoPOS>();
+            List<RelTransacaoPOS> lstRelTransacaoPOS = new List<RelTransacaoPOS>();
 
             try 
             {
@@ -75,7 +75,7 @@ namespace SyveTix.Classes
                 {
                     if (detalheTransacaoPOS.valor == ValorTrn)
                     {
-                        _RelTransacaoPOS.Add(
+                        lstRelTransacaoPOS.Add(
                             new RelTransacaoPOS
                             {
                                 Bandeira = detalheTransacaoPOS.bandeira.nome,
@@ -93,7 +93,7 @@ namespace SyveTix.Classes
             }
             catch ( Exception ) { return null; }
 
-            return _RelTransacaoPOS;
+            return lstRelTransacaoPOS;
         }
     }
 
