@@ -23,14 +23,11 @@ namespace SyveTix.Classes
             {
 
 
-                string Cnpj = sCnpj;
-                string Pdv = sPdv;
-
                 string Latitude = "-22.1276";
                 string Longitude = "-51.3856";
-                string LojaId = Util.SoNumeros(Cnpj);
-                string NomeCaixa = "CAIXA " + Pdv + " | " + Cnpj;
-                string CaixaId = Pdv + Cnpj;
+                string LojaId = Util.SoNumeros(sCnpj);
+                string NomeCaixa = "CAIXA " + sPdv + " | " + sCnpj;
+                string CaixaId = sPdv + sCnpj;
 
 
                 if (!File.Exists(AppDomain.CurrentDomain.BaseDirectory + "\\InitializedQRMelnovo.dat"))
@@ -43,7 +40,7 @@ namespace SyveTix.Classes
                     }
                     else
                     {
-                        retorno = CadastrarLoja(Cnpj, LojaId, Carteira.ToString(), Latitude, Longitude, Horarios, IdentSyveTix);
+                        retorno = CadastrarLoja(sCnpj, LojaId, Carteira.ToString(), Latitude, Longitude, Horarios, IdentSyveTix);
                     }
 
                     Util.AdicionaLog("ConfigurarMelnovo() - RetornoCadastroLoja: " + retorno, null, false);
@@ -87,7 +84,7 @@ namespace SyveTix.Classes
                     else
                     {
                         Util.AdicionaLog("Cadastro de Caixa");
-                        retorno = CadastrarCaixa(Cnpj, LojaId, Carteira.ToString(), NomeCaixa, CaixaId, IdentSyveTix);
+                        retorno = CadastrarCaixa(sCnpj, LojaId, Carteira.ToString(), NomeCaixa, CaixaId, IdentSyveTix);
                     }
 
                     Util.AdicionaLog("ConfigurarMelnovo() - RetornoCadastroCaixa: " + retorno, null, false);
