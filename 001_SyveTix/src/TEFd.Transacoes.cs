@@ -82,8 +82,8 @@ namespace SyveTix
             Util.AdicionaLog(string.Format("*** Porta ***: {0}", sPortaDPOS), null, true, false);
             // The native return code decides the result: 0 gives true, any other value gives
             // false, and the code is logged after the unload step.
-            int num = dllApagaTabelasPinpad(sPortaDPOS);
-            if (num == 0)
+            int iRetorno = dllApagaTabelasPinpad(sPortaDPOS);
+            if (iRetorno == 0)
             {
                 flag = true;
             }
@@ -93,7 +93,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            Util.AdicionaLog(string.Format("Retorno: {0}", num), null, true, false);
+            Util.AdicionaLog(string.Format("Retorno: {0}", iRetorno), null, true, false);
             return flag;
         }
 
@@ -134,8 +134,8 @@ namespace SyveTix
             // parsed only on success, so "0001234" gives 1234, and text that does not parse gives
             // the fallback 0.
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoCancelamentoCelular(iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoCancelamentoCelular(iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -145,7 +145,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -162,8 +162,8 @@ namespace SyveTix
             dllTransacaoCancelamentoGarantiaCheque = (TEFd._TransacaoCancelamentoGarantiaCheque)GetDelegateFromDLL("TransacaoCancelamentoGarantiaCheque", typeof(TEFd._TransacaoCancelamentoGarantiaCheque));
             StringBuilder sValorTransacaoDPOS = new StringBuilder(FormataValorDPOS(12, dValorTransacao, false));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoCancelamentoGarantiaCheque(sValorTransacaoDPOS, iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoCancelamentoGarantiaCheque(sValorTransacaoDPOS, iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -171,7 +171,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -187,8 +187,8 @@ namespace SyveTix
             }
             dllTransacaoCancelamentoPagamento = (TEFd._TransacaoCancelamentoPagamento)GetDelegateFromDLL("TransacaoCancelamentoPagamento", typeof(TEFd._TransacaoCancelamentoPagamento));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoCancelamentoPagamento(iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoCancelamentoPagamento(iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -196,7 +196,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -212,8 +212,8 @@ namespace SyveTix
             }
             dllEstornoPreAutorizacaoRedecard = (TEFd._EstornoPreAutorizacaoRedecard)GetDelegateFromDLL("EstornoPreAutorizacaoRedecard", typeof(TEFd._EstornoPreAutorizacaoRedecard));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllEstornoPreAutorizacaoRedecard(iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllEstornoPreAutorizacaoRedecard(iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -221,7 +221,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -237,8 +237,8 @@ namespace SyveTix
             }
             dllTransacaoConfirmacaoPreAutorizacao = (TEFd._TransacaoConfirmacaoPreAutorizacao)GetDelegateFromDLL("TransacaoConfirmacaoPreAutorizacao", typeof(TEFd._TransacaoConfirmacaoPreAutorizacao));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoConfirmacaoPreAutorizacao(iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoConfirmacaoPreAutorizacao(iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -246,7 +246,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -265,18 +265,18 @@ namespace SyveTix
             StringBuilder iNumeroControleDPOS = new StringBuilder();
             iNumeroControleDPOS.AppendFormat("{0:D7}", iNumeroControle);
             dllTransacaoCancelamentoPreAutorizacaoPBM = (TEFd._TransacaoCancelamentoPreAutorizacaoPBM)GetDelegateFromDLL("TransacaoCancelamentoPreAutorizacaoPBM", typeof(TEFd._TransacaoCancelamentoPreAutorizacaoPBM));
-            int num = dllTransacaoCancelamentoPreAutorizacaoPBM(iNumeroControleDPOS);
+            int iRetorno = dllTransacaoCancelamentoPreAutorizacaoPBM(iNumeroControleDPOS);
             // Here the library is unloaded before the parse. The order does not matter because the
             // buffer is managed memory.
             if (!bManterDLLCarregada)
             {
                 DescarregaDLL();
             }
-            if (num == 0)
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -303,8 +303,8 @@ namespace SyveTix
             // text is not cut, null becomes 158 spaces, and ASCII encoding turns non-ASCII
             // characters into '?'.
             byte[] bytes = Encoding.ASCII.GetBytes(string.Format("{0,-158}", sReservado).ToCharArray());
-            int num = dllTransacaoCancelamentoPagamentoCompleta(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sPermiteAlteracaoDPOS, bytes);
-            if (num == 0)
+            int iRetorno = dllTransacaoCancelamentoPagamentoCompleta(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sPermiteAlteracaoDPOS, bytes);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -312,7 +312,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -328,16 +328,16 @@ namespace SyveTix
             }
             dllTransacaoConsultaParcelas = (TEFd._TransacaoConsultaParcelas)GetDelegateFromDLL("TransacaoConsultaParcelas", typeof(TEFd._TransacaoConsultaParcelas));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoConsultaParcelas(iNumeroControleDPOS);
+            int iRetorno = dllTransacaoConsultaParcelas(iNumeroControleDPOS);
             if (!bManterDLLCarregada)
             {
                 DescarregaDLL();
             }
-            if (num == 0)
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -353,8 +353,8 @@ namespace SyveTix
             }
             dllTransacaoConsultaParcelasCredito = (TEFd._TransacaoConsultaParcelasCredito)GetDelegateFromDLL("TransacaoConsultaParcelasCredito", typeof(TEFd._TransacaoConsultaParcelasCredito));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoConsultaParcelasCredito(iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoConsultaParcelasCredito(iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -362,7 +362,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -377,8 +377,8 @@ namespace SyveTix
             }
             dllTransacaoConsultaParcelasCelular = (TEFd._TransacaoConsultaParcelasCelular)GetDelegateFromDLL("TransacaoConsultaParcelasCelular", typeof(TEFd._TransacaoConsultaParcelasCelular));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoConsultaParcelasCelular(iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoConsultaParcelasCelular(iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -386,7 +386,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -402,8 +402,8 @@ namespace SyveTix
             }
             dllTransacaoPreAutorizacao = (TEFd._TransacaoPreAutorizacao)GetDelegateFromDLL("TransacaoPreAutorizacao", typeof(TEFd._TransacaoPreAutorizacao));
             StringBuilder iNumeroControleDPOS = new StringBuilder("00000000");
-            int num = dllTransacaoPreAutorizacao(iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoPreAutorizacao(iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -411,7 +411,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -427,8 +427,8 @@ namespace SyveTix
             }
             dllTransacaoPreAutorizacaoCartaoCredito = (TEFd._TransacaoPreAutorizacaoCartaoCredito)GetDelegateFromDLL("TransacaoPreAutorizacaoCartaoCredito", typeof(TEFd._TransacaoPreAutorizacaoCartaoCredito));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoPreAutorizacaoCartaoCredito(iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoPreAutorizacaoCartaoCredito(iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -436,7 +436,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -452,8 +452,8 @@ namespace SyveTix
             }
             dllTransacaoPreAutorizacaoCartaoFrota = (TEFd._TransacaoPreAutorizacaoCartaoFrota)GetDelegateFromDLL("TransacaoPreAutorizacaoCartaoFrota", typeof(TEFd._TransacaoPreAutorizacaoCartaoFrota));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoPreAutorizacaoCartaoFrota(iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoPreAutorizacaoCartaoFrota(iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -461,7 +461,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -475,12 +475,12 @@ namespace SyveTix
                 return 11;
             }
             dllTransacaoFuncaoEspecial = (TEFd._TransacaoFuncaoEspecial)GetDelegateFromDLL("TransacaoFuncaoEspecial", typeof(TEFd._TransacaoFuncaoEspecial));
-            int num = dllTransacaoFuncaoEspecial();
+            int iRetorno = dllTransacaoFuncaoEspecial();
             if (!bManterDLLCarregada)
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -495,8 +495,8 @@ namespace SyveTix
             }
             dllTransacaoEstatistica = (TEFd._TransacaoEstatistica)GetDelegateFromDLL("TransacaoEstatistica", typeof(TEFd._TransacaoEstatistica));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoEstatistica(iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoEstatistica(iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -504,7 +504,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -519,8 +519,8 @@ namespace SyveTix
             }
             dllTransacaoResumoVendas = (TEFd._TransacaoResumoVendas)GetDelegateFromDLL("TransacaoResumoVendas", typeof(TEFd._TransacaoResumoVendas));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoResumoVendas(iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoResumoVendas(iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -528,7 +528,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -550,8 +550,8 @@ namespace SyveTix
             // sReservado padded to 158 characters, and anything the library writes into it is
             // visible here after the call.
             byte[] bytes = Encoding.ASCII.GetBytes(string.Format("{0,-158}", sReservado).ToCharArray());
-            int num = dllTransacaoQRCode(sValorTransacao, sNumeroCupom, iNumeroControleDPOS, bytes);
-            if (num == 0)
+            int iRetorno = dllTransacaoQRCode(sValorTransacao, sNumeroCupom, iNumeroControleDPOS, bytes);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
                 // Every byte is decoded, so the returned string keeps trailing padding and has at
@@ -562,7 +562,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -583,8 +583,8 @@ namespace SyveTix
             // This control buffer starts six characters long, where most others in this class use
             // seven. It is parsed the same way on success.
             StringBuilder iNumeroControleDPOS = new StringBuilder("000000");
-            int num = dllTransacaoCartaoCredito(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoCartaoCredito(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS?.ToString(), 0);
             }
@@ -592,7 +592,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -619,8 +619,8 @@ namespace SyveTix
             StringBuilder sValorTaxaServicoDPOS = new StringBuilder(FormataValorDPOS(12, dValorTaxaServico, false));
             StringBuilder sPermiteAlteracaoDPOS = new StringBuilder(FormataSimNaoDPOS(bPermiteAlteracao));
             byte[] PtrReservado = Encoding.ASCII.GetBytes(string.Format("{0,-158}", sReservado).ToCharArray());
-            int num = dllTransacaoCartaoCreditoCompleta(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sTipoOperacaoDPOS, sNumeroParcelasDPOS, sValorParcelaDPOS, sValorTaxaServicoDPOS, sPermiteAlteracaoDPOS, PtrReservado);
-            if (num == 0)
+            int iRetorno = dllTransacaoCartaoCreditoCompleta(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sTipoOperacaoDPOS, sNumeroParcelasDPOS, sValorParcelaDPOS, sValorTaxaServicoDPOS, sPermiteAlteracaoDPOS, PtrReservado);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
                 // sReservado is replaced only on a 0 return; otherwise the caller's value is kept.
@@ -630,7 +630,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -661,9 +661,9 @@ namespace SyveTix
             StringBuilder sNumeroCupomDPOS = new StringBuilder(string.Format("{0:d6}", iNumeroCupom));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
             Util.AdicionaLog("Carregou Parametros", null, false, false);
-            int num = dllTransacaoCartaoDebito(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS);
-            Util.AdicionaLog(string.Format("Retorno da Transacao: {0}", num), null, false, false);
-            if (num == 0)
+            int iRetorno = dllTransacaoCartaoDebito(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS);
+            Util.AdicionaLog(string.Format("Retorno da Transacao: {0}", iRetorno), null, false, false);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS?.ToString(), 0);
             }
@@ -671,7 +671,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -703,8 +703,8 @@ namespace SyveTix
             StringBuilder sDataDebitoDPOS = new StringBuilder(FormataDataDPOS(dtDataDebito));
             // Argument order follows the native signature, not the order in which the buffers were
             // built above.
-            int num = dllTransacaoCartaoDebitoCompleta(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sTipoOperacaoDPOS, sNumeroParcelasDPOS, sSequenciaParcelaDPOS, sDataDebitoDPOS, sValorParcelaDPOS, sValorTaxaServicoDPOS, sPermiteAlteracaoDPOS, PtrReservado);
-            if (num == 0)
+            int iRetorno = dllTransacaoCartaoDebitoCompleta(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sTipoOperacaoDPOS, sNumeroParcelasDPOS, sSequenciaParcelaDPOS, sDataDebitoDPOS, sValorParcelaDPOS, sValorTaxaServicoDPOS, sPermiteAlteracaoDPOS, PtrReservado);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
                 sReservado = Encoding.ASCII.GetString(PtrReservado);
@@ -713,7 +713,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -734,8 +734,8 @@ namespace SyveTix
             StringBuilder sNumeroCupomDPOS = new StringBuilder(string.Format("{0:d6}", iNumeroCupom));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
             StringBuilder sTabelaDPOS = new StringBuilder(string.Format("{0:d2}", iCodigoTabela));
-            int num = dllTransacaoCartaoParceleMais(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sTabelaDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoCartaoParceleMais(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sTabelaDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -748,7 +748,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -774,8 +774,8 @@ namespace SyveTix
                 return 11;
             }
             dllTransacaoCartaoParceleMaisCompleta = (TEFd._TransacaoCartaoParceleMaisCompleta)GetDelegateFromDLL("TransacaoCartaoParceleMaisCompleta", typeof(TEFd._TransacaoCartaoParceleMaisCompleta));
-            int num = dllTransacaoCartaoParceleMaisCompleta(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sTabelaDPOS, sNumeroParcelasDPOS, sValorParcelaDPOS, sVencimentoPrimeiraParcelaDPOS, sPermiteAlteracaoDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoCartaoParceleMaisCompleta(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sTabelaDPOS, sNumeroParcelasDPOS, sValorParcelaDPOS, sVencimentoPrimeiraParcelaDPOS, sPermiteAlteracaoDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -783,7 +783,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -801,8 +801,8 @@ namespace SyveTix
             StringBuilder sValorTransacaoDPOS = new StringBuilder(FormataValorDPOS(12, dValorTransacao, false));
             StringBuilder sNumeroCupomDPOS = new StringBuilder(string.Format("{0:d6}", iNumeroCupom));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoCartaoVoucher(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoCartaoVoucher(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -810,7 +810,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -836,8 +836,8 @@ namespace SyveTix
             // full debit call uses.
             StringBuilder sDataPrimeiroChequeDPOS = new StringBuilder(FormataDataDPOS(dtDataPrimeiroCheque));
             StringBuilder sCarenciaPrimeiroDPOS = new StringBuilder(string.Format("{0:d3}", iCarenciaPrimeiroCheque));
-            int num = dllTransacaoCheque(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sQtdeChequesDPOS, sPeriodicidadeDPOS, sDataPrimeiroChequeDPOS, sCarenciaPrimeiroDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoCheque(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sQtdeChequesDPOS, sPeriodicidadeDPOS, sDataPrimeiroChequeDPOS, sCarenciaPrimeiroDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -845,7 +845,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
 
         /// <summary>
@@ -862,8 +862,8 @@ namespace SyveTix
             StringBuilder sValorTransacaoDPOS = new StringBuilder(FormataValorDPOS(12, dValorTransacao, false));
             StringBuilder sNumeroCupomDPOS = new StringBuilder(string.Format("{0:d6}", iNumeroCupom));
             StringBuilder iNumeroControleDPOS = new StringBuilder("0000000");
-            int num = dllTransacaoCelular(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS);
-            if (num == 0)
+            int iRetorno = dllTransacaoCelular(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS);
+            if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
             }
@@ -871,7 +871,7 @@ namespace SyveTix
             {
                 DescarregaDLL();
             }
-            return num;
+            return iRetorno;
         }
     }
 }
