@@ -26,13 +26,13 @@ namespace SyveTix
         {
             Util.AdicionaLog("Apaga Tabelas PinPad - Porta: " + sPorta, null, true, false);
             Util.AdicionaLog("Apaga Tabelas PinPad", null, true, false);
-            bool flag = false;
+            bool bRetorno = false;
             // Runs before the load attempt, so it takes effect even when CarregaDLL fails and the
             // method returns early.
             setSemTelas(true);
             if (!CarregaDLL())
             {
-                return flag;
+                return bRetorno;
             }
             // Only the top level of the application's base directory is scanned; subfolders keep
             // their .dat and .old files.
@@ -85,7 +85,7 @@ namespace SyveTix
             int iRetorno = dllApagaTabelasPinpad(sPortaDPOS);
             if (iRetorno == 0)
             {
-                flag = true;
+                bRetorno = true;
             }
             // When bManterDLLCarregada is true the library stays loaded for the next call;
             // otherwise it is released here on both the success and the failure path.
@@ -94,7 +94,7 @@ namespace SyveTix
                 DescarregaDLL();
             }
             Util.AdicionaLog(string.Format("Retorno: {0}", iRetorno), null, true, false);
-            return flag;
+            return bRetorno;
         }
 
         /// <summary>
@@ -302,8 +302,8 @@ namespace SyveTix
             // The reserved text is left-aligned and padded with spaces to 158 characters; longer
             // text is not cut, null becomes 158 spaces, and ASCII encoding turns non-ASCII
             // characters into '?'.
-            byte[] bytes = Encoding.ASCII.GetBytes(string.Format("{0,-158}", sReservado).ToCharArray());
-            int iRetorno = dllTransacaoCancelamentoPagamentoCompleta(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sPermiteAlteracaoDPOS, bytes);
+            byte[] PtrReservado = Encoding.ASCII.GetBytes(string.Format("{0,-158}", sReservado).ToCharArray());
+            int iRetorno = dllTransacaoCancelamentoPagamentoCompleta(sValorTransacaoDPOS, sNumeroCupomDPOS, iNumeroControleDPOS, sPermiteAlteracaoDPOS, PtrReservado);
             if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
@@ -549,14 +549,14 @@ namespace SyveTix
             // The byte array is the reserved area the native call receives. It is built from
             // sReservado padded to 158 characters, and anything the library writes into it is
             // visible here after the call.
-            byte[] bytes = Encoding.ASCII.GetBytes(string.Format("{0,-158}", sReservado).ToCharArray());
-            int iRetorno = dllTransacaoQRCode(sValorTransacao, sNumeroCupom, iNumeroControleDPOS, bytes);
+            byte[] PtrReservado = Encoding.ASCII.GetBytes(string.Format("{0,-158}", sReservado).ToCharArray());
+            int iRetorno = dllTransacaoQRCode(sValorTransacao, sNumeroCupom, iNumeroControleDPOS, PtrReservado);
             if (iRetorno == 0)
             {
                 iNumeroControle = Util.ToIntDef(iNumeroControleDPOS.ToString(), 0);
                 // Every byte is decoded, so the returned string keeps trailing padding and has at
                 // least 158 characters.
-                sReservado = Encoding.ASCII.GetString(bytes);
+                sReservado = Encoding.ASCII.GetString(PtrReservado);
             }
             if (!bManterDLLCarregada)
             {
