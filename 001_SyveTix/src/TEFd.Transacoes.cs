@@ -105,9 +105,8 @@ namespace SyveTix
         private static List<FileInfo> GetFiles(string path, params string[] extensions)
         {
             List<FileInfo> list = new List<FileInfo>();
-            foreach (string str in extensions)
+            foreach (string ext in extensions)
             {
-                string ext = str;
                 // A pattern such as "*.dat" can also match longer extensions like ".datx" on
                 // Windows, so the Where filter keeps only files whose Extension equals ext,
                 // ignoring case.
