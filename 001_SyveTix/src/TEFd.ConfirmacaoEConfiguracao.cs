@@ -570,14 +570,14 @@ namespace SyveTix
         {
             if (!CarregaDLL()) return;
 
-            Byte[] sDadosUltimaTranTitulo = Encoding.ASCII.GetBytes(string.Format("{0,-256}", sDadosUltimaTranLogTitulo).ToCharArray());
+            Byte[] bDadosUltimaTranTitulo = Encoding.ASCII.GetBytes(string.Format("{0,-256}", sDadosUltimaTranLogTitulo).ToCharArray());
 
             dllDadosUltimaTransacaoCB = (_DadosUltimaTransacaoCB)GetDelegateFromDLL("DadosUltimaTransacaoCB", typeof(_DadosUltimaTransacaoCB));
-            dllDadosUltimaTransacaoCB(sDadosUltimaTranTitulo);
+            dllDadosUltimaTransacaoCB(bDadosUltimaTranTitulo);
 
-            if (sDadosUltimaTranTitulo != null)
+            if (bDadosUltimaTranTitulo != null)
             {
-                sDadosUltimaTranLogTitulo = Encoding.ASCII.GetString(sDadosUltimaTranTitulo);
+                sDadosUltimaTranLogTitulo = Encoding.ASCII.GetString(bDadosUltimaTranTitulo);
             }
 
             if (!bManterDLLCarregada) DescarregaDLL();
@@ -680,24 +680,24 @@ namespace SyveTix
                 return 11;
             }
 
-            StringBuilder bNumeroCupom = new StringBuilder();
-            bNumeroCupom.AppendFormat("{0:d6}", numeroCupom);
+            StringBuilder sNumeroCupom = new StringBuilder();
+            sNumeroCupom.AppendFormat("{0:d6}", numeroCupom);
 
-            StringBuilder bNumeroControle = new StringBuilder("0000000");
+            StringBuilder sNumeroControle = new StringBuilder("0000000");
 
             StringBuilder sTipoCartao = new StringBuilder(tipoCartao);
             StringBuilder sPermiteAlteracao = new StringBuilder(permiteAlteracao.ToString());
             Byte[] bReservado = Encoding.ASCII.GetBytes(string.Format("{0,-158}", reservado).ToCharArray());
 
             dllTransacaoConsultaSaldoCompleta = (_TransacaoConsultaSaldoCompleta)GetDelegateFromDLL("TransacaoConsultaSaldoCompleta", typeof(_TransacaoConsultaSaldoCompleta));
-            int iRetorno = dllTransacaoConsultaSaldoCompleta(bNumeroCupom, bNumeroControle, sTipoCartao, sPermiteAlteracao, bReservado);
+            int iRetorno = dllTransacaoConsultaSaldoCompleta(sNumeroCupom, sNumeroControle, sTipoCartao, sPermiteAlteracao, bReservado);
 
             if (!bManterDLLCarregada) DescarregaDLL();
 
             if (iRetorno == 0)
             {
                 reservado = Encoding.ASCII.GetString(bReservado);
-                iNumeroControle = Util.ToIntDef(bNumeroControle.ToString(), 0);
+                iNumeroControle = Util.ToIntDef(sNumeroControle.ToString(), 0);
             }
 
             return iRetorno;
