@@ -217,7 +217,7 @@ namespace SyveTix
         /// <returns>0 - Sucesso. 11 - Erro de DLL. Outros Códigos de Erros conforme manual oficial disponibilizado no site do Portal Fornecedores.</returns>
         public static int ConsultaValoresPrePago(out int iNumeroControle, out string sMensagemOperador)
         {
-            // Both outputs get defaults first, so a failed query returns 0 and an empty message.
+            // Both outputs get defaults first, so a failure leaves control number 0 and no message.
             iNumeroControle = 0;
             sMensagemOperador = "";
 
@@ -565,7 +565,7 @@ namespace SyveTix
         /// <returns>0 - Sucesso.  11 - Erro de DLL.  Outros Códigos de Erros conforme manual oficial disponibilizado no site do Portal Fornecedores.</returns>
         public static int TransacaoConsultaPlanos(decimal valorTransacao, out int iNumeroControle, string reservado, out string planos)
         {
-            // Both outputs get defaults, so a failed query returns 0 and an empty planos.
+            // Both outputs get defaults, so a failure leaves control number 0 and empty planos.
             iNumeroControle = 0;
             planos = "";
 
