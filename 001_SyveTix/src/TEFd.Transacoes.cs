@@ -104,17 +104,17 @@ namespace SyveTix
         /// </summary>
         private static List<FileInfo> GetFiles(string path, params string[] extensions)
         {
-            List<FileInfo> list = new List<FileInfo>();
+            List<FileInfo> lstArquivos = new List<FileInfo>();
             foreach (string ext in extensions)
             {
                 // A pattern such as "*.dat" can also match longer extensions like ".datx" on
                 // Windows, so the Where filter keeps only files whose Extension equals ext,
                 // ignoring case.
-                list.AddRange(new DirectoryInfo(path).GetFiles("*" + ext).Where<FileInfo>(delegate (FileInfo p) {
+                lstArquivos.AddRange(new DirectoryInfo(path).GetFiles("*" + ext).Where<FileInfo>(delegate (FileInfo p) {
                     return p.Extension.Equals(ext, StringComparison.CurrentCultureIgnoreCase);
                 }).ToArray<FileInfo>());
             }
-            return list;
+            return lstArquivos;
         }
 
         /// <summary>
