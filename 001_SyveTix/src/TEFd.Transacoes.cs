@@ -110,9 +110,9 @@ namespace SyveTix
                 // A pattern such as "*.dat" can also match longer extensions like ".datx" on
                 // Windows, so the Where filter keeps only files whose Extension equals ext,
                 // ignoring case.
-                lstArquivos.AddRange(new DirectoryInfo(path).GetFiles("*" + ext).Where<FileInfo>(delegate (FileInfo p) {
+                lstArquivos.AddRange(new DirectoryInfo(path).GetFiles("*" + ext).Where(delegate (FileInfo p) {
                     return p.Extension.Equals(ext, StringComparison.CurrentCultureIgnoreCase);
-                }).ToArray<FileInfo>());
+                }));
             }
             return lstArquivos;
         }
