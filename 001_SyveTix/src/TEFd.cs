@@ -1031,9 +1031,8 @@ namespace SyveTix
             int retorno = oGerenciadorSemTelas.EntraCartao(lb, ref cart);
             if (retorno == 0)
             {
-                byte[] array = new byte[cart.Length + 1];
-                array = Encoding.ASCII.GetBytes((cart + "\0").ToCharArray());
-                Marshal.Copy(array, 0, cartao, array.Length);
+                byte[] bufferEntrada = Encoding.ASCII.GetBytes((cart + "\0").ToCharArray());
+                Marshal.Copy(bufferEntrada, 0, cartao, bufferEntrada.Length);
             }
 
             return retorno;
@@ -1043,17 +1042,17 @@ namespace SyveTix
         public static int CallBackEntraDataValidade(StringBuilder label, IntPtr dataValidade)
         {
             string lb = label.ToString();
-            byte[] array = new byte[5];
+            byte[] bufferEntrada = new byte[5];
 
-            Marshal.Copy(dataValidade, array, 0, array.Length);
+            Marshal.Copy(dataValidade, bufferEntrada, 0, bufferEntrada.Length);
 
-            string data = Encoding.ASCII.GetString(array);
+            string data = Encoding.ASCII.GetString(bufferEntrada);
 
             int retorno = oGerenciadorSemTelas.EntraDataValidade(lb, ref data);
             if (retorno == 0)
             {
-                array = Encoding.ASCII.GetBytes((data + "\0").ToCharArray());
-                Marshal.Copy(array, 0, dataValidade, array.Length);
+                bufferEntrada = Encoding.ASCII.GetBytes((data + "\0").ToCharArray());
+                Marshal.Copy(bufferEntrada, 0, dataValidade, bufferEntrada.Length);
             }
 
             return retorno;
@@ -1063,15 +1062,15 @@ namespace SyveTix
         public static int CallBackEntraData(StringBuilder label, IntPtr dataValidade)
         {
             string lb = label.ToString();
-            byte[] array = new byte[9];
+            byte[] bufferEntrada = new byte[9];
 
-            Marshal.Copy(dataValidade, array, 0, array.Length);
-            string data = Encoding.ASCII.GetString(array);
+            Marshal.Copy(dataValidade, bufferEntrada, 0, bufferEntrada.Length);
+            string data = Encoding.ASCII.GetString(bufferEntrada);
             int retorno = oGerenciadorSemTelas.EntraDataValidade(lb, ref data);
             if (retorno == 0)
             {
-                array = Encoding.ASCII.GetBytes((data + "\0").ToCharArray());
-                Marshal.Copy(array, 0, dataValidade, array.Length);
+                bufferEntrada = Encoding.ASCII.GetBytes((data + "\0").ToCharArray());
+                Marshal.Copy(bufferEntrada, 0, dataValidade, bufferEntrada.Length);
             }
             return retorno;
         }
@@ -1080,14 +1079,14 @@ namespace SyveTix
         public static int CallBackPDVEntraCodigoSeguranca(StringBuilder label, IntPtr entraCodigoSeguranca, int tamanhoMax)
         {
             string lb = label.ToString();
-            byte[] array = new byte[tamanhoMax + 1];
-            string codigoSeguranca = Encoding.ASCII.GetString(array);
+            byte[] bufferEntrada = new byte[tamanhoMax + 1];
+            string codigoSeguranca = Encoding.ASCII.GetString(bufferEntrada);
 
             int retorno = oGerenciadorSemTelas.EntraCodigoSeguranca(lb, ref codigoSeguranca, tamanhoMax);
             if (retorno == 0)
             {
-                array = Encoding.ASCII.GetBytes((codigoSeguranca + "\0").ToCharArray());
-                Marshal.Copy(array, 0, entraCodigoSeguranca, array.Length);
+                bufferEntrada = Encoding.ASCII.GetBytes((codigoSeguranca + "\0").ToCharArray());
+                Marshal.Copy(bufferEntrada, 0, entraCodigoSeguranca, bufferEntrada.Length);
             }
             return retorno;
         }
