@@ -216,18 +216,18 @@ namespace SyveTix
 
             StringBuilder numeroEmpresa = new StringBuilder();
             numeroEmpresa.AppendFormat("{0:d4}", iNumeroEmpresa);
-            StringBuilder vendLoja = new StringBuilder(numeroLoja);
-            StringBuilder nvendPDV = new StringBuilder(numeroPDV.ToString());
+            StringBuilder sbNumeroLoja = new StringBuilder(numeroLoja);
+            StringBuilder sbNumeroPDV = new StringBuilder(numeroPDV.ToString());
 
-            byte[] mTEF = new byte[64];
+            byte[] bMensagemTEF = new byte[64];
 
             dllCadastraPDVTelemarketing = (_CadastraPDVTelemarketing)GetDelegateFromDLL("CadastraPDVTelemarketing", typeof(_CadastraPDVTelemarketing));
-            var iRetorno = dllCadastraPDVTelemarketing(numeroEmpresa, vendLoja, nvendPDV, mTEF);
+            var iRetorno = dllCadastraPDVTelemarketing(numeroEmpresa, sbNumeroLoja, sbNumeroPDV, bMensagemTEF);
 
 
             if (iRetorno == 0)
             {
-                mensagemPDV = Encoding.ASCII.GetString(mTEF);
+                mensagemPDV = Encoding.ASCII.GetString(bMensagemTEF);
             }
 
             if (!bManterDLLCarregada)
@@ -262,12 +262,12 @@ namespace SyveTix
 
             try
             {
-                byte[] sRodapeCliente = new byte[101];
+                byte[] bIdentificacao = new byte[101];
                 dllLeIdentificacaoPinPad = (_LeIdentificacaoPinPad)GetDelegateFromDLL("LeIdentificacaoPinPad", typeof(_LeIdentificacaoPinPad));
-                var iRetorno = dllLeIdentificacaoPinPad(sRodapeCliente);
+                var iRetorno = dllLeIdentificacaoPinPad(bIdentificacao);
                 if (iRetorno == 0)
                 {
-                    sMensagem = Encoding.ASCII.GetString(sRodapeCliente);
+                    sMensagem = Encoding.ASCII.GetString(bIdentificacao);
                 }
 
                 if (!bManterDLLCarregada)
