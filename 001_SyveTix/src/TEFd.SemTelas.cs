@@ -26,7 +26,6 @@ namespace SyveTix
             // Amounts cross this boundary as digit strings in cents, read from the library's
             // buffer as 12 ASCII bytes, while the handler works in decimal currency units.
             byte[] bufferEntrada = new byte[12];
-            char[] bufferSaida = new char[12];
             string rotulo = label.ToString();
             // The limits are cent strings too, so 1000 becomes 10.00; zero is passed to
             // Util.ToDecimalDef as the default argument.
@@ -61,7 +60,6 @@ namespace SyveTix
         public static int CallBackPDVEntraValorEspecial(System.Text.StringBuilder label, IntPtr valor, System.Text.StringBuilder parametros)
         {
             byte[] bufferEntrada = new byte[12];
-            char[] bufferSaida = new char[12];
             string rotulo = label.ToString();
             string parametrosAux = parametros.ToString();
             // This follows the same flow as CallBackPDVEntraValor, except that the number of
@@ -100,7 +98,6 @@ namespace SyveTix
             // through ref, but nothing is copied back, so only its return code reaches the
             // library.
             byte[] bufferEntrada = new byte[12];
-            byte[] bufferSaida = new byte[40];
 
             string rotulo = pDadosEntrada.ToString();
 
@@ -298,7 +295,6 @@ namespace SyveTix
             byte[] bufferValorParcela = new byte[13];
             byte[] bufferValorEntrada = new byte[13];
             byte[] bufferData = new byte[11];
-            byte[] bufferAux = new byte[3];
 
             Marshal.Copy(valorMinimoParcela, bufferValorMinimoParcela, 0, bufferValorMinimoParcela.Length);
             Marshal.Copy(numeroParcelas, bufferNumeroParcelas, 0, bufferNumeroParcelas.Length);
@@ -758,7 +754,6 @@ namespace SyveTix
                 // The timeout field is the digit 1 right-aligned in six characters, that is, five
                 // spaces and then 1.
                 string timeout = "1".PadLeft(6);
-                string parametros = dados + timeout;
 
                 // A 32-character message plus the 6-character timeout gives 38 bytes; longer
                 // messages are sent in full, since PadRight never truncates.
