@@ -689,12 +689,9 @@ namespace SyveTix
                 return false;
             try
             {
-                dados.PadRight(32);
-                string _dados = dados;
-
                 // The text is padded to at least 32 bytes; longer text is sent in full, since
                 // PadRight never truncates.
-                byte[] parametrosBytes = Encoding.ASCII.GetBytes((_dados.PadRight(32)).ToCharArray());
+                byte[] parametrosBytes = Encoding.ASCII.GetBytes((dados.PadRight(32)).ToCharArray());
                 dllTransacaoEspecial = (_TransacaoEspecial)GetDelegateFromDLL("TransacaoEspecial", typeof(_TransacaoEspecial));
                 int ret = dllTransacaoEspecial(107, parametrosBytes);
 
@@ -750,14 +747,13 @@ namespace SyveTix
                 return false;
             try
             {
-                string _dados = dados.PadRight(32);
                 // The timeout field is the digit 1 right-aligned in six characters, that is, five
                 // spaces and then 1.
                 string timeout = "1".PadLeft(6);
 
                 // A 32-character message plus the 6-character timeout gives 38 bytes; longer
                 // messages are sent in full, since PadRight never truncates.
-                byte[] parametrosBytes = Encoding.ASCII.GetBytes((_dados.PadRight(32) + timeout.PadLeft(6)).ToCharArray());
+                byte[] parametrosBytes = Encoding.ASCII.GetBytes((dados.PadRight(32) + timeout).ToCharArray());
                 dllTransacaoEspecial = (_TransacaoEspecial)GetDelegateFromDLL("TransacaoEspecial", typeof(_TransacaoEspecial));
                 // Only a zero return marks success. Otherwise resultado stays false, and it is the
                 // value both the normal path and the exception path return.
