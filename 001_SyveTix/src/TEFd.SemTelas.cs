@@ -74,18 +74,18 @@ namespace SyveTix
             // Example: with 3 decimals, 000000001500 scales to 1.500.
             decimal minimo = Util.ToDecimalDef(parametrosAux.Substring(0, 12), decimal.Zero) / ((decimal)Math.Pow(10, quantidadeDecimais));
             decimal maximo = Util.ToDecimalDef(parametrosAux.Substring(12, 12), decimal.Zero) / ((decimal)Math.Pow(10, quantidadeDecimais));
-            decimal aux = Util.ToDecimalDef(valorAux, decimal.Zero) / ((decimal)Math.Pow(10, quantidadeDecimais));
+            decimal dValor = Util.ToDecimalDef(valorAux, decimal.Zero) / ((decimal)Math.Pow(10, quantidadeDecimais));
             // The format gets one zero placeholder per decimal after the point, e.g. #,##0.000 for
             // 3; for 0 decimals PadLeft still yields a single 0, giving #,##0.0.
-            string valorFormatado = aux.ToString("#,##0." + "0".PadLeft(quantidadeDecimais, '0')).Replace(".", "").Replace(",", "");
+            string valorFormatado = dValor.ToString("#,##0." + "0".PadLeft(quantidadeDecimais, '0')).Replace(".", "").Replace(",", "");
 
-            int rc = oGerenciadorSemTelas.EntraValorEspecial(rotulo, ref aux, minimo, maximo, quantidadeDecimais);
+            int rc = oGerenciadorSemTelas.EntraValorEspecial(rotulo, ref dValor, minimo, maximo, quantidadeDecimais);
 
             if (rc == 0)
             {
                 // The value is scaled back by 10 to the number of decimals, as it was read, and
                 // padded to the digit count of the incoming formatted value.
-                bufferEntrada = Encoding.ASCII.GetBytes((string.Format("{0:d" + valorFormatado.Length + "}", (long)(aux * (decimal)Math.Pow(10, quantidadeDecimais))) + '\0').ToCharArray());
+                bufferEntrada = Encoding.ASCII.GetBytes((string.Format("{0:d" + valorFormatado.Length + "}", (long)(dValor * (decimal)Math.Pow(10, quantidadeDecimais))) + '\0').ToCharArray());
                 Marshal.Copy(bufferEntrada, 0, valor, bufferEntrada.Length);
             }
 
@@ -348,17 +348,17 @@ namespace SyveTix
         
         public static int CallBackPDVSelecionaPlanosEx(System.Text.StringBuilder solicitacao, IntPtr retorno)
         {
-            string call= solicitacao.ToString();
-            byte[] bufferEntrada = new byte[call.Length + 1];
+            string solicitacaoAux= solicitacao.ToString();
+            byte[] bufferEntrada = new byte[solicitacaoAux.Length + 1];
             // The reply starts as NUL characters, one more than the request's length, and is
             // written back with a NUL only when rc is 0.
-            string param = Encoding.ASCII.GetString(bufferEntrada);
+            string retornoAux = Encoding.ASCII.GetString(bufferEntrada);
 
-            int rc = oGerenciadorSemTelas.SelecionaPlanosEx(call, ref param);
+            int rc = oGerenciadorSemTelas.SelecionaPlanosEx(solicitacaoAux, ref retornoAux);
 
             if (rc == 0)
             {
-                bufferEntrada = Encoding.ASCII.GetBytes((param + '\0').ToCharArray());
+                bufferEntrada = Encoding.ASCII.GetBytes((retornoAux + '\0').ToCharArray());
                 Marshal.Copy(bufferEntrada, 0, retorno, bufferEntrada.Length);
             }            
 
