@@ -415,7 +415,7 @@ namespace SyveTix
         {
             // A zero handle means nothing is loaded. DescarregaDLL runs first, so Dispose runs
             // before a fresh LoadLibrary by name through the standard Windows DLL search.
-            if (dllHandle == (IntPtr)0)
+            if (dllHandle == IntPtr.Zero)
             {
                 DescarregaDLL();
                 //A dll deve estar num caminho definido pelo Path
@@ -424,7 +424,7 @@ namespace SyveTix
 
             // If LoadLibrary failed, the handle is still zero and the method returns false without
             // registering anything.
-            if (dllHandle == (IntPtr)0)
+            if (dllHandle == IntPtr.Zero)
             {
                 return false;
             }
@@ -538,7 +538,7 @@ namespace SyveTix
                 // false.
                 Dispose();
                 FreeLibrary(dllHandle);
-                dllHandle = (IntPtr)0;
+                dllHandle = IntPtr.Zero;
                 return true;
             }
             catch
