@@ -568,7 +568,7 @@ namespace SyveTix
             
             if (!blnEntraValorEspecial)
             {
-                sValor = string.Format(sFormatoString, (long)(dValor * (decimal)100));
+                sValor = string.Format(sFormatoString, (long)(dValor * 100));
             }
             else
             {
@@ -577,23 +577,23 @@ namespace SyveTix
                 switch (iQuantDigitos)
                 {
                     case 2:
-                        sValor = string.Format(sFormatoString, (long)(dValor * (decimal)10));
+                        sValor = string.Format(sFormatoString, (long)(dValor * 10));
                         break;
 
                     case 3:            
-                        sValor = string.Format(sFormatoString, (long)(dValor * (decimal)100));
+                        sValor = string.Format(sFormatoString, (long)(dValor * 100));
                         break;
 
                     case 4:
-                        sValor = string.Format(sFormatoString, (long)(dValor * (decimal)1000));
+                        sValor = string.Format(sFormatoString, (long)(dValor * 1000));
                         break;
 
                     case 5:
-                        sValor = string.Format(sFormatoString, (long)(dValor * (decimal)10000));
+                        sValor = string.Format(sFormatoString, (long)(dValor * 10000));
                         break;
 
                     default:
-                        sValor = string.Format(sFormatoString, (long)(dValor * (decimal)100));
+                        sValor = string.Format(sFormatoString, (long)(dValor * 100));
                         break;
 
                 }                
