@@ -640,11 +640,10 @@ namespace SyveTix
                 string cp1 = cPadesq.PadLeft(2, '0');
                 string cp2 = cPadpad.PadLeft(2, '0');
                 string filler1 = cblinha.PadRight(cbtamanholinha);
-                string filler2 = cbmodo;
 
                 // The request is three two-character codes followed by 32 spaces, 38 characters in
                 // all, padded with spaces to 68 bytes; the same array carries the reply.
-                string parametros = cp1 + cp2 + filler2 + filler1;
+                string parametros = cp1 + cp2 + cbmodo + filler1;
                 byte[] parametrosBytes = Encoding.ASCII.GetBytes((parametros.PadRight(68)).ToCharArray());
 
                 dllTransacaoEspecial = (_TransacaoEspecial)GetDelegateFromDLL("TransacaoEspecial", typeof(_TransacaoEspecial));
