@@ -235,7 +235,7 @@ namespace SyveTix.Telas
         #region Métodos Internos
         private void VendeQrCode()
         {
-            int DadosAdicionaisRet = 0;
+            int iNumeroControleRet = 0;
             TEFd.setSemTelas(true);
             TEFd.setGerenciadorSemTelas(this);
 
@@ -248,16 +248,16 @@ namespace SyveTix.Telas
 
             retorno = TEFd.IdentificacaoAutomacaoComercial("TEFExpress", "1.0", serial);
 
-            retorno = TEFd.TransacaoQRCode(objParametro.Valor, (int)objParametro.Cupom, out DadosAdicionaisRet, ref serial);
+            retorno = TEFd.TransacaoQRCode(objParametro.Valor, (int)objParametro.Cupom, out iNumeroControleRet, ref serial);
 
             AbortarComunicacaoAplicacao(retorno);
 
             if (retorno == 0)
             {
-                File.WriteAllText(sCaminho, DadosAdicionaisRet.ToString());
+                File.WriteAllText(sCaminho, iNumeroControleRet.ToString());
                 bOperacaoCancelada = false;
 
-                FinalizaTransacao(DadosAdicionaisRet);
+                FinalizaTransacao(iNumeroControleRet);
             }
             else
             {
@@ -273,7 +273,7 @@ namespace SyveTix.Telas
         {
             Util.AdicionaLog("VendeDebitoCompleto()", null, false, true);
 
-            int DadosAdicionaisRet = 0;
+            int iNumeroControleRet = 0;
             TEFd.setSemTelas(true);
             TEFd.setGerenciadorSemTelas(this);
 
@@ -305,16 +305,16 @@ namespace SyveTix.Telas
                     }
             }
 
-            int retorno = TEFd.TransacaoCartaoDebitoCompleta(objParametro.Valor, (int)objParametro.Cupom, out DadosAdicionaisRet, sRspRedeAutorizadora, iRspHostCodigoResposta, iRspRedeCodigoResposta, dtRspHoraTransacao, 0, dRspValorTransacao, true, ref sidenVenda);
+            int retorno = TEFd.TransacaoCartaoDebitoCompleta(objParametro.Valor, (int)objParametro.Cupom, out iNumeroControleRet, sRspRedeAutorizadora, iRspHostCodigoResposta, iRspRedeCodigoResposta, dtRspHoraTransacao, 0, dRspValorTransacao, true, ref sidenVenda);
 
             AbortarComunicacaoAplicacao(retorno);
 
             if (retorno == 0)
             {
-                File.WriteAllText(sCaminho, DadosAdicionaisRet.ToString());
+                File.WriteAllText(sCaminho, iNumeroControleRet.ToString());
                 bOperacaoCancelada = false;
 
-                FinalizaTransacao(DadosAdicionaisRet);
+                FinalizaTransacao(iNumeroControleRet);
             }
             else
             {
@@ -329,7 +329,7 @@ namespace SyveTix.Telas
         {
             Util.AdicionaLog("VendeVoucher()", null, false, true);
 
-            int DadosAdicionaisRet = 0;
+            int iNumeroControleRet = 0;
             TEFd.setSemTelas(true);            //INICIO DE MODIFICACOES PARA NAO UTILIZAR AS TELAS DO GERENCIADOR
             TEFd.setGerenciadorSemTelas(this); //INICIO DE MODIFICACOES PARA NAO UTILIZAR AS TELAS DO GERENCIADOR
 
@@ -338,16 +338,16 @@ namespace SyveTix.Telas
                 File.Delete(sCaminho);
             }
 
-            int retorno = TEFd.TransacaoCartaoVoucher(objParametro.Valor, objParametro.Cupom, out DadosAdicionaisRet);
+            int retorno = TEFd.TransacaoCartaoVoucher(objParametro.Valor, objParametro.Cupom, out iNumeroControleRet);
 
             AbortarComunicacaoAplicacao(retorno);
 
             if (retorno == 0)
             {
-                File.WriteAllText(sCaminho, DadosAdicionaisRet.ToString());
+                File.WriteAllText(sCaminho, iNumeroControleRet.ToString());
                 bOperacaoCancelada = false;
 
-                FinalizaTransacao(DadosAdicionaisRet);
+                FinalizaTransacao(iNumeroControleRet);
             }
             else
             {
@@ -362,7 +362,7 @@ namespace SyveTix.Telas
         {
             Util.AdicionaLog($"CancelaTransacao() ----> Entrada: {blnCancelamentoCompleto}", null, false, true);
 
-            int DadosAdicionaisRet = 0;
+            int iNumeroControleRet = 0;
             string sDataOriginal = string.Empty;
             TEFd.setSemTelas(true);            //INICIO DE MODIFICACOES PARA NAO UTILIZAR AS TELAS DO GERENCIADOR
             TEFd.setGerenciadorSemTelas(this); //INICIO DE MODIFICACOES PARA NAO UTILIZAR AS TELAS DO GERENCIADOR
@@ -414,7 +414,7 @@ namespace SyveTix.Telas
                 }
             }
 
-            int retorno = TEFd.TransacaoCancelamentoPagamentoCompleta(objParametro.Valor, objParametro.Cupom, objParametro.Nsu, out DadosAdicionaisRet, false, sDataOriginal);
+            int retorno = TEFd.TransacaoCancelamentoPagamentoCompleta(objParametro.Valor, objParametro.Cupom, objParametro.Nsu, out iNumeroControleRet, false, sDataOriginal);
 
             AbortarComunicacaoAplicacao(retorno);
 
@@ -422,7 +422,7 @@ namespace SyveTix.Telas
             {
                 bOperacaoCancelada = false;
 
-                FinalizaTransacao(DadosAdicionaisRet);
+                FinalizaTransacao(iNumeroControleRet);
             }
             else
             {
