@@ -41,7 +41,7 @@ namespace SyveTix.Telas
 
             bool emiteComprovante = false;
 
-            string tes = "";
+            string sRetornoAplicacao = "";
             var idEntrada = "";
             String PortaPinpad = objCliMC.Porta;
 
@@ -49,8 +49,8 @@ namespace SyveTix.Telas
                 if (objParametro.IsModoEscondido)
                 {
                     // se vier vazio em modo escondido, retornar mensagem de erro para a automação
-                    tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, "Parametro de Exibição do QR CODE Ausente");
-                    RetornaComunicacaoAplicacao(tes);
+                    sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, "Parametro de Exibição do QR CODE Ausente");
+                    RetornaComunicacaoAplicacao(sRetornoAplicacao);
                     AbortarComunicacaoAplicacao(11);
                     return;
                 }
@@ -110,10 +110,10 @@ namespace SyveTix.Telas
                     // essa parte so aparece para melnovo pay
                     modo = ModoOperacao.MODO_ENTRA_STRING;
 
-                    tes = "Solicite o Telefone do Cliente";
+                    sRetornoAplicacao = "Solicite o Telefone do Cliente";
 
-                    tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Pergunta, tes, "", "STRING");
-                    RetornaComunicacaoAplicacao(tes);
+                    sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Pergunta, sRetornoAplicacao, "", "STRING");
+                    RetornaComunicacaoAplicacao(sRetornoAplicacao);
 
                     Aguardar(false, "VendeCarteiraDigital()");
 
@@ -171,8 +171,8 @@ namespace SyveTix.Telas
                         CancelamentoProcessoQrMelnovo(venda.Codigo.ToString(), cnpjEc, cnpjAutomacao,false);
 
                         // so vai ocorrer caso tenha pego a exception do form
-                        tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, "Erro ao gerar QR Code da Transação PIX - não foi possível continuar a instanciar o form do QR Code");
-                        RetornaComunicacaoAplicacao(tes);
+                        sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, "Erro ao gerar QR Code da Transação PIX - não foi possível continuar a instanciar o form do QR Code");
+                        RetornaComunicacaoAplicacao(sRetornoAplicacao);
 
                         return;
                     }
@@ -185,9 +185,9 @@ namespace SyveTix.Telas
                     var sOpcao = "";
 
                     // Enviar valor e Qr code via comunic
-                    tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, 
+                    sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, 
                         $"NSU={venda.Codigo}|ORIGEM={venda.Origem}|VALOR={venda.Valor}|QRCODE={venda.qr_code}");
-                    RetornaComunicacaoAplicacao(tes);
+                    RetornaComunicacaoAplicacao(sRetornoAplicacao);
 
                     // intervalo para o qrcode ser renderizado
                     Thread.Sleep(300);
@@ -201,8 +201,8 @@ namespace SyveTix.Telas
                         && (sOpcao != "CANCELAR" && bOperacaoCancelada == false))
                     {
                         Util.AdicionaLog("Aguardando Status != PENDENTE ou Cancelar", logaTXT: true);
-                        tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, "AGUARDANDO PGTO - FRENTE DE CAIXA");
-                        RetornaComunicacaoAplicacao(tes);
+                        sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, "AGUARDANDO PGTO - FRENTE DE CAIXA");
+                        RetornaComunicacaoAplicacao(sRetornoAplicacao);
 
                         retorno = SyveTix.Classes.QrMelnovo.StatusVendaQrCode(venda.Codigo.ToString(), cnpjEc, cnpjAutomacao, IdentSyveTix);
 
@@ -255,9 +255,9 @@ namespace SyveTix.Telas
                         CancelamentoProcessoQrMelnovo(venda.Codigo.ToString(), cnpjEc, cnpjAutomacao, false);
 
                         // so vai ocorrer caso tenha pego a exception do form
-                        tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar,
+                        sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar,
                             "Erro ao gerar QR Code da Transação PIX - não foi possível exibir o QR Code no Pin Pad");
-                        RetornaComunicacaoAplicacao(tes);
+                        RetornaComunicacaoAplicacao(sRetornoAplicacao);
 
                         return;
                     }
@@ -274,8 +274,8 @@ namespace SyveTix.Telas
                         && (sOpcao != "CANCELAR" && bOperacaoCancelada == false))
                     {
                         Util.AdicionaLog("Aguardando Status != PENDENTE ou Cancelar", logaTXT: true);
-                        tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, "AGUARDANDO PAGAMENTO - PINPAD");
-                        RetornaComunicacaoAplicacao(tes);
+                        sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, "AGUARDANDO PAGAMENTO - PINPAD");
+                        RetornaComunicacaoAplicacao(sRetornoAplicacao);
 
                         sOpcao = sRespEntraString;
 
@@ -333,8 +333,8 @@ namespace SyveTix.Telas
 
                     var comp = GerarComprovanteQrMelnovo(retorno);
 
-                    tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, comp);
-                    RetornaComunicacaoAplicacao(tes);
+                    sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, comp);
+                    RetornaComunicacaoAplicacao(sRetornoAplicacao);
 
                     // intervalo para o getstatus
                     Thread.Sleep(250);
@@ -351,17 +351,16 @@ namespace SyveTix.Telas
             }
 
             Util.AdicionaLog("ERRO - " + venda.Erro, logaTXT: true);
-            tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, "Erro ao gerar QR Code da Transação PIX -  " + venda.Erro);
-            RetornaComunicacaoAplicacao(tes);
+            sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar, "Erro ao gerar QR Code da Transação PIX -  " + venda.Erro);
+            RetornaComunicacaoAplicacao(sRetornoAplicacao);
 
         }
 
         private void CancelamentoProcessoQrMelnovo(string Codigo, string Cnpj, string CnpjEc, bool retMsg = true)
         {
             Util.AdicionaLog("Entrou - CancelamentoProcessoQrMelnovo()", logaTXT: true);
-            var tes = string.Empty;
-            tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, "REMOVENDO TRANSACAO PIX");
-            RetornaComunicacaoAplicacao(tes);
+            var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, "REMOVENDO TRANSACAO PIX");
+            RetornaComunicacaoAplicacao(sRetornoAplicacao);
 
             var strRetorno = SyveTix.Classes.QrMelnovo.RemoveVendaQrCode(Codigo, Cnpj, CnpjEc, IdentSyveTix);
             if (strRetorno.Contains("status: 86"))
@@ -370,8 +369,8 @@ namespace SyveTix.Telas
 
                 if (retMsg)
                 {
-                    tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, $"TRANSAÇÃO NSU={Codigo} CANCELADA COM SUCESSO");
-                    RetornaComunicacaoAplicacao(tes);
+                    sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, $"TRANSAÇÃO NSU={Codigo} CANCELADA COM SUCESSO");
+                    RetornaComunicacaoAplicacao(sRetornoAplicacao);
                 }
             }
             else
@@ -388,8 +387,8 @@ namespace SyveTix.Telas
 
                     var strRetornoComp = GerarComprovanteQrMelnovo(retorno);
 
-                    tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, strRetornoComp);
-                    RetornaComunicacaoAplicacao(tes);
+                    sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, strRetornoComp);
+                    RetornaComunicacaoAplicacao(sRetornoAplicacao);
 
                     // intervalo para o getstatus
                     Thread.Sleep(300);
@@ -402,9 +401,9 @@ namespace SyveTix.Telas
 
                     if(retMsg)
                     {
-                    tes = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar,
+                    sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar,
                         strRetorno ?? "");
-                    RetornaComunicacaoAplicacao(tes);
+                    RetornaComunicacaoAplicacao(sRetornoAplicacao);
                     }
                 }
 
