@@ -58,15 +58,14 @@ namespace SyveTix.Telas
             if (!IsQrMelnovoConfigurado())
             {
                 Util.AdicionaLog("Configurando QR Melnovo");
-                var id = "";
-                id = "SEGUNDA|08:00|18:00¬";
-                id += "TERÇA|08:00|18:00¬";
-                id += "QUARTA|08:00|18:00¬";
-                id += "QUINTA|08:00|18:00¬";
-                id += "SEXTA|08:00|12:00|14:00|18:00¬";
-                id += "SABADO|08:00|18:00¬";
+                var horarios = "SEGUNDA|08:00|18:00¬";
+                horarios += "TERÇA|08:00|18:00¬";
+                horarios += "QUARTA|08:00|18:00¬";
+                horarios += "QUINTA|08:00|18:00¬";
+                horarios += "SEXTA|08:00|12:00|14:00|18:00¬";
+                horarios += "SABADO|08:00|18:00¬";
                 
-                SyveTix.Classes.QrMelnovo.Configurar(operacao, id, cnpjEc, pdv, 
+                SyveTix.Classes.QrMelnovo.Configurar(operacao, horarios, cnpjEc, pdv, 
                     sCnpjMelnovoPay, IsMelnovoPay, IdentSyveTix);
             }
 
