@@ -81,13 +81,13 @@ namespace SyveTix.Telas
                 }
                 else
                 {
-                    KeyValuePair<string, string> kvHabilitaProtocolo = LstParametrosEspeciais.Where(x => x.Key == "SOLICITARTELEFONEPIXMP").FirstOrDefault();
+                    KeyValuePair<string, string> kvSolicitarTelefone = LstParametrosEspeciais.Where(x => x.Key == "SOLICITARTELEFONEPIXMP").FirstOrDefault();
 
-                    if (kvHabilitaProtocolo.Value != null)
+                    if (kvSolicitarTelefone.Value != null)
                     {
-                        Util.AdicionaLog("Parâmetro: " + kvHabilitaProtocolo.Key + ", Valor: " + kvHabilitaProtocolo.Value);
+                        Util.AdicionaLog("Parâmetro: " + kvSolicitarTelefone.Key + ", Valor: " + kvSolicitarTelefone.Value);
 
-                        if (kvHabilitaProtocolo.Value.ToUpper() == "NÃO" || kvHabilitaProtocolo.Value.ToUpper() == "NAO")
+                        if (kvSolicitarTelefone.Value.ToUpper() == "NÃO" || kvSolicitarTelefone.Value.ToUpper() == "NAO")
                         {
                             SolicitaTelefone = false;
                         }
