@@ -562,7 +562,7 @@ namespace SyveTix.Telas
             String Bin = (!String.IsNullOrWhiteSpace(ObjTrn.cartao.numero)) ? ObjTrn?.cartao?.numero.PadRight(16, '0').Substring(0, 6) : "000000";
             String Final = (!String.IsNullOrWhiteSpace(ObjTrn.cartao.numero)) ? ObjTrn?.cartao?.numero.PadRight(16, '0').Substring(12, 4) : "0000";
 
-            string pula = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+            string sSeparador = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
 
 
             #region COMPROVANTE
@@ -570,7 +570,7 @@ namespace SyveTix.Telas
             var comprovante = ObjTrn.comprovante.Replace('\n', '|').Replace("\\n", "|");
 
             ret.Append("CAMPO0160=¬");
-            if (pula == ".")
+            if (sSeparador == ".")
             {
                 ret.Append("CAMPO0002=" + ObjTrn.valor.ToString("0.00") + "¬");
             }
