@@ -220,7 +220,7 @@ namespace SyveTix.Telas
             if (dValor < 0)
                 dValor = 0;
 
-            //ADICIONADO TESTE PARA PRÉ AUTORIZAÇÃO, POIS NÃO ESTAVA ENTRANDO O VALOR RETORNANDO SEMPRE VALOR ZERADO, E CAPTURANDO APÓS CONFIRMADO TRANSAÇÃO
+            //NA PRÉ AUTORIZAÇÃO O VALOR É O DA TRANSAÇÃO, SEM PERGUNTAR
             if (objParametro.Operacao == enOperacao.PreAutorizacao)
             {
                 dValor = objParametro.Valor;

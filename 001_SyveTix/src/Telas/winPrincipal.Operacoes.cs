@@ -330,8 +330,8 @@ namespace SyveTix.Telas
             Util.AdicionaLog("VendeVoucher()", null, false, true);
 
             int iNumeroControleRet = 0;
-            TEFd.setSemTelas(true);            //INICIO DE MODIFICACOES PARA NAO UTILIZAR AS TELAS DO GERENCIADOR
-            TEFd.setGerenciadorSemTelas(this); //INICIO DE MODIFICACOES PARA NAO UTILIZAR AS TELAS DO GERENCIADOR
+            TEFd.setSemTelas(true);
+            TEFd.setGerenciadorSemTelas(this);
 
             if (File.Exists(sCaminho))
             {
@@ -364,8 +364,8 @@ namespace SyveTix.Telas
 
             int iNumeroControleRet = 0;
             string sDataOriginal = string.Empty;
-            TEFd.setSemTelas(true);            //INICIO DE MODIFICACOES PARA NAO UTILIZAR AS TELAS DO GERENCIADOR
-            TEFd.setGerenciadorSemTelas(this); //INICIO DE MODIFICACOES PARA NAO UTILIZAR AS TELAS DO GERENCIADOR
+            TEFd.setSemTelas(true);
+            TEFd.setGerenciadorSemTelas(this);
 
             #region Entradas
             if (objParametro.IsModoEscondido)
@@ -618,8 +618,8 @@ namespace SyveTix.Telas
         {
             Util.AdicionaLog("FuncoesAdministrativas() ----> Entrada: " + sParametro, null, false, true);
 
-            TEFd.setSemTelas(true);            //INICIO DE MODIFICACOES PARA NAO UTILIZAR AS TELAS DO GERENCIADOR
-            TEFd.setGerenciadorSemTelas(this); //INICIO DE MODIFICACOES PARA NAO UTILIZAR AS TELAS DO GERENCIADOR
+            TEFd.setSemTelas(true);
+            TEFd.setGerenciadorSemTelas(this);
             int iNumeroControleRet; //NSU é retornado como número de controle
             int iRetornoOperacao = TEFd.TransacaoFuncoesAdministrativas(objParametro.Valor, objParametro.Cupom, out iNumeroControleRet, sParametro);
 
