@@ -742,9 +742,9 @@ namespace SyveTix.Telas
             {
                 Util.AdicionaLog("ERRO - " + strRetorno, logaTXT: true);
 
-                var s = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar,
+                var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar,
                     "NÃO FOI POSSÍVEL REMOVER, TRANSAÇÃO COM STATUS " + retorno.Status );
-                RetornaComunicacaoAplicacao(s);
+                RetornaComunicacaoAplicacao(sRetornoAplicacao);
                 return;
             }
 
@@ -752,17 +752,17 @@ namespace SyveTix.Telas
             {
                 Util.AdicionaLog("Retorno Status 86", logaTXT: true);
 
-                var s = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno,
+                var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno,
                         $"NSU={retorno.Codigo}|VALOR={retorno.Valor}|STATUS=REMOVIDA" );
-                RetornaComunicacaoAplicacao(s);
+                RetornaComunicacaoAplicacao(sRetornoAplicacao);
             }
             else
             {
                 Util.AdicionaLog("ERRO - " + retorno.Erro, logaTXT: true);
 
-                var s = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar,
+                var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar,
                     "Erro ao Remover Venda PIX - " + strRetorno);
-                RetornaComunicacaoAplicacao(s);
+                RetornaComunicacaoAplicacao(sRetornoAplicacao);
             }
         }
 
@@ -793,18 +793,18 @@ namespace SyveTix.Telas
             {
                 Util.AdicionaLog("StatusVendaCarteiraDigital() - Retorno sem erros", logaTXT: true);
 
-                var s = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno,
+                var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno,
                     $"NSU={retorno.Codigo}|VALOR={retorno.Valor}|STATUS={retorno.Status}");
-                RetornaComunicacaoAplicacao(s);
+                RetornaComunicacaoAplicacao(sRetornoAplicacao);
 
             }
             else
             {
                 Util.AdicionaLog("ERRO - " + retorno.Erro, logaTXT: true);
 
-                var s = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar,
+                var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroAbortar,
                     $"Erro ao Verificar Status da Transação - {retorno}");
-                RetornaComunicacaoAplicacao(s);
+                RetornaComunicacaoAplicacao(sRetornoAplicacao);
             }
         }
 
