@@ -682,15 +682,15 @@ namespace SyveTix.Telas
 
                 this.BackgroundImage = Image.FromFile(backgroundPath);
 
-                LayoutNovo frmConfig = SyveTix.Classes.LayoutNovo.Importar(Util.sCaminhoArqConfig, "WINPRINCIAL_DTEF");
-                if (frmConfig == null)
+                LayoutNovo objLayout = SyveTix.Classes.LayoutNovo.Importar(Util.sCaminhoArqConfig, "WINPRINCIAL_DTEF");
+                if (objLayout == null)
                 {
                     winMessageBox frm = new winMessageBox(enTipoMessageBox.Ok, "Não foi possível carregar os parametros do sistema. Contate o suporte.");
                     frm.ShowDialog();
                     Environment.Exit(0); // como os outros erros de carga da tela no construtor: a janela ainda não foi aberta
                 }
 
-                Util.PercorreControles(Controls, frmConfig);
+                Util.PercorreControles(Controls, objLayout);
             }
         }
 
