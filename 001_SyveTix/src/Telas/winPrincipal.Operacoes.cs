@@ -78,7 +78,7 @@ namespace SyveTix.Telas
 
             string CnpjCompleto = objParametro.EmpresaSelecionada;
             string Caixa = objParametro.Pdv;
-            string Cnpj = Util.SoNumeros(CnpjCompleto).Substring(8);
+            string LojaId = Util.SoNumeros(CnpjCompleto).Substring(8);
             string Nome = "CAIXA " + Caixa + " | " + CnpjCompleto;
             string codigo = Caixa + CnpjCompleto;
 
@@ -98,7 +98,7 @@ namespace SyveTix.Telas
                     return "OK";
                 }
 
-                var result = QrMelnovo.CadastrarCaixa(CnpjCompleto, Cnpj, CarteiraDigital, Nome, codigo, IdentSyveTix);
+                var result = QrMelnovo.CadastrarCaixa(CnpjCompleto, LojaId, CarteiraDigital, Nome, codigo, IdentSyveTix);
 
                 if (result.Contains("[ERRO]"))
                 {
