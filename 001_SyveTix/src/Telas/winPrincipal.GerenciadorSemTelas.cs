@@ -393,12 +393,11 @@ namespace SyveTix.Telas
                         if (bVerificaParcelas)
                         {
                             #region Verificação de Limite de Parcelas e Valor Minimo
-                            //Campo txtValor contem o o valor da transacao para calcular quantas parcelas pode dividir
-                            string retorno = txtValor.Text;
+                            //Campo txtValor contem a quantidade de parcelas digitada
                             int qtparcela = 0, parmax = 0;
                             decimal parmin = 0, valorparcela = 0;
 
-                            Int32.TryParse(retorno, out qtparcela);
+                            Int32.TryParse(txtValor.Text, out qtparcela);
                             Int32.TryParse(Util.Configuracoes.QTDEPARCELAS, out parmax);
                             decimal.TryParse(Util.Configuracoes.PARCELAMIN, out parmin);
 
