@@ -124,31 +124,31 @@ namespace SyveTix.Telas
         {
             Util.AdicionaLog("ReimpressaoCarteiraDigital()");
 
-            RetornoTransacaoQrCode QrCode = null;
+            RetornoTransacaoQrCode retorno = null;
             string sRetornoMensagemTransacaoQrMelnovo = string.Empty;
-            string sCnpjComp = objParametro.EmpresaSelecionada;
-            string cnpjTEF = "";
+            string cnpjEc = objParametro.EmpresaSelecionada;
+            string cnpjAutomacao = "";
             string sNsu = objParametro.Nsu.ToString();
 
             if (IsMelnovoPay)
             {
-                sCnpjComp = sCnpjMelnovoPay;
-                cnpjTEF = objParametro.EmpresaSelecionada;
+                cnpjEc = sCnpjMelnovoPay;
+                cnpjAutomacao = objParametro.EmpresaSelecionada;
             }
 
-            QrCode = QrMelnovo.StatusVendaQrCode(sNsu, sCnpjComp, cnpjTEF, IdentSyveTix, true);
+            retorno = QrMelnovo.StatusVendaQrCode(sNsu, cnpjEc, cnpjAutomacao, IdentSyveTix, true);
 
-            if (string.IsNullOrWhiteSpace(QrCode.Erro))
+            if (string.IsNullOrWhiteSpace(retorno.Erro))
             {
-                sRetornoMensagemTransacaoQrMelnovo = GerarComprovanteQrMelnovo(QrCode, true);
+                sRetornoMensagemTransacaoQrMelnovo = GerarComprovanteQrMelnovo(retorno, true);
                 sRetornoMensagemTransacaoQrMelnovo = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, sRetornoMensagemTransacaoQrMelnovo ?? "");
                 RetornaComunicacaoAplicacao(sRetornoMensagemTransacaoQrMelnovo);
                 Thread.Sleep(250);
             }
             else
             {
-                Util.AdicionaLog("ERRO - " + QrCode.Erro, null, false);
-                sRetornoMensagemTransacaoQrMelnovo = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroDisplay, $"Erro ao Realizar Reimpressão da Transação - {QrCode.Erro}");
+                Util.AdicionaLog("ERRO - " + retorno.Erro, null, false);
+                sRetornoMensagemTransacaoQrMelnovo = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.ErroDisplay, $"Erro ao Realizar Reimpressão da Transação - {retorno.Erro}");
                 RetornaComunicacaoAplicacao(sRetornoMensagemTransacaoQrMelnovo);
                 AbortarComunicacaoAplicacao(11);
             }
