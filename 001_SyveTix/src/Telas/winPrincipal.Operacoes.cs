@@ -225,8 +225,8 @@ namespace SyveTix.Telas
         public void RetornaComunicacao(string sMensagem)
         {
             Util.AdicionaLog("ENVIADO -> " + sMensagem + " - Retorna Comunicação", null, true);
-            var view = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem);
-            RetornaComunicacaoAplicacao(view);
+            var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem);
+            RetornaComunicacaoAplicacao(sRetornoAplicacao);
 
         }
 
@@ -372,16 +372,16 @@ namespace SyveTix.Telas
             {
                 if (objParametro.Nsu == 0)
                 {
-                    var view = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Pergunta, "INFORME O NSU", "", "INT");
-                    RetornaComunicacaoAplicacao(view);
+                    var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Pergunta, "INFORME O NSU", "", "INT");
+                    RetornaComunicacaoAplicacao(sRetornoAplicacao);
                     Aguardar(false, "CancelaTransacao");
                     objParametro.Nsu = iOpcaoSelecionada;
                 }
                 if (objParametro.Valor == 0)
                 {
                     modo = ModoOperacao.MODO_ENTRA_VALOR;
-                    var view = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Pergunta, "INFORME O VALOR DA TRANSAÇÃO", "", "DECIMAL");
-                    RetornaComunicacaoAplicacao(view);
+                    var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Pergunta, "INFORME O VALOR DA TRANSAÇÃO", "", "DECIMAL");
+                    RetornaComunicacaoAplicacao(sRetornoAplicacao);
                     Aguardar(false, "CancelaTransacao(NSU)");
                     decimal.TryParse(sRespEntraString, out decimal result);
                     objParametro.Valor = result;
@@ -542,8 +542,8 @@ namespace SyveTix.Telas
                         string CaminhotArquivoReq1= AppDomain.CurrentDomain.BaseDirectory + "Req\\Req001.txt";
                         if (File.Exists(CaminhotArquivoReq1))
                             File.Delete(CaminhotArquivoReq1);
-                        var view = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, mensagem);
-                        RetornaComunicacaoAplicacao(view);
+                        var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, mensagem);
+                        RetornaComunicacaoAplicacao(sRetornoAplicacao);
                     }
                 }
             }
@@ -570,8 +570,8 @@ namespace SyveTix.Telas
                     string CaminhotArquivoReq1 = AppDomain.CurrentDomain.BaseDirectory + "Req\\Req001.txt";
                     if (File.Exists(CaminhotArquivoReq1))
                         File.Delete(CaminhotArquivoReq1);
-                    var view = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, mensagem);
-                    RetornaComunicacaoAplicacao(view);
+                    var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, mensagem);
+                    RetornaComunicacaoAplicacao(sRetornoAplicacao);
                     return bConfirmada;
                 }
             }
@@ -722,8 +722,8 @@ namespace SyveTix.Telas
                 ExibeMensagem("CONFIRMANDO TRANSACAO...");
                 if (objParametro.IsModoEscondido)
                 {
-                    var view = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, "CONFIRMANDO TRANSACAO...");
-                    RetornaComunicacaoAplicacao(view);
+                    var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Mensagem, "CONFIRMANDO TRANSACAO...");
+                    RetornaComunicacaoAplicacao(sRetornoAplicacao);
                 }
                 TEFd.ConfirmaCartao(controle);
                 TEFd.FinalizaTransacao();
