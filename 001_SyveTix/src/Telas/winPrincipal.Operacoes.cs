@@ -32,12 +32,12 @@ namespace SyveTix.Telas
             string NomeFantasia = $"CAIXA { Caixa} | {CnpjCompleto}";
             string CodigoUnico = $"{Caixa}{CnpjCompleto}";
 
-            string time = $"SEGUNDA|08:00|18:00¬";
-            time += $"TERÇA|08:00|18:00¬";
-            time += $"QUARTA|08:00|18:00¬";
-            time += $"QUINTA|08:00|18:00¬";
-            time += $"SEXTA|08:00|12:00|14:00|18:00¬";
-            time += $"SABADO|08:00|18:00¬";
+            string Horarios = $"SEGUNDA|08:00|18:00¬";
+            Horarios += $"TERÇA|08:00|18:00¬";
+            Horarios += $"QUARTA|08:00|18:00¬";
+            Horarios += $"QUINTA|08:00|18:00¬";
+            Horarios += $"SEXTA|08:00|12:00|14:00|18:00¬";
+            Horarios += $"SABADO|08:00|18:00¬";
 
             if (IsMelnovoPay)
                 CnpjCompleto = sCnpjMelnovoPay;
@@ -49,7 +49,7 @@ namespace SyveTix.Telas
                     return "OK";
                 }
 
-                var result = QrMelnovo.CadastrarLoja(CnpjCompleto, Cnpj, CarteiraDigital, Lat, Lon, time, IdentSyveTix);
+                var result = QrMelnovo.CadastrarLoja(CnpjCompleto, Cnpj, CarteiraDigital, Lat, Lon, Horarios, IdentSyveTix);
 
                 if (result.Contains("[ERRO]"))
                 {
