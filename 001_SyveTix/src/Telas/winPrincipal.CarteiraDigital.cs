@@ -143,9 +143,7 @@ namespace SyveTix.Telas
 
             if (string.IsNullOrWhiteSpace(venda.Erro))
             {
-                winQrCode _winQrCode = null;
-
-                _winQrCode = new winQrCode(venda, cnpjEc, cnpjAutomacao, strToken, objCliMC.ExibirQrCode, PortaPinpad, objCliMC.MensagemPadrao, 
+                winQrCode _winQrCode = new winQrCode(venda, cnpjEc, cnpjAutomacao, strToken, objCliMC.ExibirQrCode, PortaPinpad, objCliMC.MensagemPadrao, 
                     objCliMC.NomeImpressora, sRazao, IsMelnovoPay, IdentSyveTix, objCliMC.TimeoutPinpad);
 
                 if (objCliMC.ExibirQrCode == "1" || objCliMC.ExibirQrCode == "2")
