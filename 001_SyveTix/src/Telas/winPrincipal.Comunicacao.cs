@@ -374,7 +374,7 @@ namespace SyveTix.Telas
             decimal dRspValorTransacao = 0;
             string sRspRedeAutorizadoraCliente = string.Empty;
 
-            RetornaDadosTrnsacoesCompleta("CREDITO", ref sRspRedeAutorizadora, ref iRspHostCodigoResposta, ref iRspRedeCodigoResposta, ref dtRspHoraTransacao, ref dRspValorTransacao, ref sRspRedeAutorizadoraCliente);
+            RetornaDadosTransacoesCompleta("CREDITO", ref sRspRedeAutorizadora, ref iRspHostCodigoResposta, ref iRspRedeCodigoResposta, ref dtRspHoraTransacao, ref dRspValorTransacao, ref sRspRedeAutorizadoraCliente);
 
             string sReservado = "";
             ExecutaTransacaoTEF((out int c) => TEFd.TransacaoCartaoCreditoCompleta(objParametro.Valor, (int)objParametro.Cupom, out c, sRspRedeAutorizadora,
@@ -461,10 +461,10 @@ namespace SyveTix.Telas
         /// <summary>
         /// Pergunta a rede autorizadora das transações completas e devolve os dados de resposta que elas levam.
         /// </summary>
-        private void RetornaDadosTrnsacoesCompleta(string sTipo, ref string sRedeAutorizadora, ref int iHostCodigoResposta, ref int iRedeCodigoResposta,
+        private void RetornaDadosTransacoesCompleta(string sTipo, ref string sRedeAutorizadora, ref int iHostCodigoResposta, ref int iRedeCodigoResposta,
             ref DateTime dtHoraTransacao, ref decimal dValorTransacao, ref string sRedeAutorizadoraCliente)
         {
-            Util.AdicionaLog($"RetornaDadosTrnsacoesCompleta({sTipo})", null, false);
+            Util.AdicionaLog($"RetornaDadosTransacoesCompleta({sTipo})", null, false);
 
             string[] arrRedes = { "QUALIDADE", "METTACARD", "OUTROS" };
             int iOpcao = 0;

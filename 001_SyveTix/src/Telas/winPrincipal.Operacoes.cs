@@ -287,7 +287,7 @@ namespace SyveTix.Telas
             decimal dRspValorTransacao = 0;
             string sRspRedeAutorizadoraCliente = string.Empty;
 
-            RetornaDadosTrnsacoesCompleta("DEBITO", ref sRspRedeAutorizadora, ref iRspHostCodigoResposta, ref iRspRedeCodigoResposta, ref dtRspHoraTransacao, ref dRspValorTransacao, ref sRspRedeAutorizadoraCliente);
+            RetornaDadosTransacoesCompleta("DEBITO", ref sRspRedeAutorizadora, ref iRspHostCodigoResposta, ref iRspRedeCodigoResposta, ref dtRspHoraTransacao, ref dRspValorTransacao, ref sRspRedeAutorizadoraCliente);
 
             string sidenVenda = string.Empty;
 
@@ -398,7 +398,7 @@ namespace SyveTix.Telas
                 decimal dRspValorTransacao = 0;
                 string sRspRedeAutorizadoraCliente = string.Empty;
 
-                RetornaDadosTrnsacoesCompleta("CANCELAMENTO", ref sRspRedeAutorizadora, ref iRspHostCodigoResposta, ref iRspRedeCodigoResposta, ref dtRspHoraTransacao, ref dRspValorTransacao, ref sRspRedeAutorizadoraCliente);
+                RetornaDadosTransacoesCompleta("CANCELAMENTO", ref sRspRedeAutorizadora, ref iRspHostCodigoResposta, ref iRspRedeCodigoResposta, ref dtRspHoraTransacao, ref dRspValorTransacao, ref sRspRedeAutorizadoraCliente);
 
                 switch (sRspRedeAutorizadoraCliente)
                 {
