@@ -666,7 +666,7 @@ namespace SyveTix.Telas
             {
                 var wc = new System.Net.WebClient();
                 var fileUri = new Uri(System.Configuration.ConfigurationManager.AppSettings["winPrincipal.urlClientMZip"] ?? "https://arquivos.example/sistema/clientM.zip");
-                wc.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCallback2);
+                wc.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadClientMConcluido);
                 wc.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(Download.DownloadProgressCallback4);
 
                 Task.Run(() => wc.DownloadFileAsync(fileUri, destinoZip)).Wait();
@@ -704,7 +704,7 @@ namespace SyveTix.Telas
         }
 
 
-        private static void DownloadFileCallback2(object sender, AsyncCompletedEventArgs e)
+        private static void DownloadClientMConcluido(object sender, AsyncCompletedEventArgs e)
         {
             var destinoZip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientM.zip");
             var endFim = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fimDownload.dat");
