@@ -4,9 +4,9 @@ namespace SyveTix.Classes
     /// Cabeçalhos da consulta GetDadosCliente (ver winPrincipal.RetornaDadosEmpresa).
     /// ApiRequest envia cada propriedade pública como um cabeçalho HTTP.
     /// </summary>
-    public class z<T1, T2, T3>
+    public class CabecalhoDadosCliente<T1, T2, T3>
     {
-        public z(T1 empresa, T2 codigoempresa, T3 tecnologia)
+        public CabecalhoDadosCliente(T1 empresa, T2 codigoempresa, T3 tecnologia)
         {
             this.empresa = empresa;
             this.codigoempresa = codigoempresa;
@@ -31,9 +31,9 @@ namespace SyveTix.Classes
     /// Cabeçalhos da consulta GetConfiguracaoInicialTef (ver winPrincipal.RetornaDadosEmpresa).
     /// ApiRequest envia cada propriedade pública como um cabeçalho HTTP.
     /// </summary>
-    public class h<T1, T2>
+    public class CabecalhoConfiguracaoInicialTef<T1, T2>
     {
-        public h(T1 empresa, T2 cnpj)
+        public CabecalhoConfiguracaoInicialTef(T1 empresa, T2 cnpj)
         {
             this.empresa = empresa;
             this.cnpj = cnpj;

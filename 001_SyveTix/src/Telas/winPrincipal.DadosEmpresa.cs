@@ -680,7 +680,7 @@ namespace SyveTix.Telas
           }
           // BUSCA local do codigo instalacao de acordo com a loja.
           // SO PODE ENTRAR SE NAO HOUVER CNPJ BASE
-          var client = new z<string, string, string>("UrIfOuMWUCDn", objParametro.CodigoTefEmpresa, "DTEF");
+          var client = new CabecalhoDadosCliente<string, string, string>("UrIfOuMWUCDn", objParametro.CodigoTefEmpresa, "DTEF");
 
           string strResult = ApiRequest.RequestStatusCodeHeader(baseUrl, client, "GetDadosCliente", false, "", IdentSyveTix);
           if (strResult.ToUpper().Contains("ERRO"))
@@ -694,7 +694,7 @@ namespace SyveTix.Telas
             objParametro.EmpresaSelecionada = arRetorno[1];
           }
         }
-        var client2 = new h<string, string>("UrIfOuMWUCDn", objParametro.EmpresaSelecionada);
+        var client2 = new CabecalhoConfiguracaoInicialTef<string, string>("UrIfOuMWUCDn", objParametro.EmpresaSelecionada);
         return ApiRequest.RequestStatusCodeHeader(baseUrl, client2, "GetConfiguracaoInicialTef", false, "", IdentSyveTix);
       }
       catch (Exception)
