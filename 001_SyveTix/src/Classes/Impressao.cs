@@ -42,7 +42,6 @@ namespace SyveTix.Classes
         {
             var doc = sender as PrintDocument;
 
-            var titulo = Util.CenterString(Razao, 50);
             var cnpj = Util.CenterString(Util.FormataCnpj(Cnpj), 60);
             var linha1 = Util.CenterString("VALOR DA TRANSAÇÃO: R$ " + Valor, 60);
             var linha2 = Util.CenterString("Faça a leitura do QRCode", 60) + "\n" + Util.CenterString("para autorizar o pagamento", 60);
@@ -89,7 +88,7 @@ namespace SyveTix.Classes
         public Bitmap ResizeBitmap(Bitmap bmp, int width, int height)
         {
             Bitmap result = new Bitmap(width, height);
-            using (Graphics g = Graphics.FromImage((Image)result))
+            using (Graphics g = Graphics.FromImage(result))
                 g.DrawImage(bmp, 0, 0, width, height);
             return result;
         }
