@@ -49,7 +49,7 @@ namespace SyveTix.Classes
             var data = Util.CenterString(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), 60);
             var mpOuro = Util.CenterString("Obs.: Em seu extrato bancário constará", 60) + "\n" + Util.CenterString("Melnovo Pay", 60);
 
-            var ImgRecebiveis = ResizeBitmap(ImgQrCode, 230, 230);
+            var ImgQrCodeReduzida = ResizeBitmap(ImgQrCode, 230, 230);
 
             List<string> listTitulo = Util.WordWrap(Razao, 30);
             string multLinhasTitulo = string.Empty;
@@ -74,7 +74,7 @@ namespace SyveTix.Classes
                             e.Graphics.DrawString(multLinhasTitulo, fonteDefault, brush, new Point(0, 10 + Plus));
                             e.Graphics.DrawString(cnpj, fonteCnpj, brush, new Point(0, 38 + Plus));
                             e.Graphics.DrawString(linha1, fonteCnpj, brush, new Point(0, 58 + Plus));
-                            e.Graphics.DrawImage(ImgRecebiveis, new Point(20, 82 + Plus));
+                            e.Graphics.DrawImage(ImgQrCodeReduzida, new Point(20, 82 + Plus));
                             e.Graphics.DrawString(linha2, fonteCnpj, brush, new Point(5, 325 + Plus));
                             e.Graphics.DrawString(data, fonteCnpj, brush, new Point(8, 365 + Plus));
                             if (IsMelnovoPay)
@@ -83,7 +83,7 @@ namespace SyveTix.Classes
                     }
                 }
             }
-            ImgRecebiveis.Dispose();
+            ImgQrCodeReduzida.Dispose();
         }
         public Bitmap ResizeBitmap(Bitmap bmp, int width, int height)
         {
