@@ -31,7 +31,7 @@ namespace SyveTix.Classes
 
             try
             {
-                var retorno = ApiRequest.RequestStatusCodeHeader(urlApi + "Servicos/", parametros, "ExecutarSegundoPlano", false, "", IdentSyveTix);
+                ApiRequest.RequestStatusCodeHeader(urlApi + "Servicos/", parametros, "ExecutarSegundoPlano", false, "", IdentSyveTix);
                 return true;
             }
             catch (Exception e)
@@ -45,8 +45,6 @@ namespace SyveTix.Classes
         public static string GetTransacoes(string Cnpj, string DataInicio, string DataFim, string HoraInicio, string HoraFim, string Terminal, string NumeroPagina, string QtdePorPagina, string RetornaJson, string Nsu = "")
         {
             Util.AdicionaLog("Entrou - GetTransacoes()", null, true);
-
-            var retorno = string.Empty;
 
             dynamic parametros = new
             {
