@@ -93,8 +93,6 @@ namespace SyveTix.Classes
 
         public static void DownloadProgressCallback4(object sender, DownloadProgressChangedEventArgs e)
         {
-            string localReq = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Req", "Req001.txt");
-            
 
             try
             {
