@@ -390,27 +390,27 @@ namespace SyveTix.Telas
 
         private void lstMensagem_KeyPress(object sender, KeyPressEventArgs e)
         {
-            int iVelor = -1;
+            int iOpcao = -1;
             if (lstMensagem.Items.Count == 0)
                 return;
 
-            var item = lstMensagem.Items[0].ToString().Split('-');
-            if (item.Length < 2)
+            var arrPrimeiroItem = lstMensagem.Items[0].ToString().Split('-');
+            if (arrPrimeiroItem.Length < 2)
                 return;
 
-            int.TryParse(item[0], out iVelor);
-            if (iVelor <= 0)
+            int.TryParse(arrPrimeiroItem[0], out iOpcao);
+            if (iOpcao <= 0)
                 return;
 
-            iVelor = -1;
-            int.TryParse(e.KeyChar.ToString(), out iVelor);
-            if (iVelor <= 0)
+            iOpcao = -1;
+            int.TryParse(e.KeyChar.ToString(), out iOpcao);
+            if (iOpcao <= 0)
                 return;
 
             for (int i = 0; i < lstMensagem.Items.Count; i++)
             {
-                var item2 = lstMensagem.Items[i].ToString().Split('-')[0];
-                if (e.KeyChar.ToString() == item2)
+                var sNumeroItem = lstMensagem.Items[i].ToString().Split('-')[0];
+                if (e.KeyChar.ToString() == sNumeroItem)
                 {
                     lstMensagem.SelectedIndex = i;
                     btnOK_Click(null, null);
