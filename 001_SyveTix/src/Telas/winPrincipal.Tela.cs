@@ -440,29 +440,29 @@ namespace SyveTix.Telas
                 case ModoOperacao.MODO_ENTRA_VALOR:
                 case ModoOperacao.MODO_ENTRA_VALOR_ESPECIAL:
                     e.Handled = true;
-                    bool blnC = false;
-                    bool blnB = false;
+                    bool blnDigitoValor = false;
+                    bool blnApagaValor = false;
 
                     if (e.KeyChar == '.' || e.KeyChar == (char)8)
-                        blnB = true;
+                        blnApagaValor = true;
                     else if (e.KeyChar >= '0' && e.KeyChar <= '9' && txtValor.Text.Length < txtValor.MaxLength)
-                        blnC = true;
+                        blnDigitoValor = true;
                     else
                         break;
 
-                    if (blnC || blnB)
+                    if (blnDigitoValor || blnApagaValor)
                     {
-                        string myStrValor = Util.DecimalToString(Util.getValorSemMascara(txtValor.Text), 0);
+                        string sValor = Util.DecimalToString(Util.getValorSemMascara(txtValor.Text), 0);
 
-                        if (myStrValor == "0")
-                            myStrValor = "";
+                        if (sValor == "0")
+                            sValor = "";
 
-                        if (blnC)
-                            myStrValor += e.KeyChar.ToString();
-                        else if (blnB && !String.IsNullOrEmpty(myStrValor))
-                            myStrValor = myStrValor.Remove(myStrValor.Length - 1);
+                        if (blnDigitoValor)
+                            sValor += e.KeyChar.ToString();
+                        else if (blnApagaValor && !String.IsNullOrEmpty(sValor))
+                            sValor = sValor.Remove(sValor.Length - 1);
 
-                        decimal decValor = Util.ToDecimalDef(myStrValor, 0) / (decimal)(Math.Pow(10, iNumeroCasasValor));
+                        decimal decValor = Util.ToDecimalDef(sValor, 0) / (decimal)Math.Pow(10, iNumeroCasasValor);
                         txtValor.Text = decValor.ToString("#,##0." + "0".PadLeft(iNumeroCasasValor, '0'));
                         txtValor.SelectionStart = txtValor.Text.Length;
                     }
@@ -481,30 +481,30 @@ namespace SyveTix.Telas
                 case ModoOperacao.MODO_ENTRA_DATAVALIDADE:
                 case ModoOperacao.MODO_ENTRA_DATA:
                     e.Handled = true;
-                    bool blnD = false;
-                    bool blnE = false;
+                    bool blnDigitoData = false;
+                    bool blnApagaData = false;
 
                     if (e.KeyChar == '.' || e.KeyChar == (char)8)
-                        blnE = true;
+                        blnApagaData = true;
                     else if (e.KeyChar >= '0' && e.KeyChar <= '9' && txtValor.Text.Length < txtValor.MaxLength)
-                        blnD = true;
+                        blnDigitoData = true;
                     else
                         break;
 
-                    if (blnD || blnE)
+                    if (blnDigitoData || blnApagaData)
                     {
-                        string stVal = txtValor.Text;
+                        string sData = txtValor.Text;
 
-                        if (blnD)
+                        if (blnDigitoData)
                         {
-                            stVal += e.KeyChar.ToString();
-                            if (stVal.Length == 2 || (stVal.Length == 5 && this.modo == ModoOperacao.MODO_ENTRA_DATA))
-                                stVal += "/";
+                            sData += e.KeyChar.ToString();
+                            if (sData.Length == 2 || (sData.Length == 5 && this.modo == ModoOperacao.MODO_ENTRA_DATA))
+                                sData += "/";
                         }
-                        else if (blnE && !String.IsNullOrEmpty(stVal))
-                            stVal = stVal.Remove(stVal.Length - 1);
+                        else if (blnApagaData && !String.IsNullOrEmpty(sData))
+                            sData = sData.Remove(sData.Length - 1);
 
-                        txtValor.Text = stVal;
+                        txtValor.Text = sData;
                         txtValor.SelectionStart = txtValor.Text.Length;
 
                     }
