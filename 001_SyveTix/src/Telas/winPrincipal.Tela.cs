@@ -653,7 +653,7 @@ namespace SyveTix.Telas
                     }
                 }
 
-                if (intOperacao == 110)
+                if ((enOperacao)intOperacao == enOperacao.LimpezaDeTabelas)
                 {
                     if (arrParametros.Length >= 12)
                     {
@@ -686,7 +686,7 @@ namespace SyveTix.Telas
                     }
                 }
 
-                if (intOperacao == 998)
+                if ((enOperacao)intOperacao == enOperacao.BaixaCertificado)
                 {
                     objParametro = new Parametro
                     {
@@ -696,7 +696,7 @@ namespace SyveTix.Telas
                     };
                     return true;
                 }
-                else if (intOperacao == 800 || intOperacao == 802 || intOperacao == 803 || intOperacao == 804 || intOperacao == 805)
+                else if ((enOperacao)intOperacao == enOperacao.LimparTela || (enOperacao)intOperacao == enOperacao.InfoPinPad || (enOperacao)intOperacao == enOperacao.PresencaPinPad || (enOperacao)intOperacao == enOperacao.InfoPinPadTransacao || (enOperacao)intOperacao == enOperacao.DownloadEmail)
                 {
                     objParametro = new Parametro
                     {
@@ -793,7 +793,7 @@ namespace SyveTix.Telas
                         Util.AdicionaLog($"blnFinalizaTransacao: {blnFinalizaTransacao}", blnMostraTelaLog: true);
                     }
 
-                    if (intOperacao == 6 || intOperacao == 24)
+                    if (oOperacao == enOperacao.Reimpressao || oOperacao == enOperacao.CancelarCompleto)
                     {
                         if (isModoEscondido)
                         {
