@@ -928,10 +928,10 @@ namespace SyveTix.Telas
                 }
             }
 
-            var txt = File.ReadAllText(caminho).Replace(Environment.NewLine, "¬").Split('¬').ToList();
-            foreach (var str in txt)
+            var lstLinhas = File.ReadAllText(caminho).Replace(Environment.NewLine, "¬").Split('¬').ToList();
+            foreach (var sLinha in lstLinhas)
             {
-                var opt = str.ToUpper().Split('=');
+                var opt = sLinha.ToUpper().Split('=');
                 if (opt.Length < 2)
                     continue;
 
