@@ -538,35 +538,35 @@ namespace SyveTix.Telas
 
     private bool VerificaOperacaoQrMelnovo(enOperacao op)
     {
-      bool x = false;
+      bool blnQrMelnovo = false;
       switch (op)
       {
         case enOperacao.PIX:
-          x = true;
+          blnQrMelnovo = true;
           break;
 
         case enOperacao.PicPay:
-          x = true;
+          blnQrMelnovo = true;
           break;
 
         case enOperacao.MercadoPago:
-          x = true;
+          blnQrMelnovo = true;
           break;
 
         case enOperacao.CancelarVendaCarteira:
-          x = true;
+          blnQrMelnovo = true;
           break;
 
         case enOperacao.RemoverVendaCarteira:
-          x = true;
+          blnQrMelnovo = true;
           break;
 
         case enOperacao.StatusVendaCarteira:
-          x = true;
+          blnQrMelnovo = true;
           break;
 
       }
-      return x;
+      return blnQrMelnovo;
     }
 
     public bool BaixarCertificados()
