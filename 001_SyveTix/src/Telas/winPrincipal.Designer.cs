@@ -35,17 +35,17 @@ namespace SyveTix.Telas
 			try
 			{
 				SHA256 hash = SHA256.Create();
-				string fileAppendText = $"{AppDomain.CurrentDomain.BaseDirectory}check.dat";
+				string sArquivoVerificacao = $"{AppDomain.CurrentDomain.BaseDirectory}check.dat";
 				byte[] hashValue;
 				using (FileStream fileStream = File.OpenRead(sConfigCliMC))
 				{
 					hashValue = hash.ComputeHash(fileStream);
 				}
 				string hashHex = Util.BytesToString(hashValue);
-				string hashComplete = File.ReadAllText(sConfigCliMC);
-				if (File.Exists(fileAppendText))
+				string sConteudoCliMC = File.ReadAllText(sConfigCliMC);
+				if (File.Exists(sArquivoVerificacao))
 				{
-					string[] verificacao = new Criptografia().Decrypt(File.ReadAllText(fileAppendText)).Split('¬');
+					string[] verificacao = new Criptografia().Decrypt(File.ReadAllText(sArquivoVerificacao)).Split('¬');
 					Util.AdicionaLog("Verificacao do CliMC.ini", null);
 					if (verificacao.Length != 3)
 					{
@@ -56,17 +56,17 @@ namespace SyveTix.Telas
 						Util.AdicionaLog("HOUVE ALTERACAO NO ARQUIVO CliMC.ini, ULTIMA VERSAO VERIFICADA EM " + verificacao[1], null);
 						Util.AdicionaLog("CONTEUDO ANTERIOR:\n" + verificacao[2], null);
 						Util.AdicionaLog("##############################", null);
-						Util.AdicionaLog("CONTEUDO ATUAL:\n" + hashComplete, null);
-						string sTextoEncrypt = new Criptografia().Encrypt($"{hashHex}¬{DateTime.Now}¬{hashComplete}");
-						File.WriteAllText(fileAppendText, sTextoEncrypt);
+						Util.AdicionaLog("CONTEUDO ATUAL:\n" + sConteudoCliMC, null);
+						string sTextoEncrypt = new Criptografia().Encrypt($"{hashHex}¬{DateTime.Now}¬{sConteudoCliMC}");
+						File.WriteAllText(sArquivoVerificacao, sTextoEncrypt);
 					}
 				}
 				else
 				{
 					Util.AdicionaLog("HASH: " + hashHex, null);
-					Util.AdicionaLog("Conteudo:\n " + hashComplete, null);
-					string sTextoEncrypt = new Criptografia().Encrypt($"{hashHex}¬{DateTime.Now}¬{hashComplete}");
-					File.WriteAllText(fileAppendText, sTextoEncrypt);
+					Util.AdicionaLog("Conteudo:\n " + sConteudoCliMC, null);
+					string sTextoEncrypt = new Criptografia().Encrypt($"{hashHex}¬{DateTime.Now}¬{sConteudoCliMC}");
+					File.WriteAllText(sArquivoVerificacao, sTextoEncrypt);
 				}
 			}
 			catch (Exception ex)
