@@ -123,9 +123,9 @@ namespace SyveTix.Telas
 							objCliMC.NomeImpressora = linha[1];
 							break;
 						case "TIMEOUTPINPAD":
-							int num = 0;
-							Int32.TryParse(linha[1], out num);
-							objCliMC.TimeoutPinpad = num > 1 ? num : 8;
+							int iTimeout = 0;
+							Int32.TryParse(linha[1], out iTimeout);
+							objCliMC.TimeoutPinpad = iTimeout > 1 ? iTimeout : 8;
 							break;
 						case "INFOPINPAD":
 							objCliMC.InfoPinpad = linha[1];
