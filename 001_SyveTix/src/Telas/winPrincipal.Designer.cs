@@ -75,7 +75,7 @@ namespace SyveTix.Telas
 				Util.AdicionaLog(ex.Message, ex.StackTrace);
 			}
 
-			string[] conteudo = File.ReadAllText(sConfigCliMC).Replace(Environment.NewLine, "¬").Split('¬').ToList().ToArray();
+			string[] conteudo = File.ReadAllText(sConfigCliMC).Replace(Environment.NewLine, "¬").Split('¬');
 
 			foreach (var item in conteudo)
 			{
