@@ -535,12 +535,12 @@ namespace SyveTix.Telas
 					path = "";
 
 				string parteDoNome = "_infos.dat";
-				var retorno = System.IO.Directory.GetFiles(path)
+				var arrArquivos = System.IO.Directory.GetFiles(path)
 				  .Where(file => file.Contains(parteDoNome))
 				  .ToArray();
 
-				if (retorno.Length != 0)
-					foreach (var sArq in retorno)
+				if (arrArquivos.Length != 0)
+					foreach (var sArq in arrArquivos)
 					{
 						File.Delete(sArq);
 						Util.AdicionaLog($"Arquivo {sArq} excluído com sucesso", null);
