@@ -53,7 +53,7 @@ namespace SyveTix.Telas
         private string sCaminho = AppDomain.CurrentDomain.BaseDirectory + @"\ultimoControle.txt";
         private string strToken = "<API_TOKEN>";
         private string urlApi = System.Configuration.ConfigurationManager.AppSettings["winPrincipal.urlApi"] ?? "https://api.pagamentos.example/Api/VendasQrCode/";
-        private bool sMsgParcela = false;
+        private bool bMsgParcela = false;
         private string sCnpjMelnovoPay = "11222333000181";
 
         public string sCaminhoConfirmacao = AppDomain.CurrentDomain.BaseDirectory + @"\Confirmacao";
