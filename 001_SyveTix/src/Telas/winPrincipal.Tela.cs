@@ -632,7 +632,7 @@ namespace SyveTix.Telas
                 objParametro = new Parametro();
                 objParametro.IsModoEscondido = isModoEscondido;
 
-                if (!int.TryParse(arrParametros[0].ToString(), out intOperacao) || intOperacao < 0)
+                if (!int.TryParse(arrParametros[0], out intOperacao) || intOperacao < 0)
                 {
                     Util.AdicionaLog("Parâmetro 'operacao' inválido", blnMostraTelaLog: false, blnEscreverLogEmDisco: true);
 
@@ -678,7 +678,7 @@ namespace SyveTix.Telas
                             Pdv = "",
                             CodigoTefEmpresa = "",
                             Cupom = Convert.ToInt64(arrParametros[3]),
-                            Data = DateTime.ParseExact(arrParametros[6].ToString(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None),
+                            Data = DateTime.ParseExact(arrParametros[6], "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None),
                             Nsu = string.IsNullOrEmpty(arrParametros[5]) ? 0 : Convert.ToInt32(arrParametros[5]),
                             QuantidadeParcelas = string.IsNullOrEmpty(arrParametros[2]) ? 0 : Convert.ToInt32(arrParametros[2])
                         };
@@ -719,7 +719,7 @@ namespace SyveTix.Telas
 
                     var oOperacao = (enOperacao)intOperacao;
 
-                    if (!int.TryParse(arrParametros[2].ToString(), out iQtdeParcelas) || iQtdeParcelas <= 0)
+                    if (!int.TryParse(arrParametros[2], out iQtdeParcelas) || iQtdeParcelas <= 0)
                     {
                         Util.AdicionaLog("Parâmetro 'parcelas' inválido", blnMostraTelaLog: false, blnEscreverLogEmDisco: true);
                         if (isModoEscondido)
@@ -745,14 +745,14 @@ namespace SyveTix.Telas
                         }
                     }
 
-                    long.TryParse(arrParametros[3].ToString(), out lngCupom);
+                    long.TryParse(arrParametros[3], out lngCupom);
 
                     if ((oOperacao != enOperacao.CancelarVenda
                             && oOperacao != enOperacao.ConfirmarVenda
                             && oOperacao != enOperacao.CadastraPdv
                             && oOperacao != enOperacao.Reimpressao))
                     {
-                        if (!decimal.TryParse(arrParametros[4].ToString(), out decValor) || decValor <= 0)
+                        if (!decimal.TryParse(arrParametros[4], out decValor) || decValor <= 0)
                         {
                             Util.AdicionaLog("Parâmetro 'valor' inválido", blnMostraTelaLog: false, blnEscreverLogEmDisco: true);
                             if (isModoEscondido)
@@ -776,10 +776,10 @@ namespace SyveTix.Telas
                             }
                         }
                     }
-                    if (arrParametros[5].ToString().Contains("*"))
+                    if (arrParametros[5].Contains("*"))
                     {
-                        Util.AdicionaLog("NSU recebido: " + arrParametros[5].ToString(), blnMostraTelaLog: true);
-                        string strNSU = arrParametros[5].ToString().Replace("*", "");
+                        Util.AdicionaLog("NSU recebido: " + arrParametros[5], blnMostraTelaLog: true);
+                        string strNSU = arrParametros[5].Replace("*", "");
                         blnFinalizaTransacao = false;
                         int.TryParse(strNSU, out iNSU);
                         Util.AdicionaLog($"NSU saída: {iNSU}", blnMostraTelaLog: true);
@@ -787,7 +787,7 @@ namespace SyveTix.Telas
                     }
                     else
                     {
-                        int.TryParse(arrParametros[5].ToString(), out iNSU);
+                        int.TryParse(arrParametros[5], out iNSU);
                         blnFinalizaTransacao = true;
                         Util.AdicionaLog($"NSU saída: {iNSU}", blnMostraTelaLog: true);
                         Util.AdicionaLog($"blnFinalizaTransacao: {blnFinalizaTransacao}", blnMostraTelaLog: true);
@@ -799,12 +799,12 @@ namespace SyveTix.Telas
                         {
                             if (!string.IsNullOrWhiteSpace(arrParametros[6]))
                             {
-                                dtData = DateTime.ParseExact(arrParametros[6].ToString(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None);
+                                dtData = DateTime.ParseExact(arrParametros[6], "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None);
                             }
                         }
                         else
                         {
-                            dtData = DateTime.ParseExact(arrParametros[6].ToString(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None);
+                            dtData = DateTime.ParseExact(arrParametros[6], "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None);
                         }
                         if (dtData == DateTime.MinValue)
                         {
@@ -857,7 +857,7 @@ namespace SyveTix.Telas
                         strMatricula = arrParametros[12];
                     }
 
-                    decimal.TryParse(arrParametros[4].ToString(), out decValor);
+                    decimal.TryParse(arrParametros[4], out decValor);
 
                     objParametro = new Parametro
                     {
@@ -868,7 +868,7 @@ namespace SyveTix.Telas
                         EmpresaSelecionada = arrParametros[1],
                         QuantidadeParcelas = iQtdeParcelas,
                         Nsu = iNSU,
-                        Data = DateTime.ParseExact(arrParametros[6].ToString(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None),
+                        Data = DateTime.ParseExact(arrParametros[6], "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None),
                         IsModoEscondido = isModoEscondido,
                         Pdv = strPdv,
                         CodigoTefEmpresa = strCodTefEmpresa,
