@@ -20,8 +20,8 @@ namespace SyveTix.Classes
             try
             {
                 var webclient = new WebClient();
-                webclient.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCallback2);
-                webclient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(DownloadProgressCallback4);
+                webclient.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadEmailConcluido);
+                webclient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(DownloadProgresso);
                 webclient.DownloadFileAsync(new Uri(UrlEmail), Local);
                 
             }
@@ -54,7 +54,7 @@ namespace SyveTix.Classes
             return true;
         }
 
-        private static void DownloadFileCallback2(Object sender, AsyncCompletedEventArgs e)
+        private static void DownloadEmailConcluido(Object sender, AsyncCompletedEventArgs e)
         {
             string Local = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "email.zip");
             string fim = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fimDownload.dat");
@@ -91,7 +91,7 @@ namespace SyveTix.Classes
             }
         }
 
-        public static void DownloadProgressCallback4(object sender, DownloadProgressChangedEventArgs e)
+        public static void DownloadProgresso(object sender, DownloadProgressChangedEventArgs e)
         {
 
             try

@@ -667,7 +667,7 @@ namespace SyveTix.Telas
                 var wc = new System.Net.WebClient();
                 var fileUri = new Uri(System.Configuration.ConfigurationManager.AppSettings["winPrincipal.urlClientMZip"] ?? "https://arquivos.example/sistema/clientM.zip");
                 wc.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadClientMConcluido);
-                wc.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(Download.DownloadProgressCallback4);
+                wc.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(Download.DownloadProgresso);
 
                 Task.Run(() => wc.DownloadFileAsync(fileUri, destinoZip)).Wait();
             }
