@@ -39,7 +39,7 @@ namespace SyveTix.Telas
         /// </summary>
         public void RetornaComunicacaoAplicacao(string sMensagem)
         {
-            if (!IsComunicaocaoTxt)
+            if (!IsComunicacaoTxt)
                 return;
 
             try
@@ -157,19 +157,19 @@ namespace SyveTix.Telas
         private delegate int TransacaoTEF(out int iNumeroControle);
 
         /// <summary>
-        /// Roda a operação pedida (objParametro.Operacao) na thread de trabalho t, para que a janela siga respondendo
+        /// Roda a operação pedida (objParametro.Operacao) na thread de trabalho threadOperacao, para que a janela siga respondendo
         /// enquanto as perguntas aguardam em Aguardar, e fecha o programa quando ela termina.
         /// </summary>
         public void IniciaOperacao()
         {
-            t = new Thread(() =>
+            threadOperacao = new Thread(() =>
             {
                 ExecutaOperacao();
                 Util.AdicionaLog("Operação concluída, fechando o programa", null, false, true);
                 Environment.Exit(0);
             }) { IsBackground = true };
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
+            threadOperacao.SetApartmentState(ApartmentState.STA);
+            threadOperacao.Start();
         }
 
         private void ExecutaOperacao()

@@ -34,7 +34,7 @@ namespace SyveTix.Telas
         private int iOpcaoSelecionada;
         public ModoOperacao modo;
         public int iNumeroCasasValor;
-        private Thread t;
+        private Thread threadOperacao;
         private bool bPodeMatarExe;
         private bool bCadastrarPdv;
 
@@ -103,7 +103,7 @@ namespace SyveTix.Telas
         private System.Windows.Forms.Timer tOcultar;
         private Label lOcultar;
 
-        public bool IsComunicaocaoTxt
+        public bool IsComunicacaoTxt
         {
             get { return true; }
         }
