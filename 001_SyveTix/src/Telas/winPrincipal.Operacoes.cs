@@ -539,9 +539,9 @@ namespace SyveTix.Telas
                             mensagem = $"TRANSACAO NSU={objParametro.Nsu} HOUVE ERROS AO CONFIRMAR";
                         } 
 
-                        string CaminhotArquivoReq1= AppDomain.CurrentDomain.BaseDirectory + "Req\\Req001.txt";
-                        if (File.Exists(CaminhotArquivoReq1))
-                            File.Delete(CaminhotArquivoReq1);
+                        string sCaminhoArquivoReq= AppDomain.CurrentDomain.BaseDirectory + "Req\\Req001.txt";
+                        if (File.Exists(sCaminhoArquivoReq))
+                            File.Delete(sCaminhoArquivoReq);
                         var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, mensagem);
                         RetornaComunicacaoAplicacao(sRetornoAplicacao);
                     }
@@ -567,9 +567,9 @@ namespace SyveTix.Telas
                     {
                         mensagem = $"TRANSACAO NSU={objParametro.Nsu} CONFIRMADA COM SUCESSO";
                     }
-                    string CaminhotArquivoReq1 = AppDomain.CurrentDomain.BaseDirectory + "Req\\Req001.txt";
-                    if (File.Exists(CaminhotArquivoReq1))
-                        File.Delete(CaminhotArquivoReq1);
+                    string sCaminhoArquivoReq = AppDomain.CurrentDomain.BaseDirectory + "Req\\Req001.txt";
+                    if (File.Exists(sCaminhoArquivoReq))
+                        File.Delete(sCaminhoArquivoReq);
                     var sRetornoAplicacao = RetornaMensagemAplicacaoSemTela(enRetornoAplicacao.Retorno, mensagem);
                     RetornaComunicacaoAplicacao(sRetornoAplicacao);
                     return bConfirmada;
