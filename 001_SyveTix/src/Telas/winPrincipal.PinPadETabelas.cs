@@ -614,7 +614,7 @@ namespace SyveTix.Telas
                 strComp.Append($"*** REIMPRESSAO ***|");
             }
 
-            if (ObjTrn.status.id == (long)Status.CANCELADO)
+            if (ObjTrn.status.id == Status.CANCELADO)
             {
                 strComp.Append($"CANCELAMENTO DE TRANSACAO|");
             }
