@@ -696,7 +696,7 @@ namespace SyveTix.Telas
                     };
                     return true;
                 }
-                else if ((enOperacao)intOperacao == enOperacao.LimparTela || (enOperacao)intOperacao == enOperacao.InfoPinPad || (enOperacao)intOperacao == enOperacao.PresencaPinPad || (enOperacao)intOperacao == enOperacao.InfoPinPadTransacao || (enOperacao)intOperacao == enOperacao.DownloadEmail)
+                else if ((enOperacao)intOperacao is enOperacao.LimparTela or enOperacao.InfoPinPad or enOperacao.PresencaPinPad or enOperacao.InfoPinPadTransacao or enOperacao.DownloadEmail)
                 {
                     objParametro = new Parametro
                     {
