@@ -52,6 +52,7 @@ public class CartaoTestes
         Assert.Equal("Retorno", (string)objRetorno["Tipo"]);
         Assert.Contains("CANCELAMENTO|VALOR: R$ 33,00|", Campo(objRetorno, "CAMPO122"));
         Assert.Contains("NSU ORIGINAL: " + sNsu.PadLeft(6, '0'), Campo(objRetorno, "CAMPO122"));
+        Assert.StartsWith("CONTROLE=" + Campo(objRetorno, "CAMPO0133").PadLeft(6, '0') + ";", Campo(objRetorno, "LOGTRANSACAO"));
     }
 
     [Fact]

@@ -82,14 +82,13 @@ namespace SyveTix.Telas
         /// <summary>
         /// Entrega à aplicação o resultado: um texto simples, ou os dados da transação (CAMPOxxxx=valor¬) com o comprovante.
         /// </summary>
-        private void GeraRetorno(string sLogTransacoes, string sLogEstendido = null, string[] vstrPrint = null, string sLogFamilia = null)
+        private void GeraRetorno(string sLogTransacoes, string sLogEstendido = null, string[] vstrPrint = null, string sLogFamilia = null, string sControle = null)
         {
             Util.AdicionaLog("GeraRetorno()", null, false);
 
             string sRetorno = sLogTransacoes ?? "";
             if (sLogEstendido != null || vstrPrint != null)
             {
-                string sControle = File.Exists(sCaminho) ? File.ReadAllText(sCaminho).Trim() : null;
                 StringBuilder sb = new StringBuilder();
                 sb.Append($"CAMPO0160={objParametro.Cupom}¬");
                 sb.Append($"CAMPO0002={objParametro.Valor:0.00}¬");

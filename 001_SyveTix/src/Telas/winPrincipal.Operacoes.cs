@@ -749,7 +749,7 @@ namespace SyveTix.Telas
                 }
             }
 
-            GeraRetorno(logTransacoes, logEstendido, vstrPrint, logFamilia);
+            GeraRetorno(logTransacoes, logEstendido, vstrPrint, logFamilia, controle.ToString());
         }
         #endregion
     }
